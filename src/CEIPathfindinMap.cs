@@ -1,0 +1,7 @@
+/// <summary>
+/// Base for route finding maps.
+/// </summary>
+public abstract class CEIPathfindinMap : FlashReadyMonoBehaviour 
+{
+	
+}

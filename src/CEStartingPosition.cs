@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty marker that lets the container reference grid slot objects.
+/// </summary>
+public class CEStartingPosition : MonoBehaviour
+{
+}
