@@ -146,10 +146,10 @@ public class CEAutopromoCarousel : Singleton<CEAutopromoCarousel>
 				{
 					GameObject newPromoIcon = GameObject.Instantiate(m_autopromoIconPrefab) as GameObject;
 					Transform t = newPromoIcon.transform;
-					Vector3 p = new Vector3(x, m_iconsLocalHeight, -.1f);
+					Vector3 localPosition = new Vector3(x, m_iconsLocalHeight, -.1f);
 					
 					t.parent = m_draggingPart;
-					t.localPosition = p;
+					t.localPosition = localPosition;
 					
 					CEAutoPromoIcon c = newPromoIcon.GetComponent<CEAutoPromoIcon>();
 					

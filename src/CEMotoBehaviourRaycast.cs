@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using CE.Utils;
 
 public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 

@@ -17,7 +17,7 @@ public class CEParticleSystemPool : TObjectPool<ParticleSystem>
 	{
 		for(int i = 0; i < GetSize(); ++i)
 		{
-			GameObject newParticleSystem = Instantiate(m_particleSystemPrefab) as GameObject;
+			GameObject newParticleSystem = Object.Instantiate(m_particleSystemPrefab) as GameObject;
 			m_availableObjects.Add(newParticleSystem.GetComponent<ParticleSystem>());
 		}
 	}

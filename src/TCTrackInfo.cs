@@ -121,7 +121,7 @@ public class TCTrackInfo : CEIGameSpecificInfo
             yield return new WaitForSeconds(m_resultPanel.m_timeBetweenLines);
         }
         // Cash out procedure
-        if (Singleton<CEGameManager>.Instance.m_awardGainType == CEGameManager.AwardGainType.FILL_BAR)
+        if (Singleton<CEGameManager>.Instance.m_awardGainType == CEGameManager.AwardGainType.ADDING)
         {
             // bar gain total
             float objectiveMoney = 0f;

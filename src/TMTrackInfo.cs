@@ -95,7 +95,7 @@ public class TMTrackInfo : CEIGameSpecificInfo
 		
 		// Cumulative mode adds every objective met, so first place earns all three awards; this
 		// branch pays no money and sends no analytics.
-		if(Singleton<CEGameManager>.Instance.m_awardGainType == CEGameManager.MoneyGainingType.ADD_CUMULATIVE)
+		if(Singleton<CEGameManager>.Instance.m_awardGainType == CEGameManager.AwardGainType.ADDING)
 		{
 			float objectiveMoney = 0f;
 			if(objective1Done)

@@ -1,0 +1,56 @@
+namespace Example
+{
+  /// <summary>
+  /// The game's levels and vehicles for sale, as the GameManager prefab holds them.
+  /// </summary>
+  public static class Settings
+  {
+    public const int C_LEVELS_COUNT = 4;
+
+    public static CEGameManager.LevelInfo[] Levels()
+    {
+      CEGameManager.LevelInfo[] levels = new CEGameManager.LevelInfo[C_LEVELS_COUNT];
+      for (int i = 0; i < levels.Length; i++)
+      {
+        levels[i] = Build.Data<CEGameManager.LevelInfo>(
+          "sceneIdx", 2,
+          "worldPrefabName", "World",
+          "environmentTexturesToLoad", string.Empty,
+          "trackPrefabName", "Track",
+          "lapsToWin", 2,
+          "opponents", new CEGameManager.OpponentInfo[0],
+          "playerCharacs", new[] { 180.0f, 1.0f },
+          "AICharacs", new[] { 160.0f + 10.0f * i, 1.0f },
+          "minPosToWin", 1,
+          "awardLevel1", 500.0f * (i + 1),
+          "awardLevel2", 1000.0f * (i + 1),
+          "awardLevel3", 2000.0f * (i + 1),
+          "collectibleValue", 10.0f,
+          "itemsPrices", new[] { 100.0f });
+      }
+      return levels;
+    }
+
+    public static CEGameManager.BuyableVehicle[] BuyableVehicles()
+    {
+      return new[]
+      {
+        Vehicle("CarPreview1", "Roadster", 0.0f, 180.0f, 1.0f),
+        Vehicle("CarPreview2", "Coupe", 3000.0f, 200.0f, 1.2f),
+        Vehicle("CarPreview3", "Racer", 10000.0f, 230.0f, 1.5f),
+      };
+    }
+
+    static CEGameManager.BuyableVehicle Vehicle(string preview, string name, float price, float speed, float acceleration)
+    {
+      return new CEGameManager.BuyableVehicle
+      {
+        previewPrefabName = preview,
+        vehicleName = name,
+        materialsName = new[] { "Red" },
+        moneyToBuy = price,
+        characteristics = new[] { speed, acceleration },
+      };
+    }
+  }
+}

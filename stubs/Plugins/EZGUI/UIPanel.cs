@@ -1,0 +1,8 @@
+// Stand-in for the UI package's (EZ GUI) UIPanel.
+
+/// <summary>
+/// A plain panel.
+/// </summary>
+public class UIPanel : UIPanelBase
+{
+}

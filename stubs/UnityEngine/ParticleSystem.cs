@@ -1,0 +1,82 @@
+// Stands in for the engine's UnityEngine.ParticleSystem (Unity 4 API): no particles are drawn; it
+// keeps its settings and whether it is emitting (a system that does not loop ends after its
+// duration plus the particles' lifetime, in scaled time).
+using System;
+
+namespace UnityEngine
+{
+	public sealed class ParticleSystem : Component
+	{
+		public bool loop = true;
+		public bool playOnAwake = true;
+		public float duration = 5f;
+		public float startLifetime = 5f;
+		public float startSize = 1f;
+		public float startSpeed = 5f;
+		public int maxParticles = 1000;
+
+		[NonSerialized] private bool m_playing;
+		[NonSerialized] private bool m_paused;
+		[NonSerialized] private double m_startTime;
+
+		public bool isPlaying
+		{
+			get
+			{
+				if (!m_playing || m_paused || !m_gameObject.activeInHierarchy) return false;
+				return loop || Time.s_time - m_startTime < duration + startLifetime;
+			}
+		}
+
+		public bool isPaused { get { return m_paused; } }
+		public bool isStopped { get { return !isPlaying && !m_paused; } }
+
+		public void Play() { Play(true); }
+
+		public void Play(bool withChildren)
+		{
+			if (!m_playing || m_paused || !isPlaying)
+			{
+				if (!m_paused) m_startTime = Time.s_time;
+				m_playing = true;
+				m_paused = false;
+			}
+			if (withChildren) ForChildren(p => p.Play(false));
+		}
+
+		public void Stop() { Stop(true); }
+
+		public void Stop(bool withChildren)
+		{
+			m_playing = false;
+			m_paused = false;
+			if (withChildren) ForChildren(p => p.Stop(false));
+		}
+
+		public void Pause() { Pause(true); }
+
+		public void Pause(bool withChildren)
+		{
+			if (m_playing) m_paused = true;
+			if (withChildren) ForChildren(p => p.Pause(false));
+		}
+
+		public void Clear() { Clear(true); }
+
+		public void Clear(bool withChildren)
+		{
+			if (withChildren) ForChildren(p => p.Clear(false));
+		}
+
+		private void ForChildren(Action<ParticleSystem> action)
+		{
+			foreach (ParticleSystem p in m_gameObject.GetComponentsInChildren<ParticleSystem>(true))
+				if (!ReferenceEquals(p, this)) action(p);
+		}
+
+		internal override void OnEngineEnable()
+		{
+			if (playOnAwake) Play(false);
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the program does, on saves of its own that go with the test.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+  readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+  protected GameTest()
+  {
+    EngineHost.DataPath = m_dataPath;
+  }
+
+  /// <summary>
+  /// Starts (or restarts) the program and runs its first frames.
+  /// </summary>
+  protected void Boot(string game = Game.C_DEFAULT_GAME)
+  {
+    Game.Boot(game);
+    Run("wait 1");
+  }
+
+  /// <summary>
+  /// A typed command, as the player gives it.
+  /// </summary>
+  protected static string Run(string command)
+  {
+    return Commands.Execute(command);
+  }
+
+  protected static T[] Live<T>() where T : Component
+  {
+    return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+  }
+
+  public void Dispose()
+  {
+    EngineHost.Reset();
+    if (Directory.Exists(m_dataPath))
+    {
+      Directory.Delete(m_dataPath, true);
+    }
+  }
+}
