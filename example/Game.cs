@@ -13,6 +13,7 @@ namespace Example
     public static void Boot(string game)
     {
       EngineHost.Reset();
+      AdMob.Reset();
       EngineHost.RegisterScene(0, StartScene.Create);
       EngineHost.LoadLevel(0);
     }

@@ -13,12 +13,6 @@ namespace UnityEngine
 		Mix = 2,
 	}
 
-	public enum PlayMode
-	{
-		StopSameLayer = 0,
-		StopAll = 4,
-	}
-
 	public enum WrapMode
 	{
 		Default = 0,
@@ -56,8 +50,8 @@ namespace UnityEngine
 	{
 		internal AnimationClip m_clip;
 		internal string m_name;
-		internal bool m_enabled;
-		internal float m_time;
+		[NonSerialized] internal bool m_enabled;
+		[NonSerialized] internal float m_time;
 
 		public float speed = 1f;
 		public WrapMode wrapMode;
@@ -101,8 +95,6 @@ namespace UnityEngine
 			s.wrapMode = clip.wrapMode;
 		}
 
-		public int GetClipCount() { return m_states.Count; }
-
 		public bool isPlaying
 		{
 			get
@@ -110,12 +102,6 @@ namespace UnityEngine
 				foreach (AnimationState s in m_states) if (s.m_enabled) return true;
 				return false;
 			}
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState s = this[name];
-			return s != null && s.m_enabled;
 		}
 
 		public bool Play(string animation) { return Play(animation, AnimationPlayMode.Stop); }
@@ -144,8 +130,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool Play(string animation, PlayMode mode) { return Play(animation, AnimationPlayMode.Stop); }
-
 		public void Stop()
 		{
 			foreach (AnimationState s in m_states)
@@ -153,14 +137,6 @@ namespace UnityEngine
 				s.m_enabled = false;
 				s.m_time = 0f;
 			}
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState s = this[name];
-			if (s == null) return;
-			s.m_enabled = false;
-			s.m_time = 0f;
 		}
 
 		/// <summary>Moves the playing states on by dt; a state that is not looping stops at its end.</summary>

@@ -35,17 +35,6 @@ namespace UnityEngine
 		public int length { get { return m_keys.Length; } }
 		public Keyframe this[int index] { get { return m_keys[index]; } }
 
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-		public int AddKey(Keyframe key)
-		{
-			Keyframe[] k = new Keyframe[m_keys.Length + 1];
-			Array.Copy(m_keys, k, m_keys.Length);
-			k[m_keys.Length] = key;
-			keys = k;
-			return Array.FindIndex(m_keys, x => x.time == key.time);
-		}
-
 		/// <summary>A straight line between two keys (tangents set to the slope).</summary>
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{

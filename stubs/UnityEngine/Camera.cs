@@ -11,8 +11,6 @@ namespace UnityEngine
 		public float farClipPlane = 1000f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float depth;
-		public int cullingMask = -1;
 		private float m_aspect = -1f;
 
 		public Camera() { }
@@ -28,24 +26,12 @@ namespace UnityEngine
 			}
 		}
 
-		public static Camera[] allCameras
-		{
-			get
-			{
-				System.Collections.Generic.List<Camera> list = new System.Collections.Generic.List<Camera>();
-				foreach (Camera c in EngineHost.LiveCameras()) if (c.m_enabled) list.Add(c);
-				return list.ToArray();
-			}
-		}
-
 		/// <summary>Width over height of the screen unless set.</summary>
 		public float aspect
 		{
 			get { return m_aspect > 0f ? m_aspect : (float)Screen.width / Math.Max(1, Screen.height); }
 			set { m_aspect = value; }
 		}
-
-		public void ResetAspect() { m_aspect = -1f; }
 
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }

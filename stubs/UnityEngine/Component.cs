@@ -59,7 +59,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled { get { return m_enabled && m_awoken && !m_destroyed && m_gameObject.activeInHierarchy; } }
+		public bool isActiveAndEnabled { get { return m_enabledSent && !m_destroyed; } }
 
 		internal override bool EngineEnabled { get { return m_enabled; } }
 	}

@@ -360,7 +360,7 @@ namespace UnityEngine
 				List<Object> due = null;
 				for (int i = 0; i < s_destroyQueue.Count; i++)
 				{
-					if (s_destroyQueue[i].Value <= Time.s_time)
+					if (s_destroyQueue[i].Value <= Time.s_time + 1E-06)
 					{
 						if (due == null) due = new List<Object>();
 						due.Add(s_destroyQueue[i].Key);
@@ -450,6 +450,7 @@ namespace UnityEngine
 		internal static void RegisterGameObject(GameObject go)
 		{
 			s_gameObjects.Add(go);
+			s_components.Add(go.m_transform);
 		}
 
 		internal static IEnumerable<GameObject> LiveGameObjects()
@@ -627,9 +628,15 @@ namespace UnityEngine
 		}
 
 		/// <summary>Destroys now: OnDisable then OnDestroy for the scripts, then the object counts as null.</summary>
-		internal static void DestroyNow(Object obj)
+		internal static void DestroyNow(Object obj, bool allowDestroyingAssets = false)
 		{
 			if ((object)obj == null || obj.m_destroyed || obj.m_destroying) return;
+			GameObject owner = obj is Component comp ? comp.m_gameObject : obj as GameObject;
+			if ((object)owner != null && owner.m_isAsset && !allowDestroyingAssets)
+			{
+				Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+				return;
+			}
 			s_dirty = true;
 			if (obj is GameObject go) DestroyGameObject(go);
 			else if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");

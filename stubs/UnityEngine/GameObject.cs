@@ -196,15 +196,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> result = new List<GameObject>();
-			foreach (GameObject go in EngineHost.LiveGameObjects())
-				if (go.m_tag == tag && go.activeInHierarchy) result.Add(go);
-			return result.ToArray();
-		}
 
 		#endregion
 	}

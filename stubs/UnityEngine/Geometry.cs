@@ -88,7 +88,6 @@ namespace UnityEngine
 		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) { m_normal = inNormal.normalized; m_distance = -Vector3.Dot(inNormal, inPoint); }
 
 		public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(m_normal, point) + m_distance; }
-		public bool GetSide(Vector3 point) { return GetDistanceToPoint(point) > 0f; }
 
 		/// <summary>Distance along the ray to the plane; false when parallel or behind the origin.</summary>
 		public bool Raycast(Ray ray, out float enter)

@@ -61,8 +61,6 @@ namespace UnityEngine
 			foreach (Coroutine co in m_coroutines) co.Stop();
 			m_coroutines.Clear();
 		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction

@@ -99,12 +99,12 @@ namespace UnityEngine
 
 		public static void DestroyImmediate(Object obj)
 		{
-			EngineHost.DestroyNow(obj);
+			EngineHost.DestroyNow(obj, false);
 		}
 
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
 		{
-			EngineHost.DestroyNow(obj);
+			EngineHost.DestroyNow(obj, allowDestroyingAssets);
 		}
 
 		/// <summary>Keeps the root object of obj (and its hierarchy) through level loads.</summary>

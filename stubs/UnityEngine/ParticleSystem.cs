@@ -28,9 +28,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isPaused { get { return m_paused; } }
-		public bool isStopped { get { return !isPlaying && !m_paused; } }
-
 		public void Play() { Play(true); }
 
 		public void Play(bool withChildren)
@@ -51,14 +48,6 @@ namespace UnityEngine
 			m_playing = false;
 			m_paused = false;
 			if (withChildren) ForChildren(p => p.Stop(false));
-		}
-
-		public void Pause() { Pause(true); }
-
-		public void Pause(bool withChildren)
-		{
-			if (m_playing) m_paused = true;
-			if (withChildren) ForChildren(p => p.Pause(false));
 		}
 
 		public void Clear() { Clear(true); }

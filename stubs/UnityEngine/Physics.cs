@@ -84,9 +84,6 @@ namespace UnityEngine
 
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(m_centerOfMass); } }
 
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
 
@@ -118,9 +115,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void AddRelativeTorque(Vector3 torque) { AddTorque(transform.TransformDirection(torque), ForceMode.Force); }
-		public void AddRelativeTorque(Vector3 torque, ForceMode mode) { AddTorque(transform.TransformDirection(torque), mode); }
-
 		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForceAtPosition(force, position, ForceMode.Force); }
 
 		/// <summary>A force at a world point: the force plus the torque it makes about the centre of mass.</summary>
@@ -134,11 +128,6 @@ namespace UnityEngine
 		public Vector3 GetPointVelocity(Vector3 worldPoint)
 		{
 			return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
-		}
-
-		public Vector3 GetRelativePointVelocity(Vector3 relativePoint)
-		{
-			return GetPointVelocity(transform.TransformPoint(relativePoint));
 		}
 
 		private float Mass { get { return mass > 0f ? mass : 1f; } }

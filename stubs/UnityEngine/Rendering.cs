@@ -154,18 +154,13 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		private TextureFormat m_format;
-
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			m_width = width;
 			m_height = height;
-			m_format = format;
 		}
-
-		public TextureFormat format { get { return m_format; } }
 
 		/// <summary>Takes the size from PNG or JPEG data; false for any other data.</summary>
 		public bool LoadImage(byte[] data)
@@ -176,8 +171,6 @@ namespace UnityEngine
 			m_height = h;
 			return true;
 		}
-
-		public void Apply() { }
 
 		private static bool ReadImageSize(byte[] d, out int width, out int height)
 		{

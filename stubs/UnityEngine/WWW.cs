@@ -9,16 +9,14 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		private static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-		private readonly string m_url;
 		private readonly Task<byte[]> m_task;
 
 		public WWW(string url)
 		{
-			m_url = url;
 			m_task = Fetch(url);
 		}
 
@@ -40,9 +38,7 @@ namespace UnityEngine
 			});
 		}
 
-		public string url { get { return m_url; } }
 		public bool isDone { get { return m_task.IsCompleted; } }
-		public float progress { get { return m_task.IsCompleted ? 1f : 0f; } }
 
 		/// <summary>Null while running or on success; the failure's message otherwise.</summary>
 		public string error
@@ -69,17 +65,5 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(b, start, b.Length - start);
 			}
 		}
-
-		public Texture2D texture
-		{
-			get
-			{
-				Texture2D tex = new Texture2D(2, 2);
-				tex.LoadImage(bytes);
-				return tex;
-			}
-		}
-
-		public void Dispose() { }
 	}
 }
