@@ -34,6 +34,12 @@ namespace Example
         case "show":
           return Show();
 
+        case "click":
+          return Click(string.Join(" ", words.Skip(1)));
+
+        case "key":
+          return Key(words.Length > 1 ? words[1] : string.Empty);
+
         default:
           return "unknown command: " + words[0];
       }
@@ -51,7 +57,39 @@ namespace Example
         string scripts = string.Join(", ", root.GetComponents<MonoBehaviour>().Select(script => script.GetType().Name));
         text.Append("  ").Append(root.name).Append(": ").Append(scripts).AppendLine();
       }
+      text.Append(MenuScreen.Show());
       return text.ToString().TrimEnd();
+    }
+
+    /// <summary>
+    /// Presses the visible control of that name (or text) where a touch reaches it; what the press
+    /// starts (transitions, a level load) goes on with the next frames.
+    /// </summary>
+    static string Click(string name)
+    {
+      AutoSpriteControlBase control = MenuScreen.FindControl(name);
+      if (control == null)
+      {
+        return "no control: " + name;
+      }
+      control.Press();
+      return string.Empty;
+    }
+
+    /// <summary>
+    /// Holds the key for one frame.
+    /// </summary>
+    static string Key(string name)
+    {
+      KeyCode key;
+      if (!Enum.TryParse(name, true, out key))
+      {
+        return "unknown key: " + name;
+      }
+      EngineHost.SetKey(key, true);
+      EngineHost.Step();
+      EngineHost.SetKey(key, false);
+      return string.Empty;
     }
   }
 }

@@ -14,7 +14,11 @@ namespace Example
     {
       EngineHost.Reset();
       AdMob.Reset();
+      Vehicles.Register();
       EngineHost.RegisterScene(0, StartScene.Create);
+      EngineHost.RegisterScene((int)CESceneManager.Scenes.HOME, HomeScene.Create);
+      // The race scene: empty until its builder comes.
+      EngineHost.RegisterScene(2, () => { });
       EngineHost.LoadLevel(0);
     }
   }

@@ -5,7 +5,7 @@ namespace Example
   /// </summary>
   public static class Settings
   {
-    public const int C_LEVELS_COUNT = 4;
+    public const int C_LEVELS_COUNT = 10;
 
     public static CEGameManager.LevelInfo[] Levels()
     {

@@ -4,13 +4,15 @@ namespace Example
 {
   /// <summary>
   /// Scene 0 starts the game: the factory that creates the persistent GameManager from its
-  /// prefab, which holds the game's settings.
+  /// prefab, which holds the game's settings and the persistent managers; then goes to the home
+  /// scene.
   /// </summary>
   public static class StartScene
   {
     public static void Create()
     {
       CEGameManagerFactory factory = Build.Add<CEGameManagerFactory>(Build.Object("GameManagerFactory"));
+      Build.Add<HomeSceneLoader>(Build.Object("HomeSceneLoader"));
       if (Resources.Load(factory.m_gameManagerPath) == null)
       {
         EngineHost.RegisterResource(factory.m_gameManagerPath, GameManagerPrefab());
@@ -32,6 +34,16 @@ namespace Example
         "m_itemsInfo", new[] { new CEGameManager.PurchasableItemInfo { name = "Turbo", maxItems = CEGameManager.C_MAX_TURBO_COUNT } },
         "m_collectiblePrefabNames", new[] { "Coin" },
         "m_vehicleMaterialsPath", "Materials/");
+      Build.Add<CESceneManager>(prefab);
+      Build.Add<CEQualityManager>(prefab);
+      Build.Add<CEVehiclePhysicsManager>(prefab, "m_roadLayer", Vehicles.C_ROAD_LAYER, "m_startTriggerLayer", Vehicles.C_START_TRIGGER_LAYER, "m_minimumWheelsToBeInField", 2, "m_fields", Vehicles.Fields());
+      Build.Add<CEOptionsManager>(prefab);
+      Build.Add<CEAdsManager>(prefab);
+      Build.Add<Analytics>(prefab);
+      Build.Add<CEClickSoundManager>(prefab,
+        "m_audioSource", Build.Add<AudioSource>(prefab, "playOnAwake", false),
+        "m_validClickSound", HomeScene.Clip("Click", 0.1f),
+        "m_refusedClickSound", HomeScene.Clip("Refused", 0.1f));
       return prefab;
     }
 

@@ -17,11 +17,17 @@ public class Analytics : Singleton<Analytics>
   #region public methods
 
   /// <summary>
-  /// Records an event; int.MinValue as value means the event has none.
+  /// Records an event; int.MinValue as value means the event has none. The event goes to the log
+  /// as "Analytics: category/action/label", with "/value" when it has one.
   /// </summary>
   public void SendEvent(string category, string action, string label, int value)
   {
-    throw new System.NotImplementedException("step 2");
+    string analyticsEvent = "Analytics: " + category + "/" + action + "/" + label;
+    if (value != int.MinValue)
+    {
+      analyticsEvent += "/" + value;
+    }
+    Debug.Log(analyticsEvent);
   }
 
   #endregion

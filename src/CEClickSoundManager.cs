@@ -5,6 +5,28 @@ using UnityEngine;
 /// </summary>
 public class CEClickSoundManager : Singleton<CEClickSoundManager>
 {
+  #region variables
+
+  /// <summary>
+  /// The source on this object the clicks play through.
+  /// </summary>
+  [SerializeField]
+  private AudioSource m_audioSource = null;
+
+  /// <summary>
+  /// Sound of an accepted click.
+  /// </summary>
+  [SerializeField]
+  private AudioClip m_validClickSound = null;
+
+  /// <summary>
+  /// Sound of a refused click (a locked level, a hidden arrow...).
+  /// </summary>
+  [SerializeField]
+  private AudioClip m_refusedClickSound = null;
+
+  #endregion
+
   #region FlashReadyMonoBehaviour
 
   /// <see cref="FlashReadyMonoBehaviour"/>
@@ -21,7 +43,8 @@ public class CEClickSoundManager : Singleton<CEClickSoundManager>
   /// </summary>
   public void PlaySound(bool isValidClick)
   {
-    throw new System.NotImplementedException("step 2");
+    m_audioSource.clip = isValidClick ? m_validClickSound : m_refusedClickSound;
+    m_audioSource.Play();
   }
 
   #endregion

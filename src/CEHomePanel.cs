@@ -1,10 +1,32 @@
 using UnityEngine;
 
 /// <summary>
-/// The home menu panel.
+/// The home menu panel: its buttons lead to the level selection, the options and the garage.
 /// </summary>
 public class CEHomePanel : Singleton<CEHomePanel>
 {
+  #region variables
+
+  /// <summary>
+  /// Leads to the level selection.
+  /// </summary>
+  [SerializeField]
+  private UIButton m_playButton = null;
+
+  /// <summary>
+  /// Leads to the options.
+  /// </summary>
+  [SerializeField]
+  private UIButton m_optionsButton = null;
+
+  /// <summary>
+  /// Leads to the garage.
+  /// </summary>
+  [SerializeField]
+  private UIButton m_garageButton = null;
+
+  #endregion
+
   #region FlashReadyMonoBehaviour
 
   /// <see cref="FlashReadyMonoBehaviour"/>
@@ -12,24 +34,68 @@ public class CEHomePanel : Singleton<CEHomePanel>
   {
   }
 
+  /// <see cref="MonoBehaviour"/>
+  void OnDestroy()
+  {
+    m_playButton = null;
+    m_optionsButton = null;
+    m_garageButton = null;
+  }
+
   #endregion
 
   #region public methods
 
   /// <summary>
-  /// Called by CEMenuManager when the panel is shown.
+  /// Called by CEMenuManager when the panel is shown: its buttons answer from now on.
   /// </summary>
   public void OnDisplay()
   {
-    throw new System.NotImplementedException("step 2");
+    m_playButton.SetValueChangedDelegate(OnPlayClick);
+    m_optionsButton.SetValueChangedDelegate(OnOptionsClick);
+    m_garageButton.SetValueChangedDelegate(OnGarageClick);
   }
 
   /// <summary>
-  /// Called by CEMenuManager when the panel is hidden.
+  /// Called by CEMenuManager when the panel is hidden: its buttons stop answering, also while a
+  /// popup covers the panel.
   /// </summary>
   public void OnHidePanel()
   {
-    throw new System.NotImplementedException("step 2");
+    m_playButton.SetValueChangedDelegate(null);
+    m_optionsButton.SetValueChangedDelegate(null);
+    m_garageButton.SetValueChangedDelegate(null);
+  }
+
+  #endregion
+
+  #region private methods
+
+  /// <summary>
+  /// Shows the level selection.
+  /// </summary>
+  void OnPlayClick(IUIObject uiObject)
+  {
+    Singleton<CEClickSoundManager>.Instance.PlaySound(true);
+    Singleton<CEMenuManager>.Instance.DisplayPanel(CEMenuManager.Panels.LEVEL_SELECTION);
+  }
+
+  /// <summary>
+  /// Shows the options.
+  /// </summary>
+  void OnOptionsClick(IUIObject uiObject)
+  {
+    Singleton<CEClickSoundManager>.Instance.PlaySound(true);
+    Singleton<CEMenuManager>.Instance.DisplayPanel(CEMenuManager.Panels.OPTIONS);
+  }
+
+  /// <summary>
+  /// Shows the garage.
+  /// </summary>
+  void OnGarageClick(IUIObject uiObject)
+  {
+    Singleton<CEClickSoundManager>.Instance.PlaySound(true);
+    Singleton<CEMenuManager>.Instance.DisplayPanel(CEMenuManager.Panels.GARAGE);
   }
 
   #endregion

@@ -24,6 +24,15 @@ public abstract class CEIVehicleBehaviour : FlashReadyMonoBehaviour
 
   #endregion
 
+  #region constants
+
+  /// <summary>
+  /// Index of the collision sound in the vehicle's sound FX manager.
+  /// </summary>
+  public const int C_COLLISION_SOUND_IDX = 0;
+
+  #endregion
+
   #region static variables
 
   /// <summary>
@@ -64,6 +73,43 @@ public abstract class CEIVehicleBehaviour : FlashReadyMonoBehaviour
   /// </summary>
   [SerializeField]
   protected bool m_useAspiration;
+
+  /// <summary>
+  /// Largest distance behind another vehicle at which its wake is felt.
+  /// </summary>
+  [SerializeField]
+  protected float m_aspirationDistance = 15.0f;
+
+  /// <summary>
+  /// Width of another vehicle's wake.
+  /// </summary>
+  [SerializeField]
+  protected float m_aspirationWidth = 2.0f;
+
+  /// <summary>
+  /// Forward speed under which no wake is felt.
+  /// </summary>
+  [SerializeField]
+  protected float m_aspirationMinSpeed = 10.0f;
+
+  /// <summary>
+  /// Throttle multiplier in another vehicle's wake.
+  /// </summary>
+  [SerializeField]
+  protected float m_aspirationCoef = 1.2f;
+
+  /// <summary>
+  /// Effect shown while in another vehicle's wake, if any.
+  /// </summary>
+  [SerializeField]
+  protected CEAspirationFX m_aspirationFX;
+
+  /// <summary>
+  /// Steering angle allowed, as a share of m_gearsInfo.m_maxTurnDegrees, along the speed as a
+  /// share of top speed.
+  /// </summary>
+  [SerializeField]
+  protected AnimationCurve m_speedToTurnCurve;
 
   /// <summary>
   /// The front wheels' transforms.
@@ -198,6 +244,26 @@ public abstract class CEIVehicleBehaviour : FlashReadyMonoBehaviour
   /// </summary>
   public float m_lateSpeedBonus = 1.0f;
 
+  /// <summary>
+  /// Time the turbo was turned on.
+  /// </summary>
+  private float m_turboBeginTime;
+
+  /// <summary>
+  /// Time from which the turbo may be turned on again.
+  /// </summary>
+  private float m_turboReadyTime;
+
+  /// <summary>
+  /// The rigidbody's constraints, kept while they are lifted for a respawn.
+  /// </summary>
+  private RigidbodyConstraints m_rigidbodyConstraints;
+
+  /// <summary>
+  /// Whether the rigidbody's constraints are lifted.
+  /// </summary>
+  private bool m_areConstraintsRemoved;
+
   #endregion
 
   #region properties
@@ -227,7 +293,13 @@ public abstract class CEIVehicleBehaviour : FlashReadyMonoBehaviour
   /// </summary>
   public void SetDrivingState(DrivingState drivingState)
   {
-    throw new System.NotImplementedException("step 4");
+    DrivingState previousState = m_drivingState;
+    m_drivingState = drivingState;
+
+    if (drivingState == DrivingState.DRIVE && previousState != DrivingState.DRIVE)
+    {
+      OnRaceBegin();
+    }
   }
 
   /// <summary>
@@ -239,11 +311,21 @@ public abstract class CEIVehicleBehaviour : FlashReadyMonoBehaviour
   }
 
   /// <summary>
-  /// Sets the top speed, given in km/h, and the acceleration multiplier.
+  /// Sets the top speed, given in km/h, and the acceleration multiplier. The forward gears' speeds
+  /// follow the top speed.
   /// </summary>
   public void SetTopSpeed(float speedInKmh, float accelerationCoef)
   {
-    throw new System.NotImplementedException("step 4");
+    float topSpeed = CEVehicleUTils.ConvertKmphToMeterPerSecond(speedInKmh);
+    float gearsCoef = topSpeed / m_gearsInfo.m_topSpeed;
+
+    for (int i = 1; i < m_gearsInfo.m_gears.Length; ++i)
+    {
+      m_gearsInfo.m_gears[i].maxGearSpeed *= gearsCoef;
+    }
+
+    m_gearsInfo.m_topSpeed = topSpeed;
+    m_gearsInfo.m_accelerationMultiplier = accelerationCoef;
   }
 
   /// <summary>
@@ -319,11 +401,26 @@ public abstract class CEIVehicleBehaviour : FlashReadyMonoBehaviour
   }
 
   /// <summary>
-  /// Turns the turbo on if it is ready; returns whether it was.
+  /// Turns the turbo on if it is ready: not on already and recharged since it last ran. Returns
+  /// whether it was.
   /// </summary>
   public bool TryActivateTurbo()
   {
-    throw new System.NotImplementedException("step 4");
+    if (m_isInTurboMode)
+    {
+      CheckTurboTime();
+    }
+
+    if (m_isInTurboMode || Time.time < m_turboReadyTime)
+    {
+      return false;
+    }
+
+    m_isInTurboMode = true;
+    m_turboBeginTime = Time.time;
+    OnTurboActivatedSpecific();
+
+    return true;
   }
 
   /// <summary>
@@ -331,7 +428,13 @@ public abstract class CEIVehicleBehaviour : FlashReadyMonoBehaviour
   /// </summary>
   public void RemoveConstraintsRigidbody()
   {
-    throw new System.NotImplementedException("step 4");
+    if (!m_areConstraintsRemoved)
+    {
+      m_rigidbodyConstraints = m_rigidBody.constraints;
+      m_areConstraintsRemoved = true;
+    }
+
+    m_rigidBody.constraints = RigidbodyConstraints.None;
   }
 
   /// <summary>
@@ -339,23 +442,36 @@ public abstract class CEIVehicleBehaviour : FlashReadyMonoBehaviour
   /// </summary>
   public void AddConstraintsRigidbody()
   {
-    throw new System.NotImplementedException("step 4");
+    if (m_areConstraintsRemoved)
+    {
+      m_rigidBody.constraints = m_rigidbodyConstraints;
+      m_areConstraintsRemoved = false;
+    }
   }
 
   /// <summary>
-  /// Called after the vehicle has been moved to its respawn point.
+  /// Called after the vehicle has been moved to its respawn point: it starts again from a stop,
+  /// its time in the air counted afresh.
   /// </summary>
   public void OnRespawn()
   {
-    throw new System.NotImplementedException("step 4");
+    m_rigidBody.velocity = Vector3.zero;
+    m_rigidBody.angularVelocity = Vector3.zero;
+
+    m_lastRelativeVelocity = Vector3.zero;
+    m_vehicleCommand.isMovingBack = false;
+    m_brakeInfo.m_brakeBeginTime = -1.0f;
+    m_isDrifting = false;
+    m_iCurrentGear = 0;
+    m_airTime = -1.0f;
   }
 
   /// <summary>
-  /// Called when the vehicle hits something.
+  /// Called when the vehicle hits something: plays the collision sound.
   /// </summary>
   public void OnCollisionBegin(Collision collision)
   {
-    throw new System.NotImplementedException("step 4");
+    m_vehicle.PlaySoundFx(C_COLLISION_SOUND_IDX, true);
   }
 
   /// <summary>
@@ -367,14 +483,57 @@ public abstract class CEIVehicleBehaviour : FlashReadyMonoBehaviour
 
   #endregion
 
+  #region messages
+
+  /// <summary>
+  /// A camera sees the vehicle.
+  /// </summary>
+  private void OnBecameVisible()
+  {
+    m_isVisible = true;
+  }
+
+  /// <summary>
+  /// No camera sees the vehicle.
+  /// </summary>
+  private void OnBecameInvisible()
+  {
+    m_isVisible = false;
+  }
+
+  #endregion
+
   #region protected methods
 
   /// <summary>
-  /// The initialisation the subclasses share; they call it first.
+  /// The initialisation the subclasses share; they call it first. The vehicle waits for the race
+  /// start, in neutral, with a command of its own for the controller to fill.
   /// </summary>
   protected void InitCommon()
   {
-    throw new System.NotImplementedException("step 4");
+    m_transform = transform;
+    m_rigidBody = rigidbody;
+    m_vehicle = GetComponent<CEVehicle>();
+    m_carSoundManager = GetComponent<CEVehicleSoundFxManager>();
+    m_vehicleCommand = new CEVehicleCommand();
+
+    CESkidmarkManager skidmarkManager = CESkidmarkManager.Instance;
+    if (skidmarkManager != null && CEQualityManager.IsUsingEffects())
+    {
+      m_skidmarks = skidmarkManager.GetSkidmark();
+    }
+    m_aSkidmarkTime = new float[m_frontWheels.Length + m_rearWheels.Length];
+
+    m_aspirationInfo = new AspirationInfo();
+    m_aspirationInfo.isAspired = false;
+    m_aspirationInfo.currentAspirationCoef = 1.0f;
+
+    m_brakeInfo.m_brakeBeginTime = -1.0f;
+    m_drivingState = DrivingState.RACE_BEGIN;
+    m_iCurrentGear = 0;
+    m_airTime = -1.0f;
+    m_fieldType = null;
+    m_isInTurboMode = false;
   }
 
   /// <summary>
@@ -382,39 +541,108 @@ public abstract class CEIVehicleBehaviour : FlashReadyMonoBehaviour
   /// </summary>
   protected void OnDestroyCommon()
   {
-    throw new System.NotImplementedException("step 4");
+    m_transform = null;
+    m_rigidBody = null;
+    m_vehicle = null;
+    m_carSoundManager = null;
+    m_skidmarks = null;
+    m_speedFx = null;
+    m_aspirationFX = null;
+    m_frontWheels = null;
+    m_rearWheels = null;
+    m_renderers = null;
+    m_mainBodyCollider = null;
   }
 
   /// <summary>
-  /// Shifts gear for the velocity given in the vehicle's own axes.
+  /// Shifts to the gear whose speed range holds the forward speed: neutral up to the speed of
+  /// gear 0, then the first gear whose top speed is not passed, the top gear at most.
   /// </summary>
   protected void UpdateGear(Vector3 relativeVelocity)
   {
-    throw new System.NotImplementedException("step 4");
+    GearInfo[] gears = m_gearsInfo.m_gears;
+    int gear = 0;
+
+    if (relativeVelocity.z > gears[0].maxGearSpeed)
+    {
+      gear = 1;
+      while (gear < gears.Length - 1 && relativeVelocity.z > gears[gear].maxGearSpeed)
+      {
+        ++gear;
+      }
+    }
+
+    m_iCurrentGear = gear;
   }
 
   /// <summary>
-  /// Turns the turbo off once its time is over.
+  /// Turns the turbo off once its time is over; it may be turned on again once recharged.
   /// </summary>
   protected void CheckTurboTime()
   {
-    throw new System.NotImplementedException("step 4");
+    if (Time.time - m_turboBeginTime > m_turboInfo.duration)
+    {
+      m_isInTurboMode = false;
+      m_turboReadyTime = Time.time + m_turboInfo.rechargeTime;
+      OnStopTurboSpecific();
+    }
   }
 
   /// <summary>
-  /// Updates m_aspirationInfo for the forward speed given.
+  /// Updates m_aspirationInfo for the forward speed given: above the minimum speed, the vehicle
+  /// is aspired while another vehicle of the race is ahead of it, within the wake's distance and
+  /// width.
   /// </summary>
   protected void ComputeAspiration(float forwardSpeed)
   {
-    throw new System.NotImplementedException("step 4");
+    bool isAspired = false;
+
+    if (forwardSpeed > m_aspirationMinSpeed && s_vehiclesInRace != null)
+    {
+      Vector3 position = m_transform.localPosition;
+      Vector3 forward = m_transform.forward;
+      Vector3 right = m_transform.right;
+
+      foreach (CEVehicle vehicle in s_vehiclesInRace)
+      {
+        if (vehicle == null || vehicle == m_vehicle)
+        {
+          continue;
+        }
+
+        Vector3 offset = vehicle.GetPosition() - position;
+        float distance = Vector3.Dot(offset, forward);
+        if (distance > 0.0f && distance < m_aspirationDistance && Mathf.Abs(Vector3.Dot(offset, right)) < m_aspirationWidth * 0.5f)
+        {
+          isAspired = true;
+          break;
+        }
+      }
+    }
+
+    if (isAspired != m_aspirationInfo.isAspired && m_aspirationFX != null)
+    {
+      if (isAspired)
+      {
+        m_aspirationFX.Play();
+      }
+      else
+      {
+        m_aspirationFX.Stop();
+      }
+    }
+
+    m_aspirationInfo.isAspired = isAspired;
+    m_aspirationInfo.currentAspirationCoef = isAspired ? m_aspirationCoef : 1.0f;
   }
 
   /// <summary>
-  /// The steering angle, in degrees, allowed at the speed given.
+  /// The steering angle, in degrees, allowed at the speed given: m_speedToTurnCurve at the speed's
+  /// share of top speed, times the largest angle.
   /// </summary>
   protected float EvaluateSpeedToTurn(float speed)
   {
-    throw new System.NotImplementedException("step 4");
+    return m_speedToTurnCurve.Evaluate(speed / m_gearsInfo.m_topSpeed) * m_gearsInfo.m_maxTurnDegrees;
   }
 
   /// <summary>

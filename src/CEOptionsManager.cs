@@ -6,6 +6,47 @@ using UnityEngine;
 /// </summary>
 public class CEOptionsManager : Singleton<CEOptionsManager>
 {
+  #region consts
+
+  /// <summary>
+  /// Difficulty of a new save: 0 easy, 1 medium, 2 hard.
+  /// </summary>
+  public const int C_DEFAULT_DIFFICULTY = 0;
+
+  /// <summary>
+  /// Controls of a new save: tilt.
+  /// </summary>
+  public const int C_DEFAULT_INPUT_TYPE = 0;
+
+  /// <summary>
+  /// Tilt sensitivity of a new save.
+  /// </summary>
+  public const float C_DEFAULT_GYRO_SENSIBILITY = 1.0f;
+
+  #endregion
+
+  #region variables
+
+  /// <summary>
+  /// AI acceleration multiplier per difficulty (easy, medium, hard).
+  /// </summary>
+  [SerializeField]
+  private float[] m_difficultyAccCoefs = new float[] { 0.9f, 1.0f, 1.1f };
+
+  /// <summary>
+  /// AI top speed multiplier per difficulty (easy, medium, hard).
+  /// </summary>
+  [SerializeField]
+  private float[] m_difficultyMaxSpeedCoefs = new float[] { 0.9f, 1.0f, 1.1f };
+
+  /// <summary>
+  /// Race money multiplier per difficulty (easy, medium, hard).
+  /// </summary>
+  [SerializeField]
+  private float[] m_difficultyMoneyCoefs = new float[] { 1.0f, 1.5f, 2.0f };
+
+  #endregion
+
   #region FlashReadyMonoBehaviour
 
   /// <see cref="FlashReadyMonoBehaviour"/>
@@ -22,7 +63,16 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public static int GetDifficulty()
   {
-    throw new System.NotImplementedException("step 2");
+    return PlayerPrefs.GetInt("Difficulty", C_DEFAULT_DIFFICULTY);
+  }
+
+  /// <summary>
+  /// Chooses the difficulty: 0 easy, 1 medium, 2 hard.
+  /// </summary>
+  public static void SetDifficulty(int difficulty)
+  {
+    PlayerPrefs.SetInt("Difficulty", difficulty);
+    PlayerPrefs.Save();
   }
 
   /// <summary>
@@ -30,7 +80,7 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public float GetDifficultyAccCoef(int difficulty)
   {
-    throw new System.NotImplementedException("step 2");
+    return m_difficultyAccCoefs[difficulty];
   }
 
   /// <summary>
@@ -38,7 +88,7 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public float GetDifficultyMaxSpeedCoef(int difficulty)
   {
-    throw new System.NotImplementedException("step 2");
+    return m_difficultyMaxSpeedCoefs[difficulty];
   }
 
   /// <summary>
@@ -46,7 +96,7 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public float GetMoneyCoefCurrentDifficulty()
   {
-    throw new System.NotImplementedException("step 2");
+    return m_difficultyMoneyCoefs[GetDifficulty()];
   }
 
   /// <summary>
@@ -54,7 +104,16 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public float GetGyroSensibility()
   {
-    throw new System.NotImplementedException("step 2");
+    return PlayerPrefs.GetFloat("GyroSensibility", C_DEFAULT_GYRO_SENSIBILITY);
+  }
+
+  /// <summary>
+  /// Sets the tilt sensitivity.
+  /// </summary>
+  public void SetGyroSensibility(float sensibility)
+  {
+    PlayerPrefs.SetFloat("GyroSensibility", sensibility);
+    PlayerPrefs.Save();
   }
 
   /// <summary>
@@ -62,7 +121,16 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public static int GetInputType()
   {
-    throw new System.NotImplementedException("step 2");
+    return PlayerPrefs.GetInt("InputType", C_DEFAULT_INPUT_TYPE);
+  }
+
+  /// <summary>
+  /// Chooses the controls (see GetInputType).
+  /// </summary>
+  public static void SetInputType(int inputType)
+  {
+    PlayerPrefs.SetInt("InputType", inputType);
+    PlayerPrefs.Save();
   }
 
   /// <summary>
@@ -70,7 +138,17 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public static bool IsSoundMute()
   {
-    throw new System.NotImplementedException("step 2");
+    return PlayerPrefs.GetInt("SoundMute", 0) == 1;
+  }
+
+  /// <summary>
+  /// Turns the sound off or on, at once and for the next starts.
+  /// </summary>
+  public static void SetSoundMute(bool isMute)
+  {
+    PlayerPrefs.SetInt("SoundMute", isMute ? 1 : 0);
+    PlayerPrefs.Save();
+    AudioListener.volume = isMute ? 0.0f : 1.0f;
   }
 
   /// <summary>
@@ -78,7 +156,16 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public static bool IsUsingVibrations()
   {
-    throw new System.NotImplementedException("step 2");
+    return PlayerPrefs.GetInt("Vibrations", 1) == 1;
+  }
+
+  /// <summary>
+  /// Turns the vibrations on shocks on or off.
+  /// </summary>
+  public static void SetUsingVibrations(bool isUsingVibrations)
+  {
+    PlayerPrefs.SetInt("Vibrations", isUsingVibrations ? 1 : 0);
+    PlayerPrefs.Save();
   }
 
   /// <summary>
@@ -86,7 +173,7 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public static int GetSelectedVehicle()
   {
-    throw new System.NotImplementedException("step 2");
+    return PlayerPrefs.GetInt("SelectedVehicle", 0);
   }
 
   /// <summary>
@@ -94,15 +181,16 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public static void SetSelectedVehicle(int vehicleIdx)
   {
-    throw new System.NotImplementedException("step 2");
+    PlayerPrefs.SetInt("SelectedVehicle", vehicleIdx);
+    PlayerPrefs.Save();
   }
 
   /// <summary>
-  /// Whether the player owns the vehicle of that index.
+  /// Whether the player owns the vehicle of that index; the first vehicle is owned from the start.
   /// </summary>
   public static bool IsVehicleAvailable(int vehicleIdx)
   {
-    throw new System.NotImplementedException("step 2");
+    return PlayerPrefs.GetInt("VehicleAvailable-" + vehicleIdx, vehicleIdx == 0 ? 1 : 0) == 1;
   }
 
   /// <summary>
@@ -110,7 +198,8 @@ public class CEOptionsManager : Singleton<CEOptionsManager>
   /// </summary>
   public static void SetCarAvailable(int vehicleIdx)
   {
-    throw new System.NotImplementedException("step 2");
+    PlayerPrefs.SetInt("VehicleAvailable-" + vehicleIdx, 1);
+    PlayerPrefs.Save();
   }
 
   #endregion

@@ -43,6 +43,24 @@ public class CEQualityManager : Singleton<CEQualityManager>
   /// </summary>
   public ShadersPerQuality[] m_shadersPerQuality;
 
+  /// <summary>
+  /// The quality level.
+  /// </summary>
+  [SerializeField]
+  private QualityType m_quality = QualityType.MEDIUM;
+
+  /// <summary>
+  /// How far the camera sees: 0 close, 1 medium, 2 far.
+  /// </summary>
+  [SerializeField]
+  private int m_cameraDistance = 1;
+
+  /// <summary>
+  /// Whether effects such as smoke, skidmarks and fog are shown.
+  /// </summary>
+  [SerializeField]
+  private bool m_useEffects = true;
+
   #endregion
 
   #region FlashReadyMonoBehaviour
@@ -61,7 +79,7 @@ public class CEQualityManager : Singleton<CEQualityManager>
   /// </summary>
   public static int GetQualitySettings()
   {
-    throw new System.NotImplementedException("step 4");
+    return (int)Instance.m_quality;
   }
 
   /// <summary>
@@ -69,7 +87,7 @@ public class CEQualityManager : Singleton<CEQualityManager>
   /// </summary>
   public static bool IsUsingEffects()
   {
-    throw new System.NotImplementedException("step 4");
+    return Instance.m_useEffects;
   }
 
   /// <summary>
@@ -77,7 +95,7 @@ public class CEQualityManager : Singleton<CEQualityManager>
   /// </summary>
   public static int GetCameraDistance()
   {
-    throw new System.NotImplementedException("step 4");
+    return Instance.m_cameraDistance;
   }
 
   #endregion

@@ -28,6 +28,11 @@ public class CESceneManager : Singleton<CESceneManager>
   /// </summary>
   public CEMenuManager.Panels m_panelToDisplay = CEMenuManager.Panels.HOME;
 
+  /// <summary>
+  /// The number (from 1) of the level last sent to load; 0 before any.
+  /// </summary>
+  private int m_trackIdx = 0;
+
   #endregion
 
   #region FlashReadyMonoBehaviour
@@ -46,7 +51,9 @@ public class CESceneManager : Singleton<CESceneManager>
   /// </summary>
   public void LoadHomeScene(CEMenuManager.Panels panelToDisplay)
   {
-    throw new System.NotImplementedException("step 2");
+    m_panelToDisplay = panelToDisplay;
+    DisplayLoading();
+    Application.LoadLevel((int)Scenes.HOME);
   }
 
   /// <summary>
@@ -54,7 +61,12 @@ public class CESceneManager : Singleton<CESceneManager>
   /// </summary>
   public void LoadTrackScene(int levelNumber)
   {
-    throw new System.NotImplementedException("step 2");
+    CEGameManager gameManager = Singleton<CEGameManager>.Instance;
+    m_trackIdx = levelNumber;
+    // The game manager counts its levels from 0.
+    gameManager.SetTrackToLoad(levelNumber - 1);
+    DisplayLoading();
+    Application.LoadLevel(gameManager.GetLevelInfo(levelNumber).sceneIdx);
   }
 
   /// <summary>
@@ -62,7 +74,7 @@ public class CESceneManager : Singleton<CESceneManager>
   /// </summary>
   public int GetTrackIdx()
   {
-    throw new System.NotImplementedException("step 2");
+    return m_trackIdx;
   }
 
   /// <summary>
@@ -70,7 +82,30 @@ public class CESceneManager : Singleton<CESceneManager>
   /// </summary>
   public bool IsLastLevel()
   {
-    throw new System.NotImplementedException("step 2");
+    return m_trackIdx == Singleton<CEGameManager>.Instance.GetLevelsNumber();
+  }
+
+  #endregion
+
+  #region private methods
+
+  /// <summary>
+  /// Shows the loading panel of the menu, or the loading popup of the scene when it has no menu.
+  /// </summary>
+  private void DisplayLoading()
+  {
+    CEMenuManager menuManager = Singleton<CEMenuManager>.Instance;
+    if (menuManager != null)
+    {
+      menuManager.DisplayPanel(CEMenuManager.Panels.LOADING);
+      return;
+    }
+
+    CELoadingPopup loadingPopup = Singleton<CELoadingPopup>.Instance;
+    if (loadingPopup != null)
+    {
+      loadingPopup.Display();
+    }
   }
 
   #endregion

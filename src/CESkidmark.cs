@@ -1,10 +1,76 @@
 using UnityEngine;
 
 /// <summary>
-/// The skidmarks of one vehicle: chains of marks laid on the ground.
+/// The skidmarks of one vehicle: chains of marks laid on the ground, the oldest given up for the
+/// newest once m_maxMarks are laid.
 /// </summary>
 public class CESkidmark : MonoBehaviour
 {
+  #region serialized data
+
+  /// <summary>
+  /// Number of marks kept.
+  /// </summary>
+  [SerializeField]
+  private int m_maxMarks = 512;
+
+  /// <summary>
+  /// Height of the marks above the ground, along its normal.
+  /// </summary>
+  [SerializeField]
+  private float m_groundOffset = 0.02f;
+
+  #endregion
+
+  #region variables
+
+  /// <summary>
+  /// Position of each mark.
+  /// </summary>
+  private Vector3[] m_positions;
+
+  /// <summary>
+  /// Ground normal under each mark.
+  /// </summary>
+  private Vector3[] m_normals;
+
+  /// <summary>
+  /// Intensity of each mark, from 0 to 1.
+  /// </summary>
+  private float[] m_intensities;
+
+  /// <summary>
+  /// The mark each mark is joined to, -1 for the first of a chain.
+  /// </summary>
+  private int[] m_previousMarks;
+
+  /// <summary>
+  /// Index the next mark takes.
+  /// </summary>
+  private int m_nextMark;
+
+  #endregion
+
+  #region messages
+
+  private void Awake()
+  {
+    m_positions = new Vector3[m_maxMarks];
+    m_normals = new Vector3[m_maxMarks];
+    m_intensities = new float[m_maxMarks];
+    m_previousMarks = new int[m_maxMarks];
+  }
+
+  private void OnDestroy()
+  {
+    m_positions = null;
+    m_normals = null;
+    m_intensities = null;
+    m_previousMarks = null;
+  }
+
+  #endregion
+
   #region public methods
 
   /// <summary>
@@ -13,7 +79,15 @@ public class CESkidmark : MonoBehaviour
   /// </summary>
   public int AddSkidMark(Vector3 pos, Vector3 normal, float intensity, int lastIndex)
   {
-    throw new System.NotImplementedException("step 4");
+    int index = m_nextMark;
+    m_nextMark = (m_nextMark + 1) % m_maxMarks;
+
+    m_positions[index] = pos + normal * m_groundOffset;
+    m_normals[index] = normal;
+    m_intensities[index] = Mathf.Clamp01(intensity);
+    m_previousMarks[index] = lastIndex;
+
+    return index;
   }
 
   #endregion

@@ -26,6 +26,21 @@ public class CEVehiclePhysicsManager : Singleton<CEVehiclePhysicsManager>
   [SerializeField]
   private int m_minimumWheelsToBeInField;
 
+  /// <summary>
+  /// The off-road grounds, each known by its physic material.
+  /// </summary>
+  [SerializeField]
+  private FieldType[] m_fields;
+
+  #endregion
+
+  #region constants
+
+  /// <summary>
+  /// What the engine adds to the name of a collider's own copy of its physic material.
+  /// </summary>
+  private const string C_INSTANCE_SUFFIX = " (Instance)";
+
   #endregion
 
   #region properties
@@ -77,11 +92,26 @@ public class CEVehiclePhysicsManager : Singleton<CEVehiclePhysicsManager>
   #region public methods
 
   /// <summary>
-  /// The off-road ground of that physic material, or null for the road.
+  /// The off-road ground of that physic material, or null for the road. A collider's own copy of
+  /// a material is known by the material's name.
   /// </summary>
   public FieldType GetFieldFromMaterial(PhysicMaterial material)
   {
-    throw new System.NotImplementedException("step 4");
+    string materialName = material.name;
+    while (materialName.EndsWith(C_INSTANCE_SUFFIX))
+    {
+      materialName = materialName.Substring(0, materialName.Length - C_INSTANCE_SUFFIX.Length);
+    }
+
+    foreach (FieldType field in m_fields)
+    {
+      if (field.material != null && field.material.name == materialName)
+      {
+        return field;
+      }
+    }
+
+    return null;
   }
 
   #endregion

@@ -17,7 +17,7 @@ public class GearsInfo
   public GearInfo[] m_gears;
 
   /// <summary>
-  /// The number of forward gears.
+  /// The number of gears, neutral included: the top gear is m_gearsNumber - 1.
   /// </summary>
   public int m_gearsNumber;
 

@@ -13,4 +13,14 @@ public class TurboInfo
   /// Top speed multiplier while the turbo is on.
   /// </summary>
   public float maxSpeedCoef;
+
+  /// <summary>
+  /// Seconds the turbo stays on.
+  /// </summary>
+  public float duration;
+
+  /// <summary>
+  /// Seconds after the turbo turns off before it may be turned on again.
+  /// </summary>
+  public float rechargeTime;
 }

@@ -5,8 +5,8 @@ using UnityEngine;
 /// <summary>
 /// A panel: its object is active while it is shown. Bringing it in or dismissing it plays a
 /// transition of C_TRANSITION_DURATION seconds of unscaled time (so it runs while the game is paused);
-/// at the end of a transition a dismissed panel's object is deactivated and the temporary
-/// transition delegates are called once, then cleared.
+/// at the end of a transition a dismissed panel's object is deactivated (unless its Dismiss Back
+/// transition keeps it shown) and the temporary transition delegates are called once, then cleared.
 /// </summary>
 public class UIPanelBase : MonoBehaviour
 {
@@ -14,11 +14,19 @@ public class UIPanelBase : MonoBehaviour
 
 	public const float C_TRANSITION_DURATION = 0.25f;
 
+	/// <summary>
+	/// What the panel's Dismiss Back transition does in the package's transition data: true when it
+	/// leaves the panel shown in place (a popup then comes over it), false when it takes the panel off
+	/// screen as the other dismiss transitions do.
+	/// </summary>
+	public bool dismissBackKeepsShown;
+
 	TransitionCompleteDelegate m_tempTransitionDelegates;
 
 	/// <summary>The transition playing, null when none.</summary>
 	EZTransition m_transition;
 	bool m_dismissing;
+	bool m_keepShown;
 	float m_transitionEndTime;
 
 	public bool IsTransitioning
@@ -39,8 +47,9 @@ public class UIPanelBase : MonoBehaviour
 	}
 
 	/// <summary>Starts dismissing the panel; a panel whose object is inactive is dismissed at once.</summary>
-	internal void StartDismiss()
+	internal void StartDismiss(UIPanelManager.MENU_DIRECTION dir)
 	{
+		m_keepShown = dir == UIPanelManager.MENU_DIRECTION.Backwards && dismissBackKeepsShown;
 		StartTransition(true, !gameObject.activeInHierarchy);
 	}
 
@@ -67,7 +76,7 @@ public class UIPanelBase : MonoBehaviour
 	{
 		EZTransition transition = m_transition;
 		m_transition = null;
-		if (m_dismissing)
+		if (m_dismissing && !m_keepShown)
 		{
 			gameObject.SetActive(false);
 		}

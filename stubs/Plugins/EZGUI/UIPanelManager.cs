@@ -99,6 +99,6 @@ public class UIPanelManager : MonoBehaviour
 		}
 		UIPanelBase panel = m_currentPanel;
 		m_currentPanel = null;
-		panel.StartDismiss();
+		panel.StartDismiss(dir);
 	}
 }

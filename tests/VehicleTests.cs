@@ -1,0 +1,254 @@
+using Example;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The four vehicles on the flat road, driven through CEVehicle and the command its controller
+/// fills.
+/// </summary>
+public class VehicleTests : GameTest
+{
+  const float C_TOP_SPEED_KMH = 180.0f;
+  const float C_TOP_SPEED = C_TOP_SPEED_KMH / 3.6f;
+
+  /// <summary>
+  /// Fills the vehicle's command each frame as the controllers do: what the test asks for, or a
+  /// full brake once the race's end forces it.
+  /// </summary>
+  class Driver : CEIVehicleController
+  {
+    public float throttle;
+    public float steer;
+    public bool brake;
+
+    public override void InitializeComponent()
+    {
+      m_vehicleBehaviour = GetComponent<CEIVehicleBehaviour>();
+    }
+
+    void Update()
+    {
+      m_vehicleCommand = m_vehicleBehaviour.CarCommand;
+      m_vehicleCommand.throttle = m_forceBrake ? 0.0f : throttle;
+      m_vehicleCommand.steer = m_forceBrake ? 0.0f : steer;
+      m_vehicleCommand.isBraking = m_forceBrake || brake;
+    }
+
+    public override void OnRespawn()
+    {
+    }
+  }
+
+  /// <summary>
+  /// Boots the game and lays a track: the road (x from -100 to 100, z from -1000 to 1000), the
+  /// grass beside it (x from 200 to 400), one checkpoint and the track manager.
+  /// </summary>
+  void Track()
+  {
+    Boot();
+    EngineHost.Build(() =>
+    {
+      Object.Instantiate(Resources.Load(Vehicles.C_PATH + Vehicles.C_ROAD));
+      Object.Instantiate(Resources.Load(Vehicles.C_PATH + Vehicles.C_GRASS), new Vector3(300.0f, 0.0f, 0.0f), Quaternion.identity);
+      Build.Add<CECheckpointsContainer>(Build.Object("Checkpoints"), "m_checkpointsPosition", new[] { new CECheckpointsContainer.RunTimeCheckpoint(0, Vector3.zero) });
+      Build.Add<CETrackManager>(Build.Object("TrackManager"));
+    });
+  }
+
+  /// <summary>
+  /// The vehicle, built with a Driver for controller, at that position with its top speed set as
+  /// the loaders set it; the motorbike gets its rider as its loader gives it.
+  /// </summary>
+  static CEVehicle Spawn(string name, Vector3 position)
+  {
+    GameObject prefab = Vehicles.Vehicle(name, typeof(Driver));
+    CEVehicle vehicle = ((GameObject)Object.Instantiate(prefab, position, Quaternion.identity)).GetComponent<CEVehicle>();
+    CEMotoBehaviourRaycast motorbike = vehicle.GetBehaviour() as CEMotoBehaviourRaycast;
+    if (motorbike != null)
+    {
+      CEPilot rider = ((GameObject)Object.Instantiate(Resources.Load(Vehicles.C_PATH + Vehicles.C_RIDER))).GetComponent<CEPilot>();
+      rider.transform.parent = motorbike.GetRenderersParent();
+      motorbike.SetPilotAnimator(rider.m_animator);
+    }
+    vehicle.SetTopSpeed(C_TOP_SPEED_KMH, 1.0f);
+    return vehicle;
+  }
+
+  static Driver DriverOf(CEVehicle vehicle)
+  {
+    return vehicle.GetComponent<Driver>();
+  }
+
+  static float Speed(CEVehicle vehicle)
+  {
+    return vehicle.GetLocalVelocity().z;
+  }
+
+  static float Heading(CEVehicle vehicle)
+  {
+    Vector3 forward = vehicle.GetForwardDirection();
+    return Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
+  }
+
+  static void AssertNoException()
+  {
+    Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("Exception:"));
+  }
+
+  [Theory]
+  [InlineData(Vehicles.C_RAYCAST_CAR)]
+  [InlineData(Vehicles.C_WHEEL_COLLIDER_CAR)]
+  [InlineData(Vehicles.C_MOTORBIKE)]
+  [InlineData(Vehicles.C_BOAT)]
+  public void ThrottleTakesItThroughItsGearsToTopSpeedItTurnsBrakesAndReverses(string name)
+  {
+    Track();
+    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    Driver driver = DriverOf(vehicle);
+    vehicle.BeginRace();
+    driver.throttle = 1.0f;
+    Run("wait 2");
+    Assert.InRange(vehicle.GetCurrentGear(), 1, 2);
+    Run("wait 13");
+    Assert.Equal(vehicle.GetGearsNumber() - 1, vehicle.GetCurrentGear());
+    Assert.InRange(Speed(vehicle), 0.9f * C_TOP_SPEED, 1.02f * C_TOP_SPEED);
+
+    float heading = Heading(vehicle);
+    driver.steer = -1.0f;
+    Run("wait 1");
+    Assert.True(Heading(vehicle) < heading - 5.0f, "turns left");
+    heading = Heading(vehicle);
+    driver.steer = 1.0f;
+    Run("wait 1");
+    Assert.True(Heading(vehicle) > heading + 5.0f, "turns right");
+
+    driver.steer = 0.0f;
+    driver.throttle = 0.0f;
+    driver.brake = true;
+    float slowest = Speed(vehicle);
+    for (int frame = 0; frame < 400 && slowest > 0.5f; frame++)
+    {
+      Run("wait 0.02");
+      slowest = Mathf.Min(slowest, Speed(vehicle));
+    }
+    Assert.True(slowest < 0.5f, "stops");
+    Run("wait 3");
+    Assert.True(Speed(vehicle) < -2.0f, "reverses");
+    AssertNoException();
+  }
+
+  [Theory]
+  [InlineData(Vehicles.C_RAYCAST_CAR)]
+  [InlineData(Vehicles.C_MOTORBIKE)]
+  [InlineData(Vehicles.C_BOAT)]
+  public void TheTurboLiftsItPastTopSpeedForItsTimeThenRecharges(string name)
+  {
+    Track();
+    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    CEIVehicleBehaviour behaviour = vehicle.GetBehaviour();
+    vehicle.BeginRace();
+    DriverOf(vehicle).throttle = 1.0f;
+    Run("wait 14");
+    Assert.True(behaviour.TryActivateTurbo());
+    Run("wait 2.9");
+    float turboSpeed = Speed(vehicle);
+    Assert.True(turboSpeed > 1.05f * C_TOP_SPEED, "past top speed");
+    Assert.False(behaviour.TryActivateTurbo());
+
+    // over after 3 s, it slows down and recharges for 5 s
+    Run("wait 1");
+    Assert.True(Speed(vehicle) < turboSpeed);
+    Assert.False(behaviour.TryActivateTurbo());
+    Run("wait 4.2");
+    Assert.True(behaviour.TryActivateTurbo());
+    AssertNoException();
+  }
+
+  [Theory]
+  [InlineData(Vehicles.C_RAYCAST_CAR)]
+  [InlineData(Vehicles.C_WHEEL_COLLIDER_CAR)]
+  [InlineData(Vehicles.C_MOTORBIKE)]
+  [InlineData(Vehicles.C_BOAT)]
+  public void ItWaitsForTheStartUnderThrottleThenRacesAndIsBrakedAtTheEnd(string name)
+  {
+    Track();
+    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    vehicle.SetDrivingState(CEIVehicleBehaviour.DrivingState.RACE_BEGIN);
+    DriverOf(vehicle).throttle = 1.0f;
+    Run("wait 2");
+    Assert.InRange(vehicle.GetPosition().z, -900.5f, -899.5f);
+
+    vehicle.BeginRace();
+    Run("wait 5");
+    Assert.True(Speed(vehicle) > 20.0f);
+
+    vehicle.OnEndRace();
+    Run("wait 10");
+    Assert.InRange(Speed(vehicle), -0.5f, 0.5f);
+    AssertNoException();
+  }
+
+  [Theory]
+  [InlineData(Vehicles.C_RAYCAST_CAR)]
+  [InlineData(Vehicles.C_WHEEL_COLLIDER_CAR)]
+  [InlineData(Vehicles.C_MOTORBIKE)]
+  [InlineData(Vehicles.C_BOAT)]
+  public void InTheAirForThreeSecondsItAsksForARespawnAndLandsWithItsConstraintsBack(string name)
+  {
+    Track();
+    // past the end of the road: nothing under it
+    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 1.0f, 1100.0f));
+    CEIVehicleBehaviour behaviour = vehicle.GetBehaviour();
+    vehicle.BeginRace();
+    Run("wait 2.8");
+    Assert.InRange(behaviour.GetAirTime(), 2.5f, 2.8f);
+    Assert.DoesNotContain(EngineHost.Log, line => line.Contains("CETrackManager.TryRespawnCar"));
+    // the request reaches the track manager, whose TryRespawnCar is still to be written and
+    // logs where it was called from
+    Run("wait 0.5");
+    Assert.Contains(EngineHost.Log, line => line.Contains("CETrackManager.TryRespawnCar"));
+
+    Rigidbody body = vehicle.GetComponent<Rigidbody>();
+    RigidbodyConstraints upright = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
+    body.constraints = upright;
+    vehicle.RespawnCar(new Vector3(10.0f, 1.0f, 0.0f), new Vector3(20.0f, 1.0f, 0.0f));
+    Assert.Equal(new Vector3(10.0f, 1.0f, 0.0f), vehicle.GetPosition());
+    Assert.True(vehicle.GetForwardDirection() == Vector3.right, "faces the target");
+    Run("wait 0.1");
+    Assert.Equal(RigidbodyConstraints.None, body.constraints);
+    Assert.True(body.velocity.magnitude < 1.5f);
+    // a second respawn before it lands keeps the constraints it had
+    vehicle.RespawnCar(new Vector3(10.0f, 1.0f, 0.0f), new Vector3(20.0f, 1.0f, 0.0f));
+    for (int frame = 0; frame < 100 && !behaviour.IsOnTheGround(); frame++)
+    {
+      Run("wait 0.02");
+    }
+    Assert.True(behaviour.IsOnTheGround());
+    Assert.Equal(upright, body.constraints);
+    Assert.Equal(0.0f, behaviour.GetAirTime());
+  }
+
+  [Theory]
+  [InlineData(Vehicles.C_RAYCAST_CAR)]
+  [InlineData(Vehicles.C_WHEEL_COLLIDER_CAR)]
+  [InlineData(Vehicles.C_MOTORBIKE)]
+  [InlineData(Vehicles.C_BOAT)]
+  public void OnTheGrassItsFieldHandicapSlowsItAnotherMaterialDoesNot(string name)
+  {
+    Track();
+    GameObject asphalt = (GameObject)Object.Instantiate(Resources.Load(Vehicles.C_PATH + Vehicles.C_ROAD), new Vector3(600.0f, 0.0f, 0.0f), Quaternion.identity);
+    asphalt.GetComponent<Collider>().sharedMaterial = new PhysicMaterial("Asphalt");
+    CEVehicle onRoad = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    CEVehicle onGrass = Spawn(name, new Vector3(300.0f, 0.0f, -900.0f));
+    CEVehicle onAsphalt = Spawn(name, new Vector3(600.0f, 0.0f, -900.0f));
+    foreach (CEVehicle vehicle in new[] { onRoad, onGrass, onAsphalt })
+    {
+      vehicle.BeginRace();
+      DriverOf(vehicle).throttle = 1.0f;
+    }
+    Run("wait 8");
+    Assert.True(Speed(onGrass) < 0.75f * Speed(onRoad), Speed(onGrass) + " on grass, " + Speed(onRoad) + " on the road");
+    Assert.InRange(Speed(onAsphalt), Speed(onRoad) - 0.1f, Speed(onRoad) + 0.1f);
+    AssertNoException();
+  }
+}
