@@ -40,6 +40,15 @@ namespace Example
         case "key":
           return Key(words.Length > 1 ? words[1] : string.Empty);
 
+        case "drag":
+          return Drag(float.Parse(words[1], CultureInfo.InvariantCulture));
+
+        case "touch":
+          return words.Length == 4 ? Touch(words[1], words[2], words[3]) : "usage: touch X Y SECONDS";
+
+        case "tilt":
+          return words.Length == 2 ? Tilt(words[1]) : "usage: tilt X";
+
         default:
           return "unknown command: " + words[0];
       }
@@ -58,6 +67,7 @@ namespace Example
         text.Append("  ").Append(root.name).Append(": ").Append(scripts).AppendLine();
       }
       text.Append(MenuScreen.Show());
+      text.Append(RaceScreen.Show());
       return text.ToString().TrimEnd();
     }
 
@@ -77,6 +87,29 @@ namespace Example
     }
 
     /// <summary>
+    /// Holds a finger on that screen point (pixels from the bottom left) for that many seconds of
+    /// frames, then lifts it, which the next frame sees.
+    /// </summary>
+    static string Touch(string x, string y, string seconds)
+    {
+      EngineHost.SetTouch(0, new Vector2(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture)));
+      EngineHost.Run(float.Parse(seconds, CultureInfo.InvariantCulture));
+      EngineHost.ReleaseTouch(0);
+      EngineHost.Step();
+      return string.Empty;
+    }
+
+    /// <summary>
+    /// Tilts the device sideways: the accelerometer's x (1 is a quarter turn to the right), the
+    /// device otherwise lying flat. Runs no frame.
+    /// </summary>
+    static string Tilt(string x)
+    {
+      EngineHost.SetAcceleration(new Vector3(float.Parse(x, CultureInfo.InvariantCulture), 0.0f, -1.0f));
+      return string.Empty;
+    }
+
+    /// <summary>
     /// Holds the key for one frame.
     /// </summary>
     static string Key(string name)
@@ -89,6 +122,25 @@ namespace Example
       EngineHost.SetKey(key, true);
       EngineHost.Step();
       EngineHost.SetKey(key, false);
+      return string.Empty;
+    }
+
+    /// <summary>
+    /// Puts a finger on the middle of the screen, moves it that many pixels sideways (left when
+    /// negative) over five frames, then lifts it.
+    /// </summary>
+    static string Drag(float pixels)
+    {
+      Vector2 start = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+      EngineHost.SetTouch(0, start);
+      EngineHost.Step();
+      for (int i = 1; i <= 5; i++)
+      {
+        EngineHost.SetTouch(0, start + Vector2.right * pixels * i / 5.0f);
+        EngineHost.Step();
+      }
+      EngineHost.ReleaseTouch(0);
+      EngineHost.Step();
       return string.Empty;
     }
   }

@@ -17,8 +17,8 @@ namespace Example
       Vehicles.Register();
       EngineHost.RegisterScene(0, StartScene.Create);
       EngineHost.RegisterScene((int)CESceneManager.Scenes.HOME, HomeScene.Create);
-      // The race scene: empty until its builder comes.
-      EngineHost.RegisterScene(2, () => { });
+      // The race scene, the levels' sceneIdx.
+      EngineHost.RegisterScene(2, RaceScene.Create);
       EngineHost.LoadLevel(0);
     }
   }

@@ -36,6 +36,7 @@ namespace Example
       UIPanel options = OptionsPanel(panels);
       Panel("Static", panels);
       UIPanel garage = GaragePanel(panels);
+      GarageScene.Loader();
       UIPanel loading = Panel("Loading", panels);
       CERotatingButton loadingWheel = Build.Add<CERotatingButton>(Build.Object("LoadingWheel", loading.transform), "m_hidden", true);
       Build.Add<CELoadingPopup>(loading.gameObject, "m_rotatingButton", loadingWheel);
@@ -72,6 +73,7 @@ namespace Example
         "m_playButton", Button("Play", t),
         "m_optionsButton", Button("Options", t),
         "m_garageButton", Button("Garage", t));
+      PromoScene.Create(panel);
       return panel;
     }
 
@@ -106,9 +108,7 @@ namespace Example
 
     static UIPanel GaragePanel(Transform panels)
     {
-      UIPanel panel = Panel("Garage", panels);
-      Build.Add<CEGaragePanel>(panel.gameObject);
-      return panel;
+      return GarageScene.Panel(Panel(GarageScene.C_PANEL_NAME, panels));
     }
 
     /// <summary>

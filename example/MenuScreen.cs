@@ -37,6 +37,7 @@ namespace Example
         }
         text.AppendLine();
         AppendControls(text, top.transform);
+        text.Append(GarageScene.Show(top));
       }
 
       SpriteText money = (SpriteText)EngineHost.GetField(menuManager, "m_moneyText");
@@ -59,7 +60,7 @@ namespace Example
         reachable.AddRange(panels[panels.Count - 1].GetComponentsInChildren<AutoSpriteControlBase>());
       }
       reachable.AddRange(Object.FindObjectsOfType<AutoSpriteControlBase>().Where(control => !IsInPanel(control.transform)));
-      return reachable.FirstOrDefault(control => IsVisible(control) && (control.name == name || control.Text == name));
+      return reachable.FirstOrDefault(control => IsVisible(control) && PromoScreen.InView(control) && (control.name == name || control.Text == name || PromoScreen.Label(control) == name));
     }
 
     /// <summary>
@@ -96,6 +97,10 @@ namespace Example
         if (levelButton != null)
         {
           text.AppendLine(LevelLine(levelButton));
+          continue;
+        }
+        if (PromoScreen.Append(text, child))
+        {
           continue;
         }
         AutoSpriteControlBase control = child.GetComponent<AutoSpriteControlBase>();

@@ -27,7 +27,7 @@ namespace Example
       GameObject prefab = EngineHost.CreatePrefab("GameManager");
       Build.Add<CEGameManager>(prefab,
         "m_levelsInfo", Settings.Levels(),
-        "m_playableVehiclesInfo", new[] { Vehicle("PlayerCar") },
+        "m_playableVehiclesInfo", new[] { Vehicle(Vehicles.C_RAYCAST_CAR) },
         "m_opponentsVehiclesInfo", new[] { Vehicle("OpponentCar1"), Vehicle("OpponentCar2"), Vehicle("OpponentCar3"), Vehicle("OpponentCar4") },
         "m_countdownSettings", new CEGameManager.CountDownSettings { timeBeforeGo = 3.0f },
         "m_buyableVehicles", Settings.BuyableVehicles(),
@@ -38,7 +38,12 @@ namespace Example
       Build.Add<CEQualityManager>(prefab);
       Build.Add<CEVehiclePhysicsManager>(prefab, "m_roadLayer", Vehicles.C_ROAD_LAYER, "m_startTriggerLayer", Vehicles.C_START_TRIGGER_LAYER, "m_minimumWheelsToBeInField", 2, "m_fields", Vehicles.Fields());
       Build.Add<CEOptionsManager>(prefab);
-      Build.Add<CEAdsManager>(prefab);
+      Build.Add<CEAdsManager>(prefab,
+        "m_publisherID", "publisher-id",
+        "m_androidInterstitialID", "android-interstitial-id",
+        "m_iOSInterstitialID", "ios-interstitial-id",
+        "m_androidBannerID", "android-banner-id",
+        "m_iOSBannerID", "ios-banner-id");
       Build.Add<Analytics>(prefab);
       Build.Add<CEClickSoundManager>(prefab,
         "m_audioSource", Build.Add<AudioSource>(prefab, "playOnAwake", false),

@@ -125,6 +125,9 @@ namespace Example
     static void RaycastCar(GameObject car)
     {
       Parts parts = Body(car, 1000.0f, new Vector3(1.8f, 1.0f, 4.2f), 0.3f);
+      // its ray's forces hold it up at its pivot, one metre either side: with its centre of mass
+      // higher up it tips over in a long race
+      parts.centerOfMass.localPosition = Vector3.zero;
       Transform[] front = { Wheel(car, "WheelFL", new Vector3(-0.8f, 0.35f, 1.4f)), Wheel(car, "WheelFR", new Vector3(0.8f, 0.35f, 1.4f)) };
       Transform[] rear = { Wheel(car, "WheelRL", new Vector3(-0.8f, 0.35f, -1.4f)), Wheel(car, "WheelRR", new Vector3(0.8f, 0.35f, -1.4f)) };
       CECarBehaviourRaycast behaviour = Build.Add<CECarBehaviourRaycast>(car,

@@ -239,7 +239,7 @@ public class CEAutopromoCarousel : Singleton<CEAutopromoCarousel>
 		for (int i = 0 ; i < m_promoIcons.Length ; ++i)
 		{
 			bool wasInstalled = WasGameInstalled( m_promoIcons[i].m_promoInfo.gameId);
-			if (wasInstalled)
+			if (!wasInstalled)
 			{
 				hasRemaining = true;
 			}

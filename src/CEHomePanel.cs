@@ -47,24 +47,38 @@ public class CEHomePanel : Singleton<CEHomePanel>
   #region public methods
 
   /// <summary>
-  /// Called by CEMenuManager when the panel is shown: its buttons answer from now on.
+  /// Called by CEMenuManager when the panel is shown: its buttons answer from now on, and its promo
+  /// carousel, if any, shows.
   /// </summary>
   public void OnDisplay()
   {
     m_playButton.SetValueChangedDelegate(OnPlayClick);
     m_optionsButton.SetValueChangedDelegate(OnOptionsClick);
     m_garageButton.SetValueChangedDelegate(OnGarageClick);
+
+    // The promo carousel on the panel, in the games that have one, shows its icons.
+    CEAutopromoCarousel carousel = Singleton<CEAutopromoCarousel>.Instance;
+    if (carousel != null)
+    {
+      carousel.DisplayAutopromo();
+    }
   }
 
   /// <summary>
   /// Called by CEMenuManager when the panel is hidden: its buttons stop answering, also while a
-  /// popup covers the panel.
+  /// popup covers the panel, and its promo carousel, if any, hides.
   /// </summary>
   public void OnHidePanel()
   {
     m_playButton.SetValueChangedDelegate(null);
     m_optionsButton.SetValueChangedDelegate(null);
     m_garageButton.SetValueChangedDelegate(null);
+
+    CEAutopromoCarousel carousel = Singleton<CEAutopromoCarousel>.Instance;
+    if (carousel != null)
+    {
+      carousel.OnPanelHidden();
+    }
   }
 
   #endregion

@@ -27,11 +27,34 @@ public class CESoundManager : Singleton<CESoundManager>
 
   #endregion
 
+  #region serialized data
+
+  /// <summary>
+  /// The source the sounds play through.
+  /// </summary>
+  [SerializeField]
+  private AudioSource m_audioSource = null;
+
+  /// <summary>
+  /// The sounds, in the order of Sounds.
+  /// </summary>
+  [SerializeField]
+  private AudioClip[] m_sounds = null;
+
+  #endregion
+
   #region FlashReadyMonoBehaviour
 
   /// <see cref="FlashReadyMonoBehaviour"/>
   public override void InitializeComponent()
   {
+  }
+
+  /// <see cref="MonoBehaviour"/>
+  void OnDestroy()
+  {
+    m_audioSource = null;
+    m_sounds = null;
   }
 
   #endregion
@@ -43,7 +66,8 @@ public class CESoundManager : Singleton<CESoundManager>
   /// </summary>
   public void PlaySound(int soundIdx)
   {
-    throw new System.NotImplementedException("step 5");
+    m_audioSource.clip = m_sounds[soundIdx];
+    m_audioSource.Play();
   }
 
   /// <summary>

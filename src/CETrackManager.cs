@@ -1,8 +1,11 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
-/// Runs a race: spawns the vehicles on the loaded track, follows laps, collectibles and respawns,
-/// and loads the result popup and the end-game screen.
+/// Runs a race: spawns the vehicles on the loaded track, counts down to the start, follows each
+/// vehicle's checkpoints, laps and place, ends the race of a vehicle after the level's laps,
+/// respawns vehicles, counts collectibles and turbos, and loads the result popup and the end-game
+/// screen.
 /// </summary>
 public class CETrackManager : Singleton<CETrackManager>
 {
@@ -26,6 +29,15 @@ public class CETrackManager : Singleton<CETrackManager>
 
   #endregion
 
+  #region constants
+
+  /// <summary>
+  /// Speed, in m/s, above which moving against the track counts as driving the wrong way.
+  /// </summary>
+  private const float C_WRONG_WAY_MIN_SPEED = 2.0f;
+
+  #endregion
+
   #region serialized data
 
   /// <summary>
@@ -43,12 +55,18 @@ public class CETrackManager : Singleton<CETrackManager>
   /// </summary>
   public float m_showedSpeedMultiplicator = 1.0f;
 
+  /// <summary>
+  /// Distance from a checkpoint within which a vehicle has reached it.
+  /// </summary>
+  [SerializeField]
+  private float m_checkpointRadius = 15.0f;
+
   #endregion
 
   #region race state
 
   /// <summary>
-  /// Every vehicle of the race.
+  /// Every vehicle of the race, the player's last.
   /// </summary>
   public CEVehicle[] m_vehicles;
 
@@ -56,6 +74,46 @@ public class CETrackManager : Singleton<CETrackManager>
   /// The vehicles' positions, in the order of CEAIVehicleController.s_carsInRace.
   /// </summary>
   public Vector3[] m_carPositions;
+
+  /// <summary>
+  /// The player's vehicle.
+  /// </summary>
+  private CEVehicle m_playerCar;
+
+  /// <summary>
+  /// The number of checkpoints each vehicle has reached since the start, in m_vehicles order.
+  /// </summary>
+  private int[] m_reachedCheckpoints;
+
+  /// <summary>
+  /// Whether each vehicle has ended its race, in m_vehicles order.
+  /// </summary>
+  private bool[] m_hasFinished;
+
+  /// <summary>
+  /// The number of vehicles that have ended their race.
+  /// </summary>
+  private int m_finishedCnt;
+
+  /// <summary>
+  /// The laps of the level.
+  /// </summary>
+  private int m_lapsToWin;
+
+  /// <summary>
+  /// The time the countdown ends and the vehicles go.
+  /// </summary>
+  private float m_goTime;
+
+  /// <summary>
+  /// The collectibles the player has picked up in this race.
+  /// </summary>
+  private int m_collectedCollectibles;
+
+  /// <summary>
+  /// The player's result, once the player's race is over.
+  /// </summary>
+  private ResultsInfo m_resultsInfo;
 
   #endregion
 
@@ -66,40 +124,110 @@ public class CETrackManager : Singleton<CETrackManager>
   {
   }
 
+  /// <see cref="MonoBehaviour"/>
+  void OnDestroy()
+  {
+    m_vehicles = null;
+    m_carPositions = null;
+    m_playerCar = null;
+  }
+
+  /// <summary>
+  /// Follows every vehicle's checkpoints, then the places, and ends the race of the vehicles other
+  /// than the player's once they have done the level's laps (the player's ends with its lap).
+  /// </summary>
+  void Update()
+  {
+    if (m_vehicles == null)
+    {
+      return;
+    }
+
+    for (int i = 0; i < m_vehicles.Length; i++)
+    {
+      m_carPositions[i] = m_vehicles[i].GetPosition();
+      if (!m_hasFinished[i])
+      {
+        UpdateCheckpoint(i);
+      }
+    }
+
+    UpdateRacePositions();
+
+    for (int i = 0; i < m_vehicles.Length; i++)
+    {
+      if (m_vehicles[i] != m_playerCar && !m_hasFinished[i] && m_vehicles[i].m_currentLap >= m_lapsToWin)
+      {
+        EndRace(i);
+      }
+    }
+  }
+
   #endregion
 
   #region public methods
 
   /// <summary>
-  /// Loads the result popup prefab at that position.
+  /// Loads the result popup prefab (CEGameManager.m_pathToResultPopupPrefab) at that position.
   /// </summary>
   public static CEResultPopup LoadResultPopup(Vector3 position)
   {
-    throw new System.NotImplementedException("step 5");
+    GameObject popup = Instantiate(Resources.Load(Singleton<CEGameManager>.Instance.m_pathToResultPopupPrefab), position, Quaternion.identity) as GameObject;
+    return popup.GetComponent<CEResultPopup>();
   }
 
   /// <summary>
-  /// Loads the end-game screen prefab at that position.
+  /// Loads the end-game screen prefab (CEGameManager.m_pathToResultEndGameScreenPrefab) at that
+  /// position.
   /// </summary>
   public static CEEndGameScreen LoadEndGameScreen(Vector3 position)
   {
-    throw new System.NotImplementedException("step 5");
+    GameObject screen = Instantiate(Resources.Load(Singleton<CEGameManager>.Instance.m_pathToResultEndGameScreenPrefab), position, Quaternion.identity) as GameObject;
+    return screen.GetComponent<CEEndGameScreen>();
   }
 
   /// <summary>
-  /// Spawns the race's vehicles on the track.
+  /// Spawns the race's vehicles on the track through the scene's vehicle loader (the level's
+  /// opponents, then the player), tells the game-specific info and the loader, then counts down
+  /// to the start.
   /// </summary>
   public void LoadVehicles(TGTrackContainer track)
   {
-    throw new System.NotImplementedException("step 5");
+    CEGameManager gameManager = Singleton<CEGameManager>.Instance;
+    CEGameManager.LevelInfo levelInfo = CEGameManager.IsInGamePlusMode() ? gameManager.GetCurrentLevelInfoPlus() : gameManager.GetCurrentLevelInfo();
+
+    m_lapsToWin = levelInfo.lapsToWin;
+    CEAIVehicleController.s_lapsNumber = m_lapsToWin;
+    CEVehicle.s_checkpointsCnt = Singleton<CECheckpointsContainer>.Instance.GetCheckpointsArray().Length;
+
+    int vehiclesCnt = levelInfo.opponents.Length + 1;
+    m_vehicles = new CEVehicle[vehiclesCnt];
+    m_carPositions = new Vector3[vehiclesCnt];
+    m_reachedCheckpoints = new int[vehiclesCnt];
+    m_hasFinished = new bool[vehiclesCnt];
+
+    CEIVehicleLoader vehicleLoader = Singleton<CEIVehicleLoader>.Instance;
+    vehicleLoader.LoadVehicles(track, m_vehicles, ref m_playerCar, levelInfo);
+    for (int i = 0; i < vehiclesCnt; i++)
+    {
+      m_carPositions[i] = m_vehicles[i].GetPosition();
+    }
+
+    Singleton<CEIGameSpecificInfo>.Instance.OnCarsLoaded();
+    vehicleLoader.OnTrackLoaded(Singleton<CESceneManager>.Instance.GetTrackIdx());
+    RefreshTurboButton();
+
+    StartCoroutine(CountDown(gameManager.GetCountdownSettings().timeBeforeGo));
   }
 
   /// <summary>
-  /// Instantiates the vehicle prefab at that Resources path on a starting position.
+  /// Instantiates the vehicle prefab at that Resources path on a starting position, facing as it
+  /// does.
   /// </summary>
   public CEVehicle SpawnVehicle(string resourcePath, Transform startingPosition, bool isPlayer, int gridIndex)
   {
-    throw new System.NotImplementedException("step 5");
+    GameObject vehicle = Instantiate(Resources.Load(resourcePath), startingPosition.position, startingPosition.rotation) as GameObject;
+    return vehicle.GetComponent<CEVehicle>();
   }
 
   /// <summary>
@@ -107,7 +235,7 @@ public class CETrackManager : Singleton<CETrackManager>
   /// </summary>
   public CEVehicle GetPlayerCar()
   {
-    throw new System.NotImplementedException("step 5");
+    return m_playerCar;
   }
 
   /// <summary>
@@ -123,23 +251,41 @@ public class CETrackManager : Singleton<CETrackManager>
   /// </summary>
   public Vector3 GetCheckpointPosition(int checkpointId)
   {
-    throw new System.NotImplementedException("step 5");
+    return CECheckpointsContainer.Instance.GetCheckpointsArray()[checkpointId].position;
   }
 
   /// <summary>
-  /// Called when the player's lap count goes up.
+  /// Called when the player's lap count goes up: after the level's laps, the player's race is
+  /// over: the car brakes, the buttons go, collecting stops, and the game-specific info shows the
+  /// result with the player's place.
   /// </summary>
   public void OnPlayerLapIncreased(CEVehicle vehicle)
   {
-    throw new System.NotImplementedException("step 5");
+    if (vehicle.m_currentLap < m_lapsToWin)
+    {
+      return;
+    }
+
+    EndRace(System.Array.IndexOf(m_vehicles, vehicle));
+    Singleton<CEGameButtonsManager>.Instance.HideAll();
+    CECollectible.StopCollection();
+    CEAmbientSound.OnTrackEnd();
+
+    m_resultsInfo.carPosition = vehicle.m_currentRacePosition;
+    m_resultsInfo.carsTotalNumber = m_vehicles.Length;
+    Singleton<CEIGameSpecificInfo>.Instance.OnRaceEnd(m_resultsInfo);
   }
 
   /// <summary>
-  /// Moves a stuck or airborne vehicle back onto the track, if it may be; returns whether it was.
+  /// Moves a stuck or airborne vehicle back onto the track, at the last checkpoint it reached,
+  /// facing the one it is heading for; returns whether it was.
   /// </summary>
   public bool TryRespawnCar(CEVehicle vehicle)
   {
-    throw new System.NotImplementedException("step 5");
+    CECheckpointsContainer.RunTimeCheckpoint[] checkpoints = CECheckpointsContainer.Instance.GetCheckpointsArray();
+    CECheckpointsContainer.RunTimeCheckpoint nextCheckpoint = vehicle.m_currentCheckpoint;
+    vehicle.RespawnCar(checkpoints[(nextCheckpoint.id + checkpoints.Length - 1) % checkpoints.Length].position, nextCheckpoint.position);
+    return true;
   }
 
   /// <summary>
@@ -147,7 +293,7 @@ public class CETrackManager : Singleton<CETrackManager>
   /// </summary>
   public void OnCollectibleCollected()
   {
-    throw new System.NotImplementedException("step 5");
+    m_collectedCollectibles++;
   }
 
   /// <summary>
@@ -155,23 +301,151 @@ public class CETrackManager : Singleton<CETrackManager>
   /// </summary>
   public int GetCollectedCollectibles()
   {
-    throw new System.NotImplementedException("step 5");
+    return m_collectedCollectibles;
   }
 
   /// <summary>
-  /// Called when the player uses a turbo.
+  /// Called when the player uses a turbo: one fewer is left.
   /// </summary>
   public void OnTurboUsed()
   {
-    throw new System.NotImplementedException("step 5");
+    CEGameManager.SetTurboCnt(CEGameManager.GetTurboCnt() - 1);
+    RefreshTurboButton();
   }
 
   /// <summary>
-  /// Called once the result popup covers the race.
+  /// Called once the result popup covers the race: the vehicles stop being run.
   /// </summary>
   public void OnRaceNotVisible()
   {
-    throw new System.NotImplementedException("step 5");
+    foreach (CEVehicle vehicle in m_vehicles)
+    {
+      vehicle.gameObject.SetActive(false);
+    }
+  }
+
+  #endregion
+
+  #region private methods
+
+  /// <summary>
+  /// Waits for the countdown, then starts every vehicle; the turbo button, which the buttons'
+  /// configuration has set up meanwhile, shows the turbos left again.
+  /// </summary>
+  private IEnumerator CountDown(float timeBeforeGo)
+  {
+    m_goTime = Time.time + timeBeforeGo;
+    yield return new WaitForSeconds(timeBeforeGo);
+
+    foreach (CEVehicle vehicle in m_vehicles)
+    {
+      vehicle.BeginRace();
+    }
+    RefreshTurboButton();
+  }
+
+  /// <summary>
+  /// The vehicle's distance to the checkpoint it heads for; within the radius it has reached it
+  /// and heads for the next, and past the last one its next crossing of the start line counts a
+  /// lap. Moving against the way from its last checkpoint to the next is the wrong way.
+  /// </summary>
+  private void UpdateCheckpoint(int vehicleIdx)
+  {
+    CEVehicle vehicle = m_vehicles[vehicleIdx];
+    CECheckpointsContainer.RunTimeCheckpoint[] checkpoints = CECheckpointsContainer.Instance.GetCheckpointsArray();
+    CECheckpointsContainer.RunTimeCheckpoint checkpoint = vehicle.m_currentCheckpoint;
+    Vector3 position = m_carPositions[vehicleIdx];
+
+    vehicle.m_sqrDistanceToCheckpoint = (checkpoint.position - position).sqrMagnitude;
+    if (vehicle.m_sqrDistanceToCheckpoint < m_checkpointRadius * m_checkpointRadius)
+    {
+      m_reachedCheckpoints[vehicleIdx]++;
+      if (checkpoint.id == checkpoints.Length - 1)
+      {
+        vehicle.CanIncreaseLap();
+      }
+      checkpoint = checkpoints[(checkpoint.id + 1) % checkpoints.Length];
+      vehicle.m_currentCheckpoint = checkpoint;
+      vehicle.m_sqrDistanceToCheckpoint = (checkpoint.position - position).sqrMagnitude;
+    }
+
+    Vector3 trackDirection = checkpoint.position - checkpoints[(checkpoint.id + checkpoints.Length - 1) % checkpoints.Length].position;
+    vehicle.m_isInWrongWay = Vector3.Dot(vehicle.rigidbody.velocity, trackDirection.normalized) < -C_WRONG_WAY_MIN_SPEED;
+  }
+
+  /// <summary>
+  /// The places of the vehicles still racing, after those that have ended their race: the more
+  /// checkpoints reached, then the nearer to the next one, the better.
+  /// </summary>
+  private void UpdateRacePositions()
+  {
+    int[] order = new int[m_vehicles.Length - m_finishedCnt];
+    int racingCnt = 0;
+    for (int i = 0; i < m_vehicles.Length; i++)
+    {
+      if (m_hasFinished[i])
+      {
+        continue;
+      }
+
+      int j = racingCnt;
+      while (j > 0 && IsAhead(i, order[j - 1]))
+      {
+        order[j] = order[j - 1];
+        j--;
+      }
+      order[j] = i;
+      racingCnt++;
+    }
+
+    for (int k = 0; k < racingCnt; k++)
+    {
+      m_vehicles[order[k]].m_currentRacePosition = m_finishedCnt + k + 1;
+    }
+  }
+
+  /// <summary>
+  /// Whether the first vehicle is ahead of the second.
+  /// </summary>
+  private bool IsAhead(int vehicleIdx, int otherIdx)
+  {
+    if (m_reachedCheckpoints[vehicleIdx] != m_reachedCheckpoints[otherIdx])
+    {
+      return m_reachedCheckpoints[vehicleIdx] > m_reachedCheckpoints[otherIdx];
+    }
+    return m_vehicles[vehicleIdx].m_sqrDistanceToCheckpoint < m_vehicles[otherIdx].m_sqrDistanceToCheckpoint;
+  }
+
+  /// <summary>
+  /// Ends the race of that vehicle: its place is its order of arrival, and it brakes.
+  /// </summary>
+  private void EndRace(int vehicleIdx)
+  {
+    m_hasFinished[vehicleIdx] = true;
+    m_finishedCnt++;
+    m_vehicles[vehicleIdx].m_currentRacePosition = m_finishedCnt;
+    m_vehicles[vehicleIdx].OnEndRace();
+  }
+
+  /// <summary>
+  /// Shows the turbos left on the turbo button; with none left it lets go and takes no more
+  /// touches.
+  /// </summary>
+  private void RefreshTurboButton()
+  {
+    EZGuiInputZone turboButton = Singleton<CEGameButtonsManager>.Instance.TurboButton;
+    if (turboButton == null)
+    {
+      return;
+    }
+
+    int turboCnt = CEGameManager.GetTurboCnt();
+    turboButton.SetText(turboCnt.ToString());
+    if (turboCnt <= 0)
+    {
+      turboButton.OnClickEnd();
+      turboButton.SetEnabled(false);
+    }
   }
 
   #endregion

@@ -17,11 +17,17 @@ public class TGTrackContainer : MonoBehaviour
   #region public methods
 
   /// <summary>
-  /// Sets up the track once it is instantiated, before the vehicles are loaded.
+  /// Sets up the track once it is instantiated, before the vehicles are loaded: its checkpoints
+  /// are numbered in their order along the track, the ids the vehicles and the track manager look
+  /// them up by (the next one after the last being the first).
   /// </summary>
   public void LoadTrack()
   {
-    throw new System.NotImplementedException("step 5");
+    CECheckpointsContainer.RunTimeCheckpoint[] checkpoints = GetComponentInChildren<CECheckpointsContainer>().GetCheckpointsArray();
+    for (int i = 0; i < checkpoints.Length; i++)
+    {
+      checkpoints[i].id = i;
+    }
   }
 
   #endregion

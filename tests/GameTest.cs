@@ -41,7 +41,7 @@ public abstract class GameTest : IDisposable
     return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
   }
 
-  public void Dispose()
+  public virtual void Dispose()
   {
     EngineHost.Reset();
     if (Directory.Exists(m_dataPath))

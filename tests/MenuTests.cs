@@ -13,7 +13,8 @@ public class MenuTests : GameTest
   public void TheGameStartsOnHomeAndEscapeThereQuits()
   {
     Boot();
-    Assert.Contains("panel Home\n  Play\n  Options\n  Garage\nmoney: 0, turbo: 10/10\n", Run("show"));
+    Assert.Contains("panel Home\n  Play\n  Options\n  Garage\n", Run("show"));
+    Assert.Contains("\nmoney: 0, turbo: 10/10\n", Run("show"));
     Run("key Escape");
     Assert.True(EngineHost.QuitRequested);
     AssertNoException();

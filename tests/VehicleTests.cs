@@ -202,11 +202,6 @@ public class VehicleTests : GameTest
     vehicle.BeginRace();
     Run("wait 2.8");
     Assert.InRange(behaviour.GetAirTime(), 2.5f, 2.8f);
-    Assert.DoesNotContain(EngineHost.Log, line => line.Contains("CETrackManager.TryRespawnCar"));
-    // the request reaches the track manager, whose TryRespawnCar is still to be written and
-    // logs where it was called from
-    Run("wait 0.5");
-    Assert.Contains(EngineHost.Log, line => line.Contains("CETrackManager.TryRespawnCar"));
 
     Rigidbody body = vehicle.GetComponent<Rigidbody>();
     RigidbodyConstraints upright = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
@@ -226,6 +221,12 @@ public class VehicleTests : GameTest
     Assert.True(behaviour.IsOnTheGround());
     Assert.Equal(upright, body.constraints);
     Assert.Equal(0.0f, behaviour.GetAirTime());
+
+    // past the road again: after 3 s in the air the track manager brings it back to the track's
+    // only checkpoint
+    vehicle.RespawnCar(new Vector3(0.0f, 1.0f, 1100.0f), new Vector3(0.0f, 1.0f, 1200.0f));
+    Run("wait 3.5");
+    Assert.True(vehicle.GetPosition().magnitude < 1.0f, "back at the checkpoint");
   }
 
   [Theory]

@@ -1,8 +1,11 @@
 // Stands in for the engine's UnityEngine.WWW: a GET of an http(s) or file: URL, started by the
-// constructor and finished in the background while a coroutine waits on it (HttpClient honours
-// the HTTP_PROXY/HTTPS_PROXY environment variables).
+// constructor and finished in the background while a coroutine waits on it. It goes through the
+// proxy that the HTTP_PROXY (HTTPS_PROXY for https) environment variable names when the request is
+// made.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -11,7 +14,8 @@ namespace UnityEngine
 {
 	public sealed class WWW
 	{
-		private static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		/// <summary>A client per proxy address ("" for none).</summary>
+		private static readonly Dictionary<string, HttpClient> s_clients = new Dictionary<string, HttpClient>();
 
 		private readonly Task<byte[]> m_task;
 
@@ -27,9 +31,10 @@ namespace UnityEngine
 				string path = Uri.TryCreate(url, UriKind.Absolute, out Uri uri) ? uri.LocalPath : url.Substring(7);
 				return Task.Run(() => File.ReadAllBytes(path));
 			}
+			HttpClient client = Client(url);
 			return Task.Run(async () =>
 			{
-				using (HttpResponseMessage response = await s_client.GetAsync(url).ConfigureAwait(false))
+				using (HttpResponseMessage response = await client.GetAsync(url).ConfigureAwait(false))
 				{
 					if (!response.IsSuccessStatusCode)
 						throw new HttpRequestException((int)response.StatusCode + " " + response.ReasonPhrase);
@@ -38,7 +43,34 @@ namespace UnityEngine
 			});
 		}
 
-		public bool isDone { get { return m_task.IsCompleted; } }
+		private static HttpClient Client(string url)
+		{
+			string variable = url != null && url.StartsWith("https:", StringComparison.OrdinalIgnoreCase) ? "HTTPS_PROXY" : "HTTP_PROXY";
+			string proxy = Environment.GetEnvironmentVariable(variable) ?? Environment.GetEnvironmentVariable(variable.ToLowerInvariant()) ?? string.Empty;
+			lock (s_clients)
+			{
+				HttpClient client;
+				if (!s_clients.TryGetValue(proxy, out client))
+				{
+					HttpClientHandler handler = new HttpClientHandler { UseProxy = proxy.Length > 0 };
+					if (proxy.Length > 0) handler.Proxy = new WebProxy(proxy);
+					client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
+					s_clients[proxy] = client;
+				}
+				return client;
+			}
+		}
+
+		/// <summary>A frame of the engine lasts about 0.02 s of real time, while the download goes on:
+		/// asking waits up to that long for it.</summary>
+		public bool isDone
+		{
+			get
+			{
+				if (!m_task.IsCompleted) ((IAsyncResult)m_task).AsyncWaitHandle.WaitOne(20);
+				return m_task.IsCompleted;
+			}
+		}
 
 		/// <summary>Null while running or on success; the failure's message otherwise.</summary>
 		public string error

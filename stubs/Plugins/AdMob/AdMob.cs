@@ -19,12 +19,13 @@ public static class AdMob
 		get { return s_isBannerHidden; }
 	}
 
-	/// <summary>Host: forgets the banner and the interstitial, as a fresh start of the application.</summary>
+	/// <summary>Host: forgets the banner, the interstitial and the event handlers, as a fresh start of the application.</summary>
 	public static void Reset()
 	{
 		s_isBannerCreated = false;
 		s_isBannerHidden = false;
 		s_isInterstitialReady = false;
+		AdMobAndroidManager.Reset();
 	}
 
 	public static void init(string androidPublisherId, string iOSPublisherId)
@@ -54,6 +55,7 @@ public static class AdMob
 	public static void requestInterstital(string androidInterstitialId, string iOSInterstitialId)
 	{
 		s_isInterstitialReady = true;
+		Debug.Log("AdMob: interstitial received");
 		AdMobAndroidManager.OnInterstitialReceivedAd();
 	}
 

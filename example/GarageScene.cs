@@ -1,0 +1,132 @@
+using System;
+using System.Text;
+using UnityEngine;
+
+namespace Example
+{
+  /// <summary>
+  /// The garage of the home scene: the garage panel's controls, the vehicle loader that shows the
+  /// previews (with the characteristics' order), one preview prefab per vehicle for sale and their
+  /// skins for each quality level; and what `show` prints of the garage.
+  /// </summary>
+  public static class GarageScene
+  {
+    public const string C_PANEL_NAME = "Garage";
+
+    /// <summary>
+    /// Puts the garage's controls on the panel. CEGaragePanel sits on the panel manager's object,
+    /// outside the hidden panel: the menu's turbo button reaches it before the garage is first
+    /// shown, and the scripts of an inactive object cannot be found.
+    /// </summary>
+    public static UIPanel Panel(UIPanel panel)
+    {
+      RegisterPreviews();
+      Transform t = panel.transform;
+      Build.Add<CEGaragePanel>(t.parent.gameObject,
+        "m_backButton", Button("Back", t),
+        "m_previousButton", Button("Previous", t),
+        "m_nextButton", Button("Next", t),
+        "m_buyButton", Button("Buy", t),
+        "m_selectButton", Button("Select", t),
+        "m_selectedIcon", Button("Selected", t),
+        "m_nameText", Text("Name", t),
+        "m_speedText", Text("Speed", t),
+        "m_accelerationText", Text("Acceleration", t),
+        "m_itemCountText", Text("Count", t));
+      return panel;
+    }
+
+    /// <summary>
+    /// The object the previews stand on: the car game's vehicle loader and characteristics order.
+    /// </summary>
+    public static void Loader()
+    {
+      GameObject loader = Build.Object("GaragePreview");
+      loader.transform.position = new Vector3(0.0f, 0.0f, 10.0f);
+      Build.Add<TCCarLoader>(loader);
+      Build.Add<TCCharacsCalculator>(loader);
+    }
+
+    /// <summary>
+    /// The garage's visible texts ("  NAME: text") and the preview shown ("  preview: PREFAB
+    /// MATERIAL"); empty for another panel.
+    /// </summary>
+    public static string Show(UIPanelBase top)
+    {
+      if (top.name != C_PANEL_NAME)
+      {
+        return string.Empty;
+      }
+
+      StringBuilder text = new StringBuilder();
+      foreach (SpriteText spriteText in top.GetComponentsInChildren<SpriteText>())
+      {
+        if (!spriteText.IsHidden())
+        {
+          text.Append("  ").Append(spriteText.name).Append(": ").Append(spriteText.Text).AppendLine();
+        }
+      }
+      Transform preview = (Transform)EngineHost.GetField(Singleton<CEGaragePanel>.Instance, "m_vehiclePreview");
+      if (preview != null)
+      {
+        Material material = preview.GetComponent<CEMaterialLoader>().m_renderers[0].sharedMaterial;
+        text.Append("  preview: ").Append(preview.name.Replace("(Clone)", string.Empty)).Append(' ');
+        text.Append(material == null ? "blank" : material.name).AppendLine();
+      }
+      return text.ToString();
+    }
+
+    /// <summary>
+    /// Registers, where missing, the preview prefab of each vehicle for sale under the game
+    /// manager's m_pathToVehiclesPreviewPrefab, and its skins under m_vehicleMaterialsPath, in the
+    /// folder of each quality level.
+    /// </summary>
+    static void RegisterPreviews()
+    {
+      CEGameManager gameManager = Singleton<CEGameManager>.Instance;
+      for (int i = 0; i < gameManager.GetBuyableVehicleCnt(); i++)
+      {
+        CEGameManager.BuyableVehicle vehicle = gameManager.GetBuyableVehicle(i);
+        string path = gameManager.m_pathToVehiclesPreviewPrefab + "/" + vehicle.previewPrefabName;
+        if (Resources.Load(path) == null)
+        {
+          EngineHost.RegisterResource(path, PreviewPrefab(vehicle.previewPrefabName));
+        }
+        foreach (CEQualityManager.QualityType quality in Enum.GetValues(typeof(CEQualityManager.QualityType)))
+        {
+          foreach (string materialName in vehicle.materialsName)
+          {
+            string materialPath = gameManager.m_vehicleMaterialsPath + (int)quality + "/" + materialName;
+            if (Resources.Load(materialPath) == null)
+            {
+              Material material = new Material(Shader.Find("Diffuse"));
+              material.name = materialName;
+              EngineHost.RegisterResource(materialPath, material);
+            }
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// A preview: a blank model, skinned by its material loader.
+    /// </summary>
+    static GameObject PreviewPrefab(string name)
+    {
+      GameObject prefab = EngineHost.CreatePrefab(name);
+      Renderer model = Build.Add<MeshRenderer>(Build.Object("Model", prefab.transform));
+      Build.Add<CEMaterialLoader>(prefab, "m_renderers", new[] { model });
+      return prefab;
+    }
+
+    static UIButton Button(string name, Transform parent)
+    {
+      return Build.Add<UIButton>(Build.Object(name, parent));
+    }
+
+    static SpriteText Text(string name, Transform parent)
+    {
+      return Build.Add<SpriteText>(Build.Object(name, parent));
+    }
+  }
+}
