@@ -36,6 +36,14 @@ public abstract class GameTest : IDisposable
     return Commands.Execute(command);
   }
 
+  /// <summary>
+  /// No script threw: the engine logs what a message or coroutine throws and goes on.
+  /// </summary>
+  protected static void AssertNoException()
+  {
+    Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("Exception:"));
+  }
+
   protected static T[] Live<T>() where T : Component
   {
     return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();

@@ -3,11 +3,6 @@ using Xunit;
 
 public class GarageTests : GameTest
 {
-  static void AssertNoException()
-  {
-    Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("Exception:"));
-  }
-
   [Fact]
   public void TheGarageShowsTheVehiclesForSaleAndBackReturnsWhereItCameFrom()
   {

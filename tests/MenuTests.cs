@@ -4,11 +4,6 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-  static void AssertNoException()
-  {
-    Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("Exception:"));
-  }
-
   [Fact]
   public void TheGameStartsOnHomeAndEscapeThereQuits()
   {

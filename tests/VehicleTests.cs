@@ -90,11 +90,6 @@ public class VehicleTests : GameTest
     return Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
   }
 
-  static void AssertNoException()
-  {
-    Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("Exception:"));
-  }
-
   [Theory]
   [InlineData(Vehicles.C_RAYCAST_CAR)]
   [InlineData(Vehicles.C_WHEEL_COLLIDER_CAR)]
