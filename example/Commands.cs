@@ -55,20 +55,32 @@ namespace Example
     }
 
     /// <summary>
-    /// The loaded scene and its live root objects with their scripts.
+    /// The loaded scene and its live root objects with their scripts (" xN" after the name of N
+    /// alike in a row).
     /// </summary>
     static string Show()
     {
       StringBuilder text = new StringBuilder();
       text.Append("scene ").Append(Application.loadedLevel).AppendLine();
-      foreach (GameObject root in EngineHost.SceneRoots)
+      GameObject[] roots = EngineHost.SceneRoots.ToArray();
+      for (int i = 0; i < roots.Length; i++)
       {
-        string scripts = string.Join(", ", root.GetComponents<MonoBehaviour>().Select(script => script.GetType().Name));
-        text.Append("  ").Append(root.name).Append(": ").Append(scripts).AppendLine();
+        int count = 1;
+        while (i + 1 < roots.Length && roots[i + 1].name == roots[i].name && Scripts(roots[i + 1]) == Scripts(roots[i]))
+        {
+          count++;
+          i++;
+        }
+        text.Append("  ").Append(roots[i].name).Append(count > 1 ? " x" + count : string.Empty).Append(": ").Append(Scripts(roots[i])).AppendLine();
       }
       text.Append(MenuScreen.Show());
       text.Append(RaceScreen.Show());
       return text.ToString().TrimEnd();
+    }
+
+    static string Scripts(GameObject go)
+    {
+      return string.Join(", ", go.GetComponents<MonoBehaviour>().Select(script => script.GetType().Name));
     }
 
     /// <summary>

@@ -5,8 +5,9 @@ namespace Example
 {
   /// <summary>
   /// The race scene of the car game (the levels' sceneIdx): the race's managers (track manager,
-  /// car loader, characteristics order, race ending, sounds), the game camera, the HUD seen by its
-  /// own orthographic camera (the buttons of every input type, the stick, the speed needle, the
+  /// car loader, characteristics order, race ending, sounds, the opponents' route finding), the
+  /// game camera, the HUD seen by its own orthographic camera (the buttons of every input type,
+  /// the stick, the speed needle, the
   /// buttons manager and the inputs manager), the pause panel and the loading wheel. The game
   /// manager then loads the world and the track under its paths, and the track manager the cars.
   /// </summary>
@@ -20,17 +21,20 @@ namespace Example
     public static void Create()
     {
       RegisterAssets();
+      Results.Register();
 
       GameObject race = Build.Object("Race");
       Build.Add<CETrackManager>(race, "m_vehicleResourcesPath", Vehicles.C_PATH);
       Build.Add<TCCarLoader>(race);
       Build.Add<TCCharacsCalculator>(race);
       Build.Add<TCTrackInfo>(race);
+      Opponents.Manager(race);
       Build.Add<CESoundManager>(race,
         "m_audioSource", Build.Add<AudioSource>(race, "playOnAwake", false),
         "m_sounds", new[] { HomeScene.Clip("MoneyGain", 0.5f), HomeScene.Clip("OpenPanel", 0.5f) });
 
-      // seen from above, the whole track in view
+      // seen from above, the whole track in view, until the track manager hands its CEGameCamera
+      // (RaceExtras) the player's car
       GameObject gameCamera = Build.Object("GameCamera");
       gameCamera.tag = "MainCamera";
       gameCamera.transform.position = new Vector3(Track.C_RADIUS, 250.0f, 0.0f);
@@ -39,17 +43,20 @@ namespace Example
 
       Hud();
       Panels();
+      RaceExtras.Create(gameCamera);
     }
 
     /// <summary>
-    /// Registers, where missing, the world and the track under the game manager's paths and the
-    /// vehicles' skins under its m_vehicleMaterialsPath, in the folder of each quality level.
+    /// Registers, where missing, the world and the track under the game manager's paths, the
+    /// opponents' vehicles under their AI vehicle infos (Opponents) and the vehicles' skins under
+    /// its m_vehicleMaterialsPath, in the folder of each quality level.
     /// </summary>
     static void RegisterAssets()
     {
       CEGameManager gameManager = Singleton<CEGameManager>.Instance;
       Register(gameManager.m_pathToWorldPrefab + "/" + Track.C_WORLD, Track.WorldPrefab);
       Register(gameManager.m_pathToTracksPrefab + "/" + Track.C_TRACK, Track.TrackPrefab);
+      Opponents.Register(gameManager);
 
       foreach (CEQualityManager.QualityType quality in Enum.GetValues(typeof(CEQualityManager.QualityType)))
       {
@@ -143,7 +150,7 @@ namespace Example
     /// <summary>
     /// A HUD button at that screen position, of that size in pixels, with its touch zone.
     /// </summary>
-    static EZGuiInputZone Button(string name, GameObject hud, Camera guiCamera, int x, int y, int size, int priority)
+    public static EZGuiInputZone Button(string name, GameObject hud, Camera guiCamera, int x, int y, int size, int priority)
     {
       return Build.Add<EZGuiInputZone>(Sprite(name, hud, guiCamera, x, y, size).gameObject, "m_clickPriority", priority);
     }

@@ -62,7 +62,7 @@ namespace Example
         text.AppendLine();
       }
 
-      text.Append("hud: ").Append(string.Join(", ", HudButtons().Select(Describe))).AppendLine();
+      text.Append("hud: ").Append(string.Join(", ", HudButtons().Where(button => !RaceExtras.IsCameraButton(button)).Select(Describe))).AppendLine();
       AnalogicStick stick = Singleton<CEGameButtonsManager>.Instance.Stick;
       if (stick.gameObject.activeInHierarchy)
       {
@@ -71,11 +71,13 @@ namespace Example
       CESpeedNeedle needle = Singleton<CESpeedNeedle>.Instance;
       text.Append("speed needle: ").Append(Number((float)EngineHost.GetField(needle, "m_displayedSpeed"), "F0"));
       text.Append(" of ").Append(Number((float)EngineHost.GetField(needle, "m_maxDisplayedSpeed"), "F0")).Append(" km/h");
+      text.Append(RaceExtras.Show());
 
       UIPanelBase panel = UIPanelManager.instance != null ? UIPanelManager.instance.CurrentPanel : null;
       if (panel != null && panel.gameObject.activeInHierarchy)
       {
         text.AppendLine().Append("panel ").Append(panel.name.Replace("(Clone)", string.Empty));
+        text.Append(Results.Show(panel));
         foreach (AutoSpriteControlBase control in panel.GetComponentsInChildren<AutoSpriteControlBase>().Where(control => !control.IsHidden()))
         {
           text.AppendLine().Append("  ").Append(control.name);

@@ -18,7 +18,7 @@ namespace Example
           "environmentTexturesToLoad", string.Empty,
           "trackPrefabName", "Track",
           "lapsToWin", 2,
-          "opponents", new CEGameManager.OpponentInfo[0],
+          "opponents", new[] { Opponent(i % 4), Opponent(-1), Opponent(-1) },
           "playerCharacs", new[] { 180.0f, 1.0f },
           "AICharacs", new[] { 160.0f + 10.0f * i, 1.0f },
           "minPosToWin", 1,
@@ -29,6 +29,16 @@ namespace Example
           "itemsPrices", new[] { 100.0f });
       }
       return levels;
+    }
+
+    /// <summary>
+    /// An opponent driving the AI vehicle info of that index (-1: a random one, which the car
+    /// loader draws among the first three not yet in the race), at the level's AI speed and
+    /// acceleration. Every level has three: the pole's fixed, the two behind random.
+    /// </summary>
+    static CEGameManager.OpponentInfo Opponent(int aiIndex)
+    {
+      return new CEGameManager.OpponentInfo { opponentCarInfoIndex = aiIndex, useMaxSpeed = true };
     }
 
     public static CEGameManager.BuyableVehicle[] BuyableVehicles()

@@ -80,7 +80,8 @@ namespace Example
     }
 
     /// <summary>
-    /// The track prefab: the container with its checkpoints, its grid, its start line and its road.
+    /// The track prefab: the container with its checkpoints, its grid, its start line, its road and
+    /// the opponents' waypoint map.
     /// </summary>
     public static GameObject TrackPrefab()
     {
@@ -116,6 +117,7 @@ namespace Example
         Road(t, i, centreLine[i], centreLine[(i + 1) % centreLine.Count]);
       }
 
+      Opponents.Map(t);
       Build.Add<TGTrackContainer>(prefab, "m_startingPositions", startingPositions);
       return prefab;
     }

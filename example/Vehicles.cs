@@ -69,7 +69,9 @@ namespace Example
       EngineHost.RegisterResource(C_PATH + C_GRASS, Ground(C_GRASS, new PhysicMaterial(C_GRASS)));
       foreach (string name in new[] { C_RAYCAST_CAR, C_WHEEL_COLLIDER_CAR, C_MOTORBIKE, C_BOAT })
       {
-        EngineHost.RegisterResource(C_PATH + name, Vehicle(name, typeof(CEVehicleControllerPlayer), typeof(CEPlayerCollisionsManager)));
+        GameObject prefab = Vehicle(name, typeof(CEVehicleControllerPlayer), typeof(CEPlayerCollisionsManager));
+        RaceExtras.SpeedFx(prefab);
+        EngineHost.RegisterResource(C_PATH + name, prefab);
       }
       EngineHost.RegisterResource(C_PATH + C_RIDER, Rider());
     }
@@ -173,7 +175,8 @@ namespace Example
           "skidmarkSmokeRear", rear[0].parent.GetComponentInChildren<ParticleSystem>(),
           "minSmokeParticlesSpeed", 1.0f, "maxSmokeParticlesSpeed", 5.0f, "minSpeedToSmokeSpeed", 10.0f, "minSmokeSize", 0.5f, "maxSmokeSize", 2.0f),
         "m_centerOfMass", parts.centerOfMass,
-        "m_wheelRadius", 0.35f);
+        "m_wheelRadius", 0.35f,
+        "m_visualRotationSpeed", 40.0f);
       Common(behaviour, parts, front, rear, Gears(50.0f, -0.2f, 0.3f, 0.25f, 0.2f, 0.16f, 0.13f), Brakes(5.0f, 40.0f, 1.0f));
       Vehicle(bike, parts);
     }
@@ -326,16 +329,21 @@ namespace Example
     }
 
     /// <summary>
-    /// CEVehicle, the material loader of the models and the sound FX manager with its sources and
-    /// blank sounds.
+    /// CEVehicle, the material loader of the models, the sound FX manager with its sources and
+    /// blank sounds, and the slipstream effect, shown while in another vehicle's wake.
     /// </summary>
     static void Vehicle(GameObject vehicle, Parts parts)
     {
       CEMaterialLoader materialLoader = Build.Add<CEMaterialLoader>(vehicle, "m_renderers", new[] { parts.model });
       CEVehicleSoundFxManager sounds = Build.Add<CEVehicleSoundFxManager>(vehicle,
         "m_fxSource", Build.Add<AudioSource>(vehicle, "playOnAwake", false),
-        "m_skidSource", Build.Add<AudioSource>(vehicle, "playOnAwake", false, "loop", true, "clip", Clip("Skid")),
+        "m_skidSource", Build.Add<AudioSource>(vehicle, "playOnAwake", false, "clip", Clip("Skid")),
+        "m_engineSource", Build.Add<AudioSource>(vehicle, "loop", true, "clip", Clip("Engine")),
         "m_sounds", new[] { Clip("Collision") });
+      GameObject aspiration = Build.Object("AspirationFx", parts.renderers);
+      MeshRenderer aspirationRenderer = Build.Add<MeshRenderer>(aspiration);
+      aspirationRenderer.enabled = false;
+      Build.Set(vehicle.GetComponent<CEIVehicleBehaviour>(), "m_aspirationFX", Build.Add<CEAspirationFX>(aspiration, "m_renderer", aspirationRenderer));
       BoxCollider body = parts.body.GetComponent<BoxCollider>();
       Build.Add<CEVehicle>(vehicle,
         "m_materialLoader", materialLoader,
@@ -349,15 +357,18 @@ namespace Example
     }
 
     /// <summary>
-    /// The rider: its animator with blank clips, and the material loader of its model.
+    /// The rider: its animator with blank clips of half a second, and the material loader of its
+    /// model.
     /// </summary>
     static GameObject Rider()
     {
       GameObject prefab = EngineHost.CreatePrefab(C_RIDER);
       Animation animation = Build.Add<Animation>(prefab);
-      foreach (string clip in s_riderAnimations)
+      foreach (string name in s_riderAnimations)
       {
-        animation.AddClip(new AnimationClip(), clip);
+        AnimationClip clip = new AnimationClip();
+        clip.SetCurve(string.Empty, typeof(Transform), "localPosition.y", AnimationCurve.Linear(0.0f, 0.0f, 0.5f, 0.0f));
+        animation.AddClip(clip, name);
       }
       Renderer model = Build.Add<MeshRenderer>(Build.Object("Model", prefab.transform));
       Build.Add<CEPilot>(prefab,

@@ -342,6 +342,7 @@ public class CEGameCamera : Singleton<CEGameCamera>
 		m_v3LastTotalOffset = v3TotalOffset;
 		m_fLastDistance = realCameraDistance;
 		m_wasLookingRear = bIsLookingBehind;
+		m_hasChangedOrientation = false;
 	}
 
 	public void SetTarget(Transform target, float topSpeed)

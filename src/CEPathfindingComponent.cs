@@ -98,6 +98,7 @@ public class CEPathfindingComponent : FlashReadyMonoBehaviour
         {
             m_pathSmoother.SmoothPath(m_road);
         }
+        m_currentRoadNodeIdx = 0;
         m_pathfindingStarted = true;
     }
 

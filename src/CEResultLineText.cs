@@ -33,4 +33,43 @@ public class CEResultLineText : MonoBehaviour
   }
 
   #endregion
+
+  #region serialized data
+
+  /// <summary>
+  /// Shows the main text.
+  /// </summary>
+  [SerializeField]
+  private SpriteText m_text = null;
+
+  /// <summary>
+  /// Shows the second text.
+  /// </summary>
+  [SerializeField]
+  private SpriteText m_secondText = null;
+
+  #endregion
+
+  #region public methods
+
+  /// <summary>
+  /// Shows the line with those texts.
+  /// </summary>
+  public void Init(InitParams initParams)
+  {
+    m_text.Text = initParams.text;
+    m_secondText.Text = initParams.secondText;
+    gameObject.SetActive(true);
+  }
+
+  /// <summary>
+  /// Empties the line.
+  /// </summary>
+  public void Clear()
+  {
+    m_text.Text = string.Empty;
+    m_secondText.Text = string.Empty;
+  }
+
+  #endregion
 }

@@ -1,7 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// The popup shown after a race: result lines revealed one by one, then the buttons to go on.
+/// The popup shown after a race: result lines revealed one by one, the player's money in its top
+/// bar, then the buttons to go on: the next level (or the race again after a loss, or the end of
+/// the game after the last level), the race again, the level selection, the home menu or the
+/// garage. An interstitial asked for when the popup is shown comes before the next scene.
 /// </summary>
 public class CEResultPopup : MonoBehaviour
 {
@@ -12,24 +15,141 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public float m_timeBetweenLines;
 
+  /// <summary>
+  /// The result lines by index, each with a CEResultLineText or a CEResultLinePosition.
+  /// </summary>
+  [SerializeField]
+  private GameObject[] m_resultLines = null;
+
+  /// <summary>
+  /// The top bar's money text.
+  /// </summary>
+  [SerializeField]
+  private SpriteText m_moneyText = null;
+
+  /// <summary>
+  /// Goes to the next level, or retries after a loss, or ends the game after the last level.
+  /// </summary>
+  [SerializeField]
+  private UIButton m_nextButton = null;
+
+  /// <summary>
+  /// Retries the level after a won race.
+  /// </summary>
+  [SerializeField]
+  private UIButton m_tryAgainButton = null;
+
+  /// <summary>
+  /// Goes to the level selection after a won race.
+  /// </summary>
+  [SerializeField]
+  private UIButton m_levelsButton = null;
+
+  /// <summary>
+  /// Goes to the level selection after a lost race.
+  /// </summary>
+  [SerializeField]
+  private UIButton m_levelsLostButton = null;
+
+  /// <summary>
+  /// Goes to the home menu.
+  /// </summary>
+  [SerializeField]
+  private UIButton m_quitButton = null;
+
+  /// <summary>
+  /// Goes to the garage.
+  /// </summary>
+  [SerializeField]
+  private UIButton m_shopButton = null;
+
+  /// <summary>
+  /// Plays the objectives' sounds.
+  /// </summary>
+  [SerializeField]
+  private AudioSource m_audioSource = null;
+
+  /// <summary>
+  /// The sounds of the reached objectives, by their PlayLevelCompletionSound index less one.
+  /// </summary>
+  [SerializeField]
+  private AudioClip[] m_levelCompletionSounds = null;
+
+  #endregion
+
+  #region variables
+
+  /// <summary>
+  /// Whether the race shown was won.
+  /// </summary>
+  private bool m_isSuccess;
+
+  /// <summary>
+  /// What the button pressed does once the interstitial is over.
+  /// </summary>
+  private CEAdsManager.OnInterstitialEnd m_nextStep;
+
+  #endregion
+
+  #region MonoBehaviour
+
+  /// <see cref="MonoBehaviour"/>
+  void OnDestroy()
+  {
+    m_resultLines = null;
+    m_moneyText = null;
+    m_nextButton = null;
+    m_tryAgainButton = null;
+    m_levelsButton = null;
+    m_levelsLostButton = null;
+    m_quitButton = null;
+    m_shopButton = null;
+    m_audioSource = null;
+    m_levelCompletionSounds = null;
+    m_nextStep = null;
+  }
+
   #endregion
 
   #region public methods
 
   /// <summary>
-  /// Empties the lines and hides the buttons before the popup is shown.
+  /// Empties the lines, shown empty or hidden until filled, and hides the buttons before the popup
+  /// is shown.
   /// </summary>
   public void ClearBeforeDisplay(bool display)
   {
-    throw new System.NotImplementedException("step 6");
+    foreach (GameObject line in m_resultLines)
+    {
+      CEResultLineText textLine = line.GetComponent<CEResultLineText>();
+      if (textLine != null)
+      {
+        textLine.Clear();
+      }
+      else
+      {
+        line.GetComponent<CEResultLinePosition>().Clear();
+      }
+      line.SetActive(display);
+    }
+
+    UIButton[] buttons = { m_nextButton, m_tryAgainButton, m_levelsButton, m_levelsLostButton, m_quitButton, m_shopButton };
+    foreach (UIButton button in buttons)
+    {
+      button.SetValueChangedDelegate(null);
+      button.Hide(true);
+    }
   }
 
   /// <summary>
-  /// Shows the popup for a won or a lost race.
+  /// Shows the popup for a won or a lost race, with the player's money, and asks for an
+  /// interstitial (past the levels without ads) to show before the next scene.
   /// </summary>
   public void Display(bool success)
   {
-    throw new System.NotImplementedException("step 6");
+    m_isSuccess = success;
+    RefreshTopBar();
+    Singleton<CEAdsManager>.Instance.RequestInterstitial(true);
   }
 
   /// <summary>
@@ -37,7 +157,7 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public void InitResultLine(int lineIdx, CEResultLineText.InitParams initParams)
   {
-    throw new System.NotImplementedException("step 6");
+    m_resultLines[lineIdx].GetComponent<CEResultLineText>().Init(initParams);
   }
 
   /// <summary>
@@ -45,15 +165,15 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public void InitResultLine(int lineIdx, CEResultLinePosition.InitParams initParams)
   {
-    throw new System.NotImplementedException("step 6");
+    m_resultLines[lineIdx].GetComponent<CEResultLinePosition>().Init(initParams);
   }
 
   /// <summary>
-  /// Fills the line of that index with a single text.
+  /// Fills the text line of that index with a single text.
   /// </summary>
   public void InitResultLine(int lineIdx, string text)
   {
-    throw new System.NotImplementedException("step 6");
+    InitResultLine(lineIdx, new CEResultLineText.InitParams(text, string.Empty));
   }
 
   /// <summary>
@@ -61,7 +181,8 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public void PlayLevelCompletionSound(int objectiveIdx)
   {
-    throw new System.NotImplementedException("step 6");
+    m_audioSource.clip = m_levelCompletionSounds[objectiveIdx - 1];
+    m_audioSource.Play();
   }
 
   /// <summary>
@@ -69,7 +190,7 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public void RefreshTopBar()
   {
-    throw new System.NotImplementedException("step 6");
+    m_moneyText.Text = CEGameManager.GetMoney().ToString();
   }
 
   /// <summary>
@@ -77,7 +198,7 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public void DisplayNextButton(string label)
   {
-    throw new System.NotImplementedException("step 6");
+    DisplayButton(m_nextButton, label, OnNextClick);
   }
 
   /// <summary>
@@ -85,7 +206,7 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public void DisplayTryAgainButton(string label)
   {
-    throw new System.NotImplementedException("step 6");
+    DisplayButton(m_tryAgainButton, label, OnTryAgainClick);
   }
 
   /// <summary>
@@ -93,7 +214,7 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public void DisplayLevelsButtons(string label)
   {
-    throw new System.NotImplementedException("step 6");
+    DisplayButton(m_levelsButton, label, OnLevelsClick);
   }
 
   /// <summary>
@@ -101,7 +222,7 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public void DisplayLevelsLostButtons(string label)
   {
-    throw new System.NotImplementedException("step 6");
+    DisplayButton(m_levelsLostButton, label, OnLevelsClick);
   }
 
   /// <summary>
@@ -109,7 +230,7 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public void DisplayQuitButton(string label)
   {
-    throw new System.NotImplementedException("step 6");
+    DisplayButton(m_quitButton, label, OnQuitClick);
   }
 
   /// <summary>
@@ -117,7 +238,123 @@ public class CEResultPopup : MonoBehaviour
   /// </summary>
   public void DisplayShopButton(string label)
   {
-    throw new System.NotImplementedException("step 6");
+    DisplayButton(m_shopButton, label, OnShopClick);
+  }
+
+  #endregion
+
+  #region private methods
+
+  /// <summary>
+  /// Shows the button with that label, answering with that handler.
+  /// </summary>
+  private void DisplayButton(UIButton button, string label, EZValueChangedDelegate onClick)
+  {
+    button.Text = label;
+    button.Hide(false);
+    button.SetValueChangedDelegate(onClick);
+  }
+
+  /// <summary>
+  /// After a won race, the next level, or the end of the game after the last one; after a lost
+  /// race, the same level again.
+  /// </summary>
+  private void OnNextClick(IUIObject uiObject)
+  {
+    Singleton<CEClickSoundManager>.Instance.PlaySound(true);
+    if (!m_isSuccess)
+    {
+      GoOn(LoadSameLevel);
+    }
+    else if (Singleton<CESceneManager>.Instance.IsLastLevel())
+    {
+      CEGameManager.SetGameFinished();
+      Singleton<CEIGameSpecificInfo>.Instance.OnGameEnd();
+    }
+    else
+    {
+      GoOn(LoadNextLevel);
+    }
+  }
+
+  private void OnTryAgainClick(IUIObject uiObject)
+  {
+    Singleton<CEClickSoundManager>.Instance.PlaySound(true);
+    GoOn(LoadSameLevel);
+  }
+
+  private void OnLevelsClick(IUIObject uiObject)
+  {
+    Singleton<CEClickSoundManager>.Instance.PlaySound(true);
+    GoOn(LoadLevelSelection);
+  }
+
+  private void OnQuitClick(IUIObject uiObject)
+  {
+    Singleton<CEClickSoundManager>.Instance.PlaySound(true);
+    GoOn(LoadHome);
+  }
+
+  private void OnShopClick(IUIObject uiObject)
+  {
+    Singleton<CEClickSoundManager>.Instance.PlaySound(true);
+    GoOn(LoadGarage);
+  }
+
+  /// <summary>
+  /// Shows the interstitial when one is ready and takes that step once it is over; otherwise
+  /// counts one that could not be shown (past the levels without ads) and takes the step at once.
+  /// </summary>
+  private void GoOn(CEAdsManager.OnInterstitialEnd nextStep)
+  {
+    CEAdsManager adsManager = Singleton<CEAdsManager>.Instance;
+    if (adsManager.IsInterstitialReady())
+    {
+      m_nextStep = nextStep;
+      adsManager.SetOnInterstialEndDelegate(OnInterstitialEnd);
+      adsManager.DisplayInterstitial();
+      return;
+    }
+
+    if (Singleton<CESceneManager>.Instance.GetTrackIdx() > CEAdsManager.C_MAX_LEVEL_WITHOUT_ADS)
+    {
+      CEAdsManager.AddUnavailableInterstitial();
+    }
+    nextStep();
+  }
+
+  /// <summary>
+  /// The interstitial is over: the step chosen is taken, once.
+  /// </summary>
+  private void OnInterstitialEnd()
+  {
+    Singleton<CEAdsManager>.Instance.SetOnInterstialEndDelegate(null);
+    m_nextStep();
+  }
+
+  private void LoadNextLevel()
+  {
+    Singleton<CESceneManager>.Instance.LoadTrackScene(Singleton<CESceneManager>.Instance.GetTrackIdx() + 1);
+  }
+
+  private void LoadSameLevel()
+  {
+    Singleton<CESceneManager>.Instance.LoadTrackScene(Singleton<CESceneManager>.Instance.GetTrackIdx());
+  }
+
+  private void LoadLevelSelection()
+  {
+    Singleton<CESceneManager>.Instance.LoadHomeScene(CEMenuManager.Panels.LEVEL_SELECTION);
+  }
+
+  private void LoadHome()
+  {
+    Singleton<CESceneManager>.Instance.LoadHomeScene(CEMenuManager.Panels.HOME);
+  }
+
+  private void LoadGarage()
+  {
+    Singleton<CESceneManager>.Instance.LoadHomeScene(CEMenuManager.Panels.GARAGE);
   }
 
   #endregion

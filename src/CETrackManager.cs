@@ -188,8 +188,9 @@ public class CETrackManager : Singleton<CETrackManager>
 
   /// <summary>
   /// Spawns the race's vehicles on the track through the scene's vehicle loader (the level's
-  /// opponents, then the player), tells the game-specific info and the loader, then counts down
-  /// to the start.
+  /// opponents, then the player), tells the game-specific info and the loader, hands the player's
+  /// car to the game camera (and to the speed counter when the scene shows one), lays the
+  /// collectibles when the scene has some, then counts down to the start.
   /// </summary>
   public void LoadVehicles(TGTrackContainer track)
   {
@@ -215,6 +216,15 @@ public class CETrackManager : Singleton<CETrackManager>
 
     Singleton<CEIGameSpecificInfo>.Instance.OnCarsLoaded();
     vehicleLoader.OnTrackLoaded(Singleton<CESceneManager>.Instance.GetTrackIdx());
+    CEGameCamera.Instance.SetTarget(m_playerCar.transform, m_playerCar.GetTopSpeed());
+    if (Singleton<SpeedCounterDebug>.Instance != null)
+    {
+      Singleton<SpeedCounterDebug>.Instance.m_rigidBody = m_playerCar.rigidbody;
+    }
+    if (CECollectiblesManager.Instance != null)
+    {
+      CECollectiblesManager.Instance.LoadCollectiblePrefabs();
+    }
     RefreshTurboButton();
 
     StartCoroutine(CountDown(gameManager.GetCountdownSettings().timeBeforeGo));
@@ -256,8 +266,8 @@ public class CETrackManager : Singleton<CETrackManager>
 
   /// <summary>
   /// Called when the player's lap count goes up: after the level's laps, the player's race is
-  /// over: the car brakes, the buttons go, collecting stops, and the game-specific info shows the
-  /// result with the player's place.
+  /// over: the car brakes, the buttons go, collecting stops, the progress is saved, and the
+  /// game-specific info shows the result with the player's place.
   /// </summary>
   public void OnPlayerLapIncreased(CEVehicle vehicle)
   {
@@ -273,6 +283,7 @@ public class CETrackManager : Singleton<CETrackManager>
 
     m_resultsInfo.carPosition = vehicle.m_currentRacePosition;
     m_resultsInfo.carsTotalNumber = m_vehicles.Length;
+    SaveProgress(m_resultsInfo.carPosition, (int)((Time.time - m_goTime) * 1000.0f));
     Singleton<CEIGameSpecificInfo>.Instance.OnRaceEnd(m_resultsInfo);
   }
 
@@ -425,6 +436,56 @@ public class CETrackManager : Singleton<CETrackManager>
     m_finishedCnt++;
     m_vehicles[vehicleIdx].m_currentRacePosition = m_finishedCnt;
     m_vehicles[vehicleIdx].OnEndRace();
+  }
+
+  /// <summary>
+  /// Keeps the player's best place (per difficulty, or on the plus keys in plus mode) and best
+  /// time of the level when better; a winning place (the level's minPosToWin or better) unlocks
+  /// the next level.
+  /// </summary>
+  private void SaveProgress(int place, int timeInMilliseconds)
+  {
+    CEGameManager gameManager = Singleton<CEGameManager>.Instance;
+    int levelNumber = Singleton<CESceneManager>.Instance.GetTrackIdx();
+    bool isPlusMode = CEGameManager.IsInGamePlusMode();
+    CEGameManager.LevelInfo levelInfo = isPlusMode ? gameManager.GetCurrentLevelInfoPlus() : gameManager.GetCurrentLevelInfo();
+    bool unlocksNextLevel = place <= levelInfo.minPosToWin && levelNumber < gameManager.GetLevelsNumber();
+
+    if (!isPlusMode)
+    {
+      int difficulty = CEOptionsManager.GetDifficulty();
+      int bestPosition = CEGameManager.GetLevelBestPositionPerDifficulty(levelNumber, difficulty);
+      if (bestPosition < 0 || place < bestPosition)
+      {
+        CEGameManager.SetLevelBestPositionPerDifficulty(levelNumber, place, difficulty);
+      }
+      if (timeInMilliseconds < CEGameManager.GetLevelBestTime(levelNumber))
+      {
+        CEGameManager.SetLevelBestTime(levelNumber, timeInMilliseconds);
+      }
+      if (unlocksNextLevel)
+      {
+        CEGameManager.SetLevelLocked(levelNumber + 1, false);
+        CEGameManager.TryUpdateLastUnlockedLevel(levelNumber + 1);
+      }
+    }
+    else
+    {
+      int bestPosition = CEGameManager.GetLevelBestPositionPlus(levelNumber);
+      if (bestPosition < 0 || place < bestPosition)
+      {
+        CEGameManager.SetLevelBestPositionPlus(levelNumber, place);
+      }
+      if (timeInMilliseconds < CEGameManager.GetLevelBestTimePlus(levelNumber))
+      {
+        CEGameManager.SetLevelBestTimePlus(levelNumber, timeInMilliseconds);
+      }
+      if (unlocksNextLevel)
+      {
+        CEGameManager.SetLevelLockedPlus(levelNumber + 1, false);
+        CEGameManager.TryUpdateLastUnlockedLevelPlus(levelNumber + 1);
+      }
+    }
   }
 
   /// <summary>

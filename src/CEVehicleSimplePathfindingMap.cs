@@ -24,6 +24,7 @@ public class CEVehicleSimplePathfindingMap : CETPathfindinMap<CEVehicleSimpleWay
     //**********************************************************//
 	public override void InitializeComponent()
 	{
+		((CEVehicleSimplePathfindingManager)Singleton<CEIPathfindingManager>.Instance).RegisterMap(this);
 	}
 	
 	public void InitDistanceBetweenNodes()

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A vehicle's sound effects: numbered sounds and the skid sound.
+/// A vehicle's sounds: its engine, whose pitch follows the gear, numbered sounds and the skid
+/// sound.
 /// </summary>
 public class CEVehicleSoundFxManager : MonoBehaviour
 {
@@ -14,7 +15,8 @@ public class CEVehicleSoundFxManager : MonoBehaviour
   private AudioSource m_fxSource;
 
   /// <summary>
-  /// Plays the skid sound, looping.
+  /// Plays the skid sound, a short clip started again while the skid goes on, so that it dies
+  /// away once the wheels stop skidding.
   /// </summary>
   [SerializeField]
   private AudioSource m_skidSource;
@@ -31,6 +33,24 @@ public class CEVehicleSoundFxManager : MonoBehaviour
   [SerializeField]
   private float m_maxSkidVolume = 1.0f;
 
+  /// <summary>
+  /// Plays the engine sound, looping.
+  /// </summary>
+  [SerializeField]
+  private AudioSource m_engineSource;
+
+  /// <summary>
+  /// Pitch of the engine at rest.
+  /// </summary>
+  [SerializeField]
+  private float m_minEnginePitch = 0.6f;
+
+  /// <summary>
+  /// Pitch of the engine at full revs.
+  /// </summary>
+  [SerializeField]
+  private float m_maxEnginePitch = 1.6f;
+
   #endregion
 
   #region variables
@@ -44,6 +64,46 @@ public class CEVehicleSoundFxManager : MonoBehaviour
   /// Whether the sound playing may give way to the next one.
   /// </summary>
   private bool m_canCurrentSoundBeInterrupted = true;
+
+  /// <summary>
+  /// The vehicle whose engine is heard.
+  /// </summary>
+  private CEVehicle m_vehicle;
+
+  #endregion
+
+  #region messages
+
+  private void Awake()
+  {
+    m_vehicle = GetComponent<CEVehicle>();
+  }
+
+  private void OnDestroy()
+  {
+    m_vehicle = null;
+    m_fxSource = null;
+    m_skidSource = null;
+    m_engineSource = null;
+  }
+
+  /// <summary>
+  /// Each gear, neutral first, is taken to span an equal share of top speed; the engine's revs
+  /// go from 0 to 1 across the current gear's share, so they climb through a gear and fall back
+  /// when the next one comes in, and the pitch goes from its rest value to its full-revs value
+  /// with them.
+  /// </summary>
+  private void Update()
+  {
+    if (!m_isEnabled)
+    {
+      return;
+    }
+
+    float gearSpan = m_vehicle.GetTopSpeed() / m_vehicle.GetGearsNumber();
+    float revs = Mathf.Abs(m_vehicle.GetLocalVelocity().z) / gearSpan - m_vehicle.GetCurrentGear();
+    m_engineSource.pitch = Mathf.Lerp(m_minEnginePitch, m_maxEnginePitch, revs);
+  }
 
   #endregion
 
@@ -77,11 +137,12 @@ public class CEVehicleSoundFxManager : MonoBehaviour
     {
       m_fxSource.Stop();
       m_skidSource.Stop();
+      m_engineSource.Stop();
     }
   }
 
   /// <summary>
-  /// Starts or stops the skid sound, at an intensity from 0 to 1.
+  /// Plays the skid sound (again once it is over) at an intensity from 0 to 1, or stops it.
   /// </summary>
   public void Skid(bool isSkidding, float intensity)
   {

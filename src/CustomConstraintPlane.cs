@@ -80,6 +80,7 @@ public class CustomConstraintPlane : FlashReadyMonoBehaviour
 	public override void InitializeComponent()
 	{
 		myPosition = transform.position;
+		planeOrigin = myPosition;
 		CalculateNormals();
 		XZ = new Plane(yAxis.normalized, myPosition);
 		XY = new Plane(zAxis.normalized, myPosition);

@@ -48,7 +48,7 @@ public class FPSDebugScript : FlashReadyMonoBehaviour
 		m_fTimeleft -= Time.deltaTime;
 		// Each frame adds its own rate, scaled by timeScale. Frames of 0.02 s and 0.04 s average
 		// (50+25)/2 = 37.5. A paused game (timeScale 0) reads 0.
-		m_fAccum += Time.timeScale / Time.deltaTime;
+		m_fAccum += Time.deltaTime > 0.0f ? Time.timeScale / Time.deltaTime : 0.0f;
 		++m_iFrames;
 		
 		// Interval ended - update GUI text and start new interval

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class AdsTests : GameTest
+public class AdsTests : RaceTest
 {
   [Fact]
   public void TheBannerShowsOnHomeHidesOnTheOtherPanelsAndARaceRemovesIt()
@@ -26,36 +26,31 @@ public class AdsTests : GameTest
   }
 
   /// <summary>
-  /// Nothing calls the interstitial yet (the race's end will): it is driven through CEAdsManager.
+  /// The race asks for an interstitial past level 1; the result popup's button shows it, which sends
+  /// the ones missed before, and loads the next level when it is over.
   /// </summary>
   [Fact]
-  public void AnInterstitialComesPastLevelOneAndSendsTheMissedOnesWhenShown()
+  public void AfterARacePastLevelOneAnInterstitialComesBeforeTheNextLevel()
   {
-    Boot();
-    CEAdsManager.AddUnavailableInterstitial();
-    CEAdsManager.AddUnavailableInterstitial();
-    CEGameManager.SetLevelLocked(2, false);
-    Boot();
-    Run("click Play");
-    Run("wait 0.5");
-    Run("click 1");
-    Run("wait 0.5");
-    CEAdsManager.Instance.RequestInterstitial(true);
-    Assert.False(CEAdsManager.Instance.IsInterstitialReady());
+    StartRace(0, () =>
+    {
+      CEGameManager.SetLevelLocked(2, false);
+      CEGameManager.LevelInfo level = Singleton<CEGameManager>.Instance.GetLevelInfo(2);
+      level.lapsToWin = 1;
+      level.opponents = new CEGameManager.OpponentInfo[0];
+      CEAdsManager.AddUnavailableInterstitial();
+      CEAdsManager.AddUnavailableInterstitial();
+    }, 2);
+    DriveUntil(() => Player().m_currentLap >= 1, 40.0f);
+    Run("wait 5");
+    Assert.Contains("AdMob: interstitial received", EngineHost.Log);
 
-    Boot();
-    Run("click Play");
-    Run("wait 0.5");
-    Run("click 2");
-    Run("wait 0.5");
-    CEAdsManager ads = CEAdsManager.Instance;
-    ads.RequestInterstitial(true);
-    Assert.True(ads.IsInterstitialReady());
-    bool ended = false;
-    ads.SetOnInterstialEndDelegate(() => ended = true);
-    ads.DisplayInterstitial();
-    Assert.True(ended);
+    Run("click NEXT LEVEL");
+    Assert.Contains("AdMob: interstitial displayed", EngineHost.Log);
     Assert.Equal(2, EngineHost.Log.FindAll(line => line == "Analytics: UnavailableInterstitial//").Count);
     Assert.Equal(0, CEAdsManager.GetUnavailableInterstitial());
+    Run("wait 0.5");
+    Assert.Equal(3, Singleton<CESceneManager>.Instance.GetTrackIdx());
+    AssertNoException();
   }
 }

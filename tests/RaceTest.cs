@@ -10,9 +10,9 @@ public abstract class RaceTest : GameTest
 {
   /// <summary>
   /// Starts the game, makes the changes given to it, chooses the input type in the options, then
-  /// starts level 1 from the level selection; returns while the countdown runs.
+  /// starts the level (1 unless given) from the level selection; returns while the countdown runs.
   /// </summary>
-  protected void StartRace(int inputType = 0, System.Action setUp = null)
+  protected void StartRace(int inputType = 0, System.Action setUp = null, int level = 1)
   {
     Boot();
     if (setUp != null)
@@ -29,8 +29,16 @@ public abstract class RaceTest : GameTest
     Run("wait 0.5");
     Run("click Play");
     Run("wait 0.5");
-    Run("click 1");
+    Run("click " + level);
     Run("wait 0.5");
+  }
+
+  /// <summary>
+  /// Level 1 without its opponents: the player alone on the grid's pole.
+  /// </summary>
+  protected static void NoOpponents()
+  {
+    Singleton<CEGameManager>.Instance.GetLevelInfo(1).opponents = new CEGameManager.OpponentInfo[0];
   }
 
   protected static CEVehicle Player()
@@ -49,14 +57,22 @@ public abstract class RaceTest : GameTest
   }
 
   /// <summary>
-  /// Tilts towards the road's centre line ahead, a tenth of a second at a time, until the player's
-  /// car meets the condition or the time is up.
+  /// Tilts towards the road's centre line ahead (from the point after the nearest one), a tenth of
+  /// a second at a time, until the player's car meets the condition or the time is up.
   /// </summary>
   protected static void DriveUntil(System.Func<bool> done, float seconds)
   {
     List<Vector3> line = Track.CentreLine();
     CEVehicle car = Player();
-    int next = 1;
+    int nearest = 0;
+    for (int i = 1; i < line.Count; i++)
+    {
+      if ((line[i] - car.GetPosition()).magnitude < (line[nearest] - car.GetPosition()).magnitude)
+      {
+        nearest = i;
+      }
+    }
+    int next = (nearest + 1) % line.Count;
     for (float time = 0.0f; time < seconds && !done(); time += 0.1f)
     {
       if ((line[next] - car.GetPosition()).magnitude < 15.0f)

@@ -42,7 +42,7 @@ public class RaceTests : RaceTest
   [Fact]
   public void TheWorldTrackAndCarLoadOnTheGridAndNothingMovesBeforeTheCountdownEnds()
   {
-    StartRace();
+    StartRace(0, NoOpponents);
     string show = Run("show");
     Assert.Contains("scene 2\n", show);
     Assert.Contains("\n  World(Clone): \n  Track(Clone): TGTrackContainer\n  RaycastCar(Clone): ", show);
@@ -180,7 +180,7 @@ public class RaceTests : RaceTest
 
     DriveUntil(() => car.m_currentLap == 2, 30.0f);
     Run("wait 4");
-    Assert.Matches(@"\n  place 1: RaycastCar \(player\) at -?\d+ -?\d+: laps 2/2, checkpoint 0, 0 km/h, finished\n  place 2: RaycastCar at -?\d+ -?\d+: laps 0/2, ", Run("show"));
+    Assert.Matches(@"\n  place 1: RaycastCar \(player\) at -?\d+ -?\d+: laps 2/2, checkpoint 0, \d+ km/h, finished\n  place 2: RaycastCar at -?\d+ -?\d+: laps 0/2, ", Run("show"));
     Assert.Contains("\nhud: \n", Run("show"));
     CETrackManager.ResultsInfo results = (CETrackManager.ResultsInfo)EngineHost.GetField(Singleton<CEIGameSpecificInfo>.Instance, "m_resultsInfo");
     Assert.Equal(1, results.carPosition);

@@ -247,4 +247,36 @@ public class VehicleTests : GameTest
     Assert.InRange(Speed(onAsphalt), Speed(onRoad) - 0.1f, Speed(onRoad) + 0.1f);
     AssertNoException();
   }
+
+  [Fact]
+  public void TheRiderSitsDownAtTheStartLeansIntoTheTurnsAndGetsUpAtTheEnd()
+  {
+    Track();
+    CEVehicle motorbike = Spawn(Vehicles.C_MOTORBIKE, new Vector3(0.0f, 0.0f, -900.0f));
+    Animation rider = motorbike.GetComponentInChildren<Animation>();
+    CEVehicleAnimator animator = motorbike.GetComponentInChildren<CEVehicleAnimator>();
+    EngineHost.Build(() => Build.Add<Camera>(Build.Object("Camera", motorbike.transform)).transform.localPosition = new Vector3(0.0f, 3.0f, -10.0f));
+
+    // each of its clips lasts half a second
+    motorbike.BeginRace();
+    Run("wait 0.2");
+    Assert.True(rider["Sit"].enabled);
+    Run("wait 0.5");
+    Assert.False(rider.isPlaying);
+
+    DriverOf(motorbike).throttle = 1.0f;
+    Run("wait 3");
+    DriverOf(motorbike).steer = 1.0f;
+    Run("wait 1");
+    Assert.Equal((int)CEMotoBehaviourRaycast.AnimToPlay.RIGHT, animator.m_lastAnimationPlayed);
+    DriverOf(motorbike).steer = 0.0f;
+    Run("wait 1");
+    Assert.Equal((int)CEMotoBehaviourRaycast.AnimToPlay.RIGHT_BACK, animator.m_lastAnimationPlayed);
+
+    motorbike.OnEndRace();
+    Run("wait 0.7");
+    Assert.True(rider["Sit"].enabled);
+    Assert.Equal(-1.0f, rider["Sit"].speed);
+    AssertNoException();
+  }
 }
