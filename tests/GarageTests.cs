@@ -60,6 +60,11 @@ public class GarageTests : GameTest
     Run("click Play");
     Run("wait 0.6");
     Assert.Contains("  level 2: white [state 0] lock time - medals 0 0 0 plus 0\n", Run("show"));
+
+    // the race is run with the selected vehicle: its needle ends 20% past the Racer's 230 km/h
+    Run("click 1");
+    Run("wait 1");
+    Assert.Contains("speed needle: 0 of 276 km/h", Run("show"));
     AssertNoException();
   }
 
