@@ -1,4 +1,3 @@
-using System;
 using System.Text;
 using UnityEngine;
 
@@ -37,19 +36,18 @@ namespace Example
     }
 
     /// <summary>
-    /// The object the previews stand on: the car game's vehicle loader and characteristics order.
+    /// The object the previews stand on: the game's vehicle loader and characteristics order.
     /// </summary>
     public static void Loader()
     {
       GameObject loader = Build.Object("GaragePreview");
       loader.transform.position = new Vector3(0.0f, 0.0f, 10.0f);
-      Build.Add<TCCarLoader>(loader);
-      Build.Add<TCCharacsCalculator>(loader);
+      Game.Loader(loader);
     }
 
     /// <summary>
     /// The garage's visible texts ("  NAME: text") and the preview shown ("  preview: PREFAB
-    /// MATERIAL"); empty for another panel.
+    /// MATERIAL[, pilot PILOT in MATERIAL]"); empty for another panel.
     /// </summary>
     public static string Show(UIPanelBase top)
     {
@@ -69,17 +67,29 @@ namespace Example
       Transform preview = (Transform)EngineHost.GetField(Singleton<CEGaragePanel>.Instance, "m_vehiclePreview");
       if (preview != null)
       {
-        Material material = preview.GetComponent<CEMaterialLoader>().m_renderers[0].sharedMaterial;
-        text.Append("  preview: ").Append(preview.name.Replace("(Clone)", string.Empty)).Append(' ');
-        text.Append(material == null ? "blank" : material.name).AppendLine();
+        text.Append("  preview: ").Append(preview.name.Replace("(Clone)", string.Empty)).Append(' ').Append(Skin(preview.GetComponent<CEMaterialLoader>()));
+        CEPilot pilot = preview.GetComponentInChildren<CEPilot>();
+        if (pilot != null)
+        {
+          text.Append(", pilot ").Append(pilot.name.Replace("(Clone)", string.Empty)).Append(" in ").Append(Skin(pilot.m_materialLoader));
+        }
+        text.AppendLine();
       }
       return text.ToString();
     }
 
     /// <summary>
+    /// The name of the material the loader has put on its first renderer, or blank.
+    /// </summary>
+    public static string Skin(CEMaterialLoader materialLoader)
+    {
+      Material material = materialLoader.m_renderers[0].sharedMaterial;
+      return material == null ? "blank" : material.name;
+    }
+
+    /// <summary>
     /// Registers, where missing, the preview prefab of each vehicle for sale under the game
-    /// manager's m_pathToVehiclesPreviewPrefab, and its skins under m_vehicleMaterialsPath, in the
-    /// folder of each quality level.
+    /// manager's m_pathToVehiclesPreviewPrefab, and its skins.
     /// </summary>
     static void RegisterPreviews()
     {
@@ -92,19 +102,7 @@ namespace Example
         {
           EngineHost.RegisterResource(path, PreviewPrefab(vehicle.previewPrefabName));
         }
-        foreach (CEQualityManager.QualityType quality in Enum.GetValues(typeof(CEQualityManager.QualityType)))
-        {
-          foreach (string materialName in vehicle.materialsName)
-          {
-            string materialPath = gameManager.m_vehicleMaterialsPath + (int)quality + "/" + materialName;
-            if (Resources.Load(materialPath) == null)
-            {
-              Material material = new Material(Shader.Find("Diffuse"));
-              material.name = materialName;
-              EngineHost.RegisterResource(materialPath, material);
-            }
-          }
-        }
+        RaceScene.RegisterMaterials(vehicle.materialsName);
       }
     }
 

@@ -4,11 +4,12 @@ using UnityEngine;
 namespace Example
 {
   /// <summary>
-  /// The car game's opponents: their vehicle prefabs (the car game's car driven by
-  /// CEAIVehicleController along the road that CEPathfindingComponent asks of the race's
-  /// pathfinding manager), the track's waypoint map, which registers itself with that manager when
-  /// the track is loaded, and the manager. The second and fourth AI cars turn by braking first
-  /// (CEAIVehicleController.TurnStrategy.BRAKE_THEN_TURN), the first and third drift.
+  /// The opponents: their vehicle prefabs (the game's vehicle driven by CEAIVehicleController
+  /// along the road that CEPathfindingComponent asks of the race's pathfinding manager), the
+  /// track's waypoint map, which registers itself with that manager when the track is loaded, and
+  /// the manager. The second and fourth AI vehicles turn by braking first
+  /// (CEAIVehicleController.TurnStrategy.BRAKE_THEN_TURN), the first and third drift, but for a
+  /// vehicle that cannot drift (the boat, the formula car), which all brake first.
   /// </summary>
   public static class Opponents
   {
@@ -44,7 +45,7 @@ namespace Example
     }
 
     /// <summary>
-    /// The car game's car with the AI's controller and route follower instead of the player's
+    /// The game's vehicle with the AI's controller and route follower instead of the player's
     /// controller. The settings fit the track's narrow road: a firm steer from a small angle on, an
     /// eye on the cars within 10 m (its collisions stored from the vehicles' layer), and a drifting
     /// opponent brakes into a turn only with the wheel near full lock, 45 degrees of turn and its
@@ -52,8 +53,12 @@ namespace Example
     /// </summary>
     static GameObject Prefab(string name, CEAIVehicleController.TurnStrategy turnStrategy)
     {
-      GameObject prefab = Vehicles.Vehicle(Vehicles.C_RAYCAST_CAR, typeof(CEAIVehicleController), typeof(CEPathfindingComponent));
+      GameObject prefab = Vehicles.Vehicle(Game.Vehicle(), typeof(CEAIVehicleController), typeof(CEPathfindingComponent));
       prefab.name = name;
+      if (!((DriftInfo)EngineHost.GetField(prefab.GetComponent<CEIVehicleBehaviour>(), "m_driftInfo")).m_canDrift)
+      {
+        turnStrategy = CEAIVehicleController.TurnStrategy.BRAKE_THEN_TURN;
+      }
       Build.Set(prefab.GetComponent<CEAIVehicleController>(),
         "m_turnStrategy", turnStrategy,
         "m_collisionUsedLayers", (LayerMask)1,

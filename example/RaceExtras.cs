@@ -150,7 +150,7 @@ namespace Example
     /// player's car and the scene ("speed P" particles, "skidmarks M" laid, "smoke W" wheels,
     /// "aspiration", "fog", the scene's effects playing) or none; "heard: " the clips playing
     /// ("pitch P", "volume V" when not 1) or nothing; "overlays: " the frame and speed counters'
-    /// texts; "balloon at X Y Z".
+    /// texts; the formula game's "backdrop: TEXTURE at X Y" (its offset); "balloon at X Y Z".
     /// </summary>
     public static string Show()
     {
@@ -210,6 +210,14 @@ namespace Example
       if (overlays.Count > 0)
       {
         text.Append("\noverlays: ").Append(string.Join(", ", overlays));
+      }
+
+      GameObject backdrop = GameObject.Find("Backdrop");
+      if (backdrop != null)
+      {
+        Material material = backdrop.renderer.sharedMaterial;
+        text.Append("\nbackdrop: ").Append(material.mainTexture == null ? "blank" : material.mainTexture.name);
+        text.Append(" at ").Append(Number(material.mainTextureOffset.x, "F2")).Append(' ').Append(Number(material.mainTextureOffset.y, "F2"));
       }
 
       foreach (CustomConstraintPlane held in Object.FindObjectsOfType<CustomConstraintPlane>())

@@ -4,12 +4,13 @@ using UnityEngine;
 namespace Example
 {
   /// <summary>
-  /// The race scene of the car game (the levels' sceneIdx): the race's managers (track manager,
-  /// car loader, characteristics order, race ending, sounds, the opponents' route finding), the
-  /// game camera, the HUD seen by its own orthographic camera (the buttons of every input type,
-  /// the stick, the speed needle, the
+  /// The race scene (the levels' sceneIdx): the race's managers (track manager, the game's vehicle
+  /// loader, characteristics order and race ending, sounds, the opponents' route finding), the
+  /// formula game's backdrop, the game camera, the HUD seen by its own orthographic camera (the
+  /// buttons of every input type, the stick, the speed needle, the
   /// buttons manager and the inputs manager), the pause panel and the loading wheel. The game
-  /// manager then loads the world and the track under its paths, and the track manager the cars.
+  /// manager then loads the world and the track under its paths, and the track manager the
+  /// vehicles.
   /// </summary>
   public static class RaceScene
   {
@@ -25,9 +26,13 @@ namespace Example
 
       GameObject race = Build.Object("Race");
       Build.Add<CETrackManager>(race, "m_vehicleResourcesPath", Vehicles.C_PATH);
-      Build.Add<TCCarLoader>(race);
-      Build.Add<TCCharacsCalculator>(race);
-      Build.Add<TCTrackInfo>(race);
+      Game.Loader(race);
+      Game.TrackInfo(race);
+      TFVehicleLoader formulaLoader = race.GetComponent<TFVehicleLoader>();
+      if (formulaLoader != null)
+      {
+        Backdrop(formulaLoader);
+      }
       Opponents.Manager(race);
       Build.Add<CESoundManager>(race,
         "m_audioSource", Build.Add<AudioSource>(race, "playOnAwake", false),
@@ -48,8 +53,7 @@ namespace Example
 
     /// <summary>
     /// Registers, where missing, the world and the track under the game manager's paths, the
-    /// opponents' vehicles under their AI vehicle infos (Opponents) and the vehicles' skins under
-    /// its m_vehicleMaterialsPath, in the folder of each quality level.
+    /// opponents' vehicles under their AI vehicle infos (Opponents) and the vehicles' skins.
     /// </summary>
     static void RegisterAssets()
     {
@@ -58,16 +62,13 @@ namespace Example
       Register(gameManager.m_pathToTracksPrefab + "/" + Track.C_TRACK, Track.TrackPrefab);
       Opponents.Register(gameManager);
 
-      foreach (CEQualityManager.QualityType quality in Enum.GetValues(typeof(CEQualityManager.QualityType)))
+      for (int i = 0; i < gameManager.GetBuyableVehicleCnt(); i++)
       {
-        for (int i = 0; i < gameManager.GetBuyableVehicleCnt(); i++)
-        {
-          RegisterMaterials(gameManager.m_vehicleMaterialsPath + (int)quality + "/", gameManager.GetBuyableVehicle(i).materialsName);
-        }
-        for (int i = 0; i < gameManager.GetAICarCount(); i++)
-        {
-          RegisterMaterials(gameManager.m_vehicleMaterialsPath + (int)quality + "/", gameManager.GetAICarInfo(i).materialsName);
-        }
+        RegisterMaterials(gameManager.GetBuyableVehicle(i).materialsName);
+      }
+      for (int i = 0; i < gameManager.GetAICarCount(); i++)
+      {
+        RegisterMaterials(gameManager.GetAICarInfo(i).materialsName);
       }
     }
 
@@ -79,17 +80,48 @@ namespace Example
       }
     }
 
-    static void RegisterMaterials(string folder, string[] names)
+    /// <summary>
+    /// Registers, where missing, the skins of a vehicle's materialsName under the game manager's
+    /// m_vehicleMaterialsPath, in the folder of each quality level and there in the game's folder
+    /// of each (Game.SkinFolders).
+    /// </summary>
+    public static void RegisterMaterials(string[] names)
     {
-      foreach (string name in names)
+      string[] folders = Game.SkinFolders();
+      foreach (CEQualityManager.QualityType quality in Enum.GetValues(typeof(CEQualityManager.QualityType)))
       {
-        if (Resources.Load(folder + name) == null)
+        for (int i = 0; i < names.Length; i++)
         {
-          Material material = new Material(Shader.Find("Diffuse"));
-          material.name = name;
-          EngineHost.RegisterResource(folder + name, material);
+          string path = Singleton<CEGameManager>.Instance.m_vehicleMaterialsPath + (int)quality + "/" + folders[i] + names[i];
+          if (Resources.Load(path) == null)
+          {
+            Material material = new Material(Shader.Find("Diffuse"));
+            material.name = names[i];
+            EngineHost.RegisterResource(path, material);
+          }
         }
       }
+    }
+
+    /// <summary>
+    /// The formula game's backdrop, whose material the loader hands the texture of the track's
+    /// world (its textures registered where missing, blank pictures).
+    /// </summary>
+    static void Backdrop(TFVehicleLoader loader)
+    {
+      for (int i = 0; i < Game.s_backdrops.Length; i++)
+      {
+        if (Resources.Load(Game.s_backdrops[i]) == null)
+        {
+          Texture2D texture = new Texture2D(4, 4);
+          texture.name = Game.s_backdrops[i].Substring(Game.s_backdrops[i].LastIndexOf('/') + 1);
+          EngineHost.RegisterResource(Game.s_backdrops[i], texture);
+        }
+      }
+      Material material = new Material(Shader.Find("Diffuse"));
+      material.name = "Backdrop";
+      Build.Add<MeshRenderer>(Build.Object("Backdrop")).sharedMaterial = material;
+      Build.Set(loader, "m_materialToChange", material);
     }
 
     /// <summary>

@@ -15,8 +15,9 @@ namespace Example
     /// <summary>
     /// "race: countdown S s" or "race: S s" (", paused" when time stands still), then one line a
     /// vehicle by place ("  place P: NAME[ (player)] at X Z: laps L/N, checkpoint C, S km/h[, wrong
-    /// way][, finished]", X and Z its position on the ground), "hud: " the buttons on ("NAME[: text] at X Y[ grey| red][ pressed]"),
-    /// "stick: X Y" while it is on, "speed needle: S of M km/h", and the panel on top with its
+    /// way][, finished][, skin S, pilot PILOT in S]", X and Z its position on the ground, its skin
+    /// and its pilot's when it seats one), "hud: " the buttons on ("NAME[: text] at X Y[ grey|
+    /// red][ pressed]"), "stick: X Y" while it is on, "speed needle: S of M km/h", and the panel on top with its
     /// controls; empty without a race.
     /// </summary>
     public static string Show()
@@ -58,6 +59,12 @@ namespace Example
         if (finished[i])
         {
           text.Append(", finished");
+        }
+        CEPilot pilot = vehicle.GetComponentInChildren<CEPilot>();
+        if (pilot != null)
+        {
+          text.Append(", skin ").Append(GarageScene.Skin(vehicle.GetComponent<CEMaterialLoader>()));
+          text.Append(", pilot ").Append(pilot.name.Replace("(Clone)", string.Empty)).Append(" in ").Append(GarageScene.Skin(pilot.m_materialLoader));
         }
         text.AppendLine();
       }

@@ -41,14 +41,27 @@ namespace Example
       return new CEGameManager.OpponentInfo { opponentCarInfoIndex = aiIndex, useMaxSpeed = true };
     }
 
+    /// <summary>
+    /// The vehicles for sale, their previews CarPreview1 to CarPreview3 in the car game,
+    /// BoatPreview1... in the boat game, and so on.
+    /// </summary>
     public static CEGameManager.BuyableVehicle[] BuyableVehicles()
     {
+      string preview = Game.VehicleKind() + "Preview";
       return new[]
       {
-        Vehicle("CarPreview1", "Roadster", 0.0f, 180.0f, 1.0f),
-        Vehicle("CarPreview2", "Coupe", 3000.0f, 200.0f, 1.2f),
-        Vehicle("CarPreview3", "Racer", 10000.0f, 230.0f, 1.5f),
+        Vehicle(preview + 1, "Roadster", 0.0f, 180.0f, 1.0f),
+        Vehicle(preview + 2, "Coupe", 3000.0f, 200.0f, 1.2f),
+        Vehicle(preview + 3, "Racer", 10000.0f, 230.0f, 1.5f),
       };
+    }
+
+    /// <summary>
+    /// A vehicle's materialsName: its skin, then its pilot's in the games that seat one.
+    /// </summary>
+    public static string[] Skins(string vehicle, string pilot)
+    {
+      return Game.SkinFolders().Length > 1 ? new[] { vehicle, pilot } : new[] { vehicle };
     }
 
     static CEGameManager.BuyableVehicle Vehicle(string preview, string name, float price, float speed, float acceleration)
@@ -57,7 +70,7 @@ namespace Example
       {
         previewPrefabName = preview,
         vehicleName = name,
-        materialsName = new[] { "Red" },
+        materialsName = Skins("Red", "White"),
         moneyToBuy = price,
         characteristics = new[] { speed, acceleration },
       };

@@ -27,8 +27,8 @@ namespace Example
       GameObject prefab = EngineHost.CreatePrefab("GameManager");
       Build.Add<CEGameManager>(prefab,
         "m_levelsInfo", Settings.Levels(),
-        "m_playableVehiclesInfo", new[] { Vehicle(Vehicles.C_RAYCAST_CAR) },
-        "m_opponentsVehiclesInfo", new[] { Vehicle("OpponentCar1"), Vehicle("OpponentCar2"), Vehicle("OpponentCar3"), Vehicle("OpponentCar4") },
+        "m_playableVehiclesInfo", new[] { Vehicle(Game.Vehicle()) },
+        "m_opponentsVehiclesInfo", Opponents(),
         "m_countdownSettings", new CEGameManager.CountDownSettings { timeBeforeGo = 3.0f },
         "m_buyableVehicles", Settings.BuyableVehicles(),
         "m_itemsInfo", new[] { new CEGameManager.PurchasableItemInfo { name = "Turbo", maxItems = CEGameManager.C_MAX_TURBO_COUNT } },
@@ -54,7 +54,21 @@ namespace Example
 
     static CEGameManager.VehicleInfo Vehicle(string prefabName)
     {
-      return new CEGameManager.VehicleInfo { prefabName = prefabName, materialsName = new[] { "Red" } };
+      return new CEGameManager.VehicleInfo { prefabName = prefabName, materialsName = Settings.Skins("Red", "Blue") };
+    }
+
+    /// <summary>
+    /// The AI vehicle infos: OpponentCar1 to OpponentCar4 in the car game, OpponentBoat1... in the
+    /// boat game, and so on.
+    /// </summary>
+    static CEGameManager.VehicleInfo[] Opponents()
+    {
+      CEGameManager.VehicleInfo[] opponents = new CEGameManager.VehicleInfo[4];
+      for (int i = 0; i < opponents.Length; i++)
+      {
+        opponents[i] = Vehicle("Opponent" + Game.VehicleKind() + (i + 1));
+      }
+      return opponents;
     }
   }
 }

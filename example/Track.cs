@@ -4,14 +4,14 @@ using UnityEngine;
 namespace Example
 {
   /// <summary>
-  /// The car game's track and world prefabs. The track is a stadium loop of road boxes on the road
-  /// layer, driven clockwise seen from above: the home straight goes along +z at x = 0 from z = -60
-  /// to 60, a half circle of radius C_RADIUS turns right to the back straight at x = 2 C_RADIUS,
-  /// which comes back along -z, and a second half circle leads to the home straight again. The start
-  /// line crosses the home straight at z = 0, the grid is behind it and the checkpoints go round
-  /// from the end of the home straight to its beginning, a metre above the road (where a respawned
-  /// car drops from). The world is the ground around, a metre under the road and off the road layer:
-  /// a car there is off the road.
+  /// The track and world prefabs. The track is a stadium loop of road boxes on the road layer (of
+  /// water for the boats), driven clockwise seen from above: the home straight goes along +z at
+  /// x = 0 from z = -60 to 60, a half circle of radius C_RADIUS turns right to the back straight at
+  /// x = 2 C_RADIUS, which comes back along -z, and a second half circle leads to the home straight
+  /// again. The start line crosses the home straight at z = 0, the grid is behind it and the
+  /// checkpoints go round from the end of the home straight to its beginning, a metre above the
+  /// road (where a respawned car drops from). The world is the ground around, a metre under the
+  /// road and off the road layer: a car there is off the road.
   /// </summary>
   public static class Track
   {
@@ -111,10 +111,12 @@ namespace Example
       Build.Add<BoxCollider>(startLine, "isTrigger", true, "size", new Vector3(C_ROAD_WIDTH, 2.0f, 1.0f));
       Build.Add<CEStartTrigger>(startLine);
 
+      // the boats race on water
+      string surface = Game.Current == Game.C_BOAT ? Vehicles.C_WATER : Vehicles.C_ROAD;
       List<Vector3> centreLine = CentreLine();
       for (int i = 0; i < centreLine.Count; i++)
       {
-        Road(t, i, centreLine[i], centreLine[(i + 1) % centreLine.Count]);
+        Road(t, surface + (i + 1), centreLine[i], centreLine[(i + 1) % centreLine.Count]);
       }
 
       Opponents.Map(t);
@@ -123,12 +125,12 @@ namespace Example
     }
 
     /// <summary>
-    /// A road box from one point of the centre line to the next, its top at the points' height,
-    /// lengthened at both ends to close the joints.
+    /// A road box (or water) from one point of the centre line to the next, its top at the points'
+    /// height, lengthened at both ends to close the joints.
     /// </summary>
-    static void Road(Transform track, int index, Vector3 from, Vector3 to)
+    static void Road(Transform track, string name, Vector3 from, Vector3 to)
     {
-      GameObject road = Build.Object("Road" + (index + 1), track);
+      GameObject road = Build.Object(name, track);
       road.layer = Vehicles.C_ROAD_LAYER;
       road.transform.localPosition = (from + to) * 0.5f;
       road.transform.localRotation = Quaternion.LookRotation(to - from);
@@ -137,15 +139,21 @@ namespace Example
     }
 
     /// <summary>
-    /// The world prefab: the ground around the track, its top a metre under the road.
+    /// The world prefab: the ground around the track, its top a metre under the road; for the cars
+    /// on wheel colliders, which could not climb back, grass just under the road.
     /// </summary>
     public static GameObject WorldPrefab()
     {
       GameObject prefab = EngineHost.CreatePrefab(C_WORLD);
       GameObject ground = Build.Object("Ground", prefab.transform);
       ground.transform.localPosition = new Vector3(C_RADIUS, -1.0f, 0.0f);
-      Build.Add<BoxCollider>(ground, "center", new Vector3(0.0f, -0.5f, 0.0f), "size", new Vector3(600.0f, 1.0f, 600.0f));
+      BoxCollider collider = Build.Add<BoxCollider>(ground, "center", new Vector3(0.0f, -0.5f, 0.0f), "size", new Vector3(600.0f, 1.0f, 600.0f));
       Build.Add<MeshRenderer>(ground);
+      if (Game.Vehicle() == Vehicles.C_WHEEL_COLLIDER_CAR)
+      {
+        ground.transform.localPosition = new Vector3(C_RADIUS, -0.05f, 0.0f);
+        collider.sharedMaterial = new PhysicMaterial(Vehicles.C_GRASS);
+      }
       return prefab;
     }
   }

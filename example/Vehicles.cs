@@ -4,9 +4,10 @@ using UnityEngine;
 namespace Example
 {
   /// <summary>
-  /// The vehicle prefabs, one per driving behaviour, the rider of the motorbike and the grounds
-  /// they drive on, as the games' asset files hold them, under the Resources folder C_PATH. Speeds
-  /// are in m/s, the vehicles' fronts along +z, their pivots at the bottom.
+  /// The vehicle prefabs, one per driving behaviour, the pilots of the formula cars and the
+  /// motorbikes, and the grounds they drive on, as the games' asset files hold them, under the
+  /// Resources folder C_PATH. Speeds are in m/s, the vehicles' fronts along +z, their pivots at the
+  /// bottom.
   /// </summary>
   public static class Vehicles
   {
@@ -24,7 +25,7 @@ namespace Example
 
     /// <summary>
     /// The motorbike game's motorbike, held up by a ray (CEMotoBehaviourRaycast); its rider comes
-    /// apart (C_RIDER).
+    /// apart (C_RIDER, C_FEMALE_RIDER).
     /// </summary>
     public const string C_MOTORBIKE = "Motorbike";
 
@@ -34,9 +35,13 @@ namespace Example
     public const string C_BOAT = "Boat";
 
     /// <summary>
-    /// A rider (CEPilot) with its animations, for the motorbike.
+    /// The pilots (CEPilot, with their animations): the motorbike's male and female riders, the
+    /// formula car's pilot and the one of the last formula car for sale.
     /// </summary>
     public const string C_RIDER = "Rider";
+    public const string C_FEMALE_RIDER = "FemaleRider";
+    public const string C_PILOT = "Pilot";
+    public const string C_LAST_PILOT = "LastPilot";
 
     /// <summary>
     /// Flat grounds of the road layer, 200 m wide and 2000 m long, their tops at the pivot's
@@ -50,13 +55,13 @@ namespace Example
     public const int C_START_TRIGGER_LAYER = 9;
 
     /// <summary>
-    /// The rider's animations, in CEMotoBehaviourRaycast.AnimToPlay order.
+    /// The riders' animations, in CEMotoBehaviourRaycast.AnimToPlay order.
     /// </summary>
     static readonly string[] s_riderAnimations = { "Sit", "Left", "LeftBack", "Right", "RightBack" };
 
     /// <summary>
-    /// Registers the prefabs (the vehicles driven by the player) and sets the layer collision
-    /// matrix: the start trigger meets only the vehicles' start trigger detectors.
+    /// Registers the prefabs (the vehicles driven by the player, the pilots) and sets the layer
+    /// collision matrix: the start trigger meets only the vehicles' start trigger detectors.
     /// </summary>
     public static void Register()
     {
@@ -73,7 +78,10 @@ namespace Example
         RaceExtras.SpeedFx(prefab);
         EngineHost.RegisterResource(C_PATH + name, prefab);
       }
-      EngineHost.RegisterResource(C_PATH + C_RIDER, Rider());
+      foreach (string name in new[] { C_RIDER, C_FEMALE_RIDER, C_PILOT, C_LAST_PILOT })
+      {
+        EngineHost.RegisterResource(C_PATH + name, Pilot(name));
+      }
     }
 
     /// <summary>
@@ -167,6 +175,9 @@ namespace Example
     {
       Parts parts = Body(bike, 250.0f, new Vector3(0.6f, 1.0f, 2.0f), 0.3f);
       Build.Set(bike.GetComponent<Rigidbody>(), "angularDrag", 0.0f);
+      // held up by its ray like the car: with its centre of mass higher up it pitches over in a
+      // bend
+      parts.centerOfMass.localPosition = Vector3.zero;
       Transform[] front = { Wheel(bike, "WheelF", new Vector3(0.0f, 0.35f, 0.75f)) };
       Transform[] rear = { Wheel(bike, "WheelR", new Vector3(0.0f, 0.35f, -0.75f)) };
       CEMotoBehaviourRaycast behaviour = Build.Add<CEMotoBehaviourRaycast>(bike,
@@ -184,6 +195,8 @@ namespace Example
     static void Boat(GameObject boat)
     {
       Parts parts = Body(boat, 800.0f, new Vector3(2.0f, 1.0f, 5.0f), 0.3f);
+      // floated by its ray like the car: with its centre of mass higher up it tips over in a bend
+      parts.centerOfMass.localPosition = Vector3.zero;
       GameObject wake = Build.Object("Wake", boat.transform);
       Build.Add<ParticleSystem>(wake, "playOnAwake", false);
       CEBoatBehaviour behaviour = Build.Add<CEBoatBehaviour>(boat,
@@ -196,6 +209,8 @@ namespace Example
           "lateralRotationFreq", 0.01f, "centerForce", 10.0f, "lateralBounceDecreaseCoef", 0.5f,
           "steerRotationSpeed", 20.0f, "maxSteerAngle", 10.0f, "lastLateralRotationSide", 1.0f));
       Common(behaviour, parts, new Transform[0], new Transform[0], Gears(45.0f, -0.2f, 0.3f, 0.25f, 0.2f, 0.16f, 0.13f), Brakes(5.0f, 40.0f, 1.0f));
+      // it does not drift: a drift keeps its throttle on through a braked turn, off the water
+      Build.Set(behaviour, "m_driftInfo", Drift(false, 20.0f));
       Vehicle(boat, parts);
     }
 
@@ -357,12 +372,12 @@ namespace Example
     }
 
     /// <summary>
-    /// The rider: its animator with blank clips of half a second, and the material loader of its
+    /// A pilot: its animator with blank clips of half a second, and the material loader of its
     /// model.
     /// </summary>
-    static GameObject Rider()
+    static GameObject Pilot(string pilotName)
     {
-      GameObject prefab = EngineHost.CreatePrefab(C_RIDER);
+      GameObject prefab = EngineHost.CreatePrefab(pilotName);
       Animation animation = Build.Add<Animation>(prefab);
       foreach (string name in s_riderAnimations)
       {

@@ -70,6 +70,7 @@ public class CECarBehaviour : CEIVehicleBehaviour {
 		float fDeltaTime = Time.deltaTime * Time.timeScale;
         UpdateWheelGraphics(v3RelativeVelocity, fDeltaTime);
 		UpdateGear(v3RelativeVelocity);
+		m_lastRelativeVelocity = v3RelativeVelocity;
     }
 
 	//-------------------------------------------------------------------------

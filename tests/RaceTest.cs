@@ -4,7 +4,8 @@ using Example;
 using UnityEngine;
 
 /// <summary>
-/// Level 1 of the car game, started from the home menu and driven with the tilt, as a player does.
+/// Level 1 of a game (the car game unless given), started from the home menu and driven with the
+/// tilt, as a player does.
 /// </summary>
 public abstract class RaceTest : GameTest
 {
@@ -12,9 +13,9 @@ public abstract class RaceTest : GameTest
   /// Starts the game, makes the changes given to it, chooses the input type in the options, then
   /// starts the level (1 unless given) from the level selection; returns while the countdown runs.
   /// </summary>
-  protected void StartRace(int inputType = 0, System.Action setUp = null, int level = 1)
+  protected void StartRace(int inputType = 0, System.Action setUp = null, int level = 1, string game = Game.C_DEFAULT_GAME)
   {
-    Boot();
+    Boot(game);
     if (setUp != null)
     {
       setUp();
