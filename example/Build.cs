@@ -44,6 +44,22 @@ namespace Example
     }
 
     /// <summary>
+    /// A new button, under the parent.
+    /// </summary>
+    public static UIButton Button(string name, Transform parent)
+    {
+      return Add<UIButton>(Object(name, parent));
+    }
+
+    /// <summary>
+    /// A blank clip of that length.
+    /// </summary>
+    public static AudioClip Clip(string name, float seconds)
+    {
+      return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
+    }
+
+    /// <summary>
     /// A serialized class as the engine's serializer makes it: no constructor, fields set by name.
     /// </summary>
     public static T Data<T>(params object[] fields) where T : class

@@ -22,12 +22,12 @@ namespace Example
       RegisterPreviews();
       Transform t = panel.transform;
       Build.Add<CEGaragePanel>(t.parent.gameObject,
-        "m_backButton", Button("Back", t),
-        "m_previousButton", Button("Previous", t),
-        "m_nextButton", Button("Next", t),
-        "m_buyButton", Button("Buy", t),
-        "m_selectButton", Button("Select", t),
-        "m_selectedIcon", Button("Selected", t),
+        "m_backButton", Build.Button("Back", t),
+        "m_previousButton", Build.Button("Previous", t),
+        "m_nextButton", Build.Button("Next", t),
+        "m_buyButton", Build.Button("Buy", t),
+        "m_selectButton", Build.Button("Select", t),
+        "m_selectedIcon", Build.Button("Selected", t),
         "m_nameText", Text("Name", t),
         "m_speedText", Text("Speed", t),
         "m_accelerationText", Text("Acceleration", t),
@@ -115,11 +115,6 @@ namespace Example
       Renderer model = Build.Add<MeshRenderer>(Build.Object("Model", prefab.transform));
       Build.Add<CEMaterialLoader>(prefab, "m_renderers", new[] { model });
       return prefab;
-    }
-
-    static UIButton Button(string name, Transform parent)
-    {
-      return Build.Add<UIButton>(Build.Object(name, parent));
     }
 
     static SpriteText Text(string name, Transform parent)

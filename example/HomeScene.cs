@@ -27,7 +27,7 @@ namespace Example
       }
 
       GameObject menu = Build.Object("Menu");
-      Build.Add<AudioSource>(menu, "clip", Clip("MenuMusic", 30.0f), "loop", true, "playOnAwake", false);
+      Build.Add<AudioSource>(menu, "clip", Build.Clip("MenuMusic", 30.0f), "loop", true, "playOnAwake", false);
       UIPanelManager panelManager = Build.Add<UIPanelManager>(Build.Object("Panels", menu.transform));
       Transform panels = panelManager.transform;
 
@@ -49,7 +49,7 @@ namespace Example
         "m_garagePanel", garage,
         "m_loadingPanel", loading,
         "m_moneyText", Build.Add<SpriteText>(Build.Object("Money", menu.transform)),
-        "m_buyItemButton", Button("Turbo", menu.transform),
+        "m_buyItemButton", Build.Button("Turbo", menu.transform),
         "m_loadingWheel", loadingWheel,
         "m_ratePopupPanelResourceName", C_RATE_POPUP_PATH);
     }
@@ -70,9 +70,9 @@ namespace Example
       UIPanel panel = Panel("Home", panels);
       Transform t = panel.transform;
       Build.Add<CEHomePanel>(panel.gameObject,
-        "m_playButton", Button("Play", t),
-        "m_optionsButton", Button("Options", t),
-        "m_garageButton", Button("Garage", t));
+        "m_playButton", Build.Button("Play", t),
+        "m_optionsButton", Build.Button("Options", t),
+        "m_garageButton", Build.Button("Garage", t));
       PromoScene.Create(panel);
       return panel;
     }
@@ -82,8 +82,8 @@ namespace Example
       UIPanel panel = Panel("LevelSelection", panels);
       Transform t = panel.transform;
       Build.Add<CELevelSelectionPanel>(panel.gameObject,
-        "m_backButton", Button("Back", t),
-        "m_garageButton", Button("Garage", t),
+        "m_backButton", Build.Button("Back", t),
+        "m_garageButton", Build.Button("Garage", t),
         "m_previousButton", Toggle("Previous", t, 2),
         "m_nextButton", Toggle("Next", t, 2),
         "m_levelButton", LevelButtonPrefab(),
@@ -97,7 +97,7 @@ namespace Example
       UIPanel panel = Panel("Options", panels);
       Transform t = panel.transform;
       Build.Add<CEOptionsPanel>(panel.gameObject,
-        "m_backButton", Button("Back", t),
+        "m_backButton", Build.Button("Back", t),
         "m_inputTypeButton", Toggle("InputType", t, 5),
         "m_soundButton", Toggle("Sound", t, 2),
         "m_vibrationsButton", Toggle("Vibrations", t, 2),
@@ -123,8 +123,8 @@ namespace Example
       SpriteText number = Build.Add<SpriteText>(Build.Object("Number", t));
       Build.Add<CELevelButton>(prefab,
         "m_background", Build.Add<UIStateToggleBtn>(Build.Object("Background", t), "stateCount", 3, "spriteText", number),
-        "m_lockedIcon", Button("Lock", t),
-        "m_completedIcon", Button("Completed", t),
+        "m_lockedIcon", Build.Button("Lock", t),
+        "m_completedIcon", Build.Button("Completed", t),
         "m_levelNumberText", number,
         "m_bestTimeText", Build.Add<SpriteText>(Build.Object("Time", t)),
         "m_completionLevels", new[] { Toggle("Medal1", t, 4), Toggle("Medal2", t, 4), Toggle("Medal3", t, 4) },
@@ -138,28 +138,15 @@ namespace Example
       Transform t = prefab.transform;
       Build.Add<UIPanel>(prefab);
       Build.Add<CEGameRatingManager>(prefab,
-        "m_rateButton", Button("Rate", t),
-        "m_rateLaterButton", Button("Later", t),
-        "m_noRateButton", Button("NoRate", t));
+        "m_rateButton", Build.Button("Rate", t),
+        "m_rateLaterButton", Build.Button("Later", t),
+        "m_noRateButton", Build.Button("NoRate", t));
       return prefab;
-    }
-
-    static UIButton Button(string name, Transform parent)
-    {
-      return Build.Add<UIButton>(Build.Object(name, parent));
     }
 
     static UIStateToggleBtn Toggle(string name, Transform parent, int stateCount)
     {
       return Build.Add<UIStateToggleBtn>(Build.Object(name, parent), "stateCount", stateCount);
-    }
-
-    /// <summary>
-    /// A blank clip of that length.
-    /// </summary>
-    public static AudioClip Clip(string name, float seconds)
-    {
-      return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
     }
   }
 }

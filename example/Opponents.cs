@@ -97,7 +97,7 @@ namespace Example
       }
       for (int angle = 180; angle > 0; angle -= C_NODE_ANGLE)
       {
-        Add(nodes, Arc(Track.C_STRAIGHT_END, angle), C_BEND_ALLOWED_DISTANCE);
+        Add(nodes, Track.Arc(Track.C_STRAIGHT_END, angle), C_BEND_ALLOWED_DISTANCE);
       }
       for (float z = Track.C_STRAIGHT_END; z > -Track.C_STRAIGHT_END; z -= C_NODE_STEP)
       {
@@ -105,7 +105,7 @@ namespace Example
       }
       for (int angle = 0; angle > -180; angle -= C_NODE_ANGLE)
       {
-        Add(nodes, Arc(-Track.C_STRAIGHT_END, angle), C_BEND_ALLOWED_DISTANCE);
+        Add(nodes, Track.Arc(-Track.C_STRAIGHT_END, angle), C_BEND_ALLOWED_DISTANCE);
       }
       for (float z = -Track.C_STRAIGHT_END; z < 0.0f; z += C_NODE_STEP)
       {
@@ -117,16 +117,6 @@ namespace Example
     static void Add(List<CEVehicleSimpleWaypointNode> nodes, Vector3 position, float allowedDistance)
     {
       nodes.Add(new CEVehicleSimpleWaypointNode(nodes.Count, position, allowedDistance));
-    }
-
-    /// <summary>
-    /// The point of a bend (its centre at x = C_RADIUS, z = centreZ) at that angle from +x towards
-    /// +z.
-    /// </summary>
-    static Vector3 Arc(float centreZ, int angle)
-    {
-      float radians = angle * Mathf.Deg2Rad;
-      return new Vector3(Track.C_RADIUS + Track.C_RADIUS * Mathf.Cos(radians), 0.0f, centreZ + Track.C_RADIUS * Mathf.Sin(radians));
     }
   }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -77,7 +76,7 @@ namespace Example
 
       GameObject crowd = Build.Object("Crowd");
       crowd.transform.position = new Vector3(-15.0f, 0.0f, 0.0f);
-      Build.Add<AudioSource>(crowd, "playOnAwake", false, "clip", HomeScene.Clip("Crowd", 2.0f));
+      Build.Add<AudioSource>(crowd, "playOnAwake", false, "clip", Build.Clip("Crowd", 2.0f));
       Build.Add<CEAmbientSound>(crowd);
 
       GameObject fps = Build.Object("FPS");
@@ -162,9 +161,9 @@ namespace Example
         CEGameCamera.CameraViewParameters[] views = (CEGameCamera.CameraViewParameters[])EngineHost.GetField(camera, "m_viewsParameters");
         text.Append("\ncamera: view ").Append((int)EngineHost.GetField(camera, "m_currentCameraParametersIdx") + 1).Append(" of ").Append(views.Length);
         text.Append(" following ").Append(Name(camera.GetTarget().gameObject));
-        text.Append(" at ").Append(Number((float)EngineHost.GetField(camera, "m_fLastDistance"), "F1")).Append(" m");
-        text.Append(", field of view ").Append(Number(camera.camera.fieldOfView, "F0"));
-        text.Append(", sees ").Append(Number(camera.camera.farClipPlane, "F0")).Append(" m");
+        text.Append(" at ").Append(RaceScreen.Number((float)EngineHost.GetField(camera, "m_fLastDistance"), "F1")).Append(" m");
+        text.Append(", field of view ").Append(RaceScreen.Number(camera.camera.fieldOfView, "F0"));
+        text.Append(", sees ").Append(RaceScreen.Number(camera.camera.farClipPlane, "F0")).Append(" m");
         if (RenderSettings.fog)
         {
           text.Append(", fog");
@@ -191,7 +190,7 @@ namespace Example
         text.Append("\ncoins: ").Append(coins.Length - left.Length).Append(" of ").Append(coins.Length).Append(" picked up");
         if (left.Length > 0)
         {
-          text.Append(", left at ").Append(string.Join(", ", left.Select(coin => Number(coin.transform.position.x, "F0") + " " + Number(coin.transform.position.z, "F0") + (coin.m_isVisible ? " spinning" : string.Empty))));
+          text.Append(", left at ").Append(string.Join(", ", left.Select(coin => RaceScreen.Number(coin.transform.position.x, "F0") + " " + RaceScreen.Number(coin.transform.position.z, "F0") + (coin.m_isVisible ? " spinning" : string.Empty))));
         }
       }
 
@@ -217,13 +216,13 @@ namespace Example
       {
         Material material = backdrop.renderer.sharedMaterial;
         text.Append("\nbackdrop: ").Append(material.mainTexture == null ? "blank" : material.mainTexture.name);
-        text.Append(" at ").Append(Number(material.mainTextureOffset.x, "F2")).Append(' ').Append(Number(material.mainTextureOffset.y, "F2"));
+        text.Append(" at ").Append(RaceScreen.Number(material.mainTextureOffset.x, "F2")).Append(' ').Append(RaceScreen.Number(material.mainTextureOffset.y, "F2"));
       }
 
       foreach (CustomConstraintPlane held in Object.FindObjectsOfType<CustomConstraintPlane>())
       {
         Vector3 position = held.transform.position;
-        text.Append('\n').Append(held.name.ToLowerInvariant()).Append(" at ").Append(Number(position.x, "F1")).Append(' ').Append(Number(position.y, "F1")).Append(' ').Append(Number(position.z, "F1"));
+        text.Append('\n').Append(held.name.ToLowerInvariant()).Append(" at ").Append(RaceScreen.Number(position.x, "F1")).Append(' ').Append(RaceScreen.Number(position.y, "F1")).Append(' ').Append(RaceScreen.Number(position.z, "F1"));
       }
       return text.ToString();
     }
@@ -282,11 +281,11 @@ namespace Example
         string clip = source.clip.name;
         if (source.pitch != 1.0f)
         {
-          clip += " pitch " + Number(source.pitch, "F2");
+          clip += " pitch " + RaceScreen.Number(source.pitch, "F2");
         }
         if (source.volume != 1.0f)
         {
-          clip += " volume " + Number(source.volume, "F2");
+          clip += " volume " + RaceScreen.Number(source.volume, "F2");
         }
         clips.Add(clip);
       }
@@ -301,13 +300,7 @@ namespace Example
     static string Position(IButton button)
     {
       Vector3 position = RaceScreen.ScreenPosition(button);
-      return Number(position.x, "F0") + " " + Number(position.y, "F0");
-    }
-
-    static string Number(float value, string format)
-    {
-      string text = value.ToString(format, CultureInfo.InvariantCulture);
-      return float.Parse(text, CultureInfo.InvariantCulture) == 0.0f ? text.TrimStart('-') : text;
+      return RaceScreen.Number(position.x, "F0") + " " + RaceScreen.Number(position.y, "F0");
     }
   }
 }

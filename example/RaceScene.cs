@@ -36,7 +36,7 @@ namespace Example
       Opponents.Manager(race);
       Build.Add<CESoundManager>(race,
         "m_audioSource", Build.Add<AudioSource>(race, "playOnAwake", false),
-        "m_sounds", new[] { HomeScene.Clip("MoneyGain", 0.5f), HomeScene.Clip("OpenPanel", 0.5f) });
+        "m_sounds", new[] { Build.Clip("MoneyGain", 0.5f), Build.Clip("OpenPanel", 0.5f) });
 
       // seen from above, the whole track in view, until the track manager hands its CEGameCamera
       // (RaceExtras) the player's car
@@ -224,8 +224,8 @@ namespace Example
       UIPanel pause = Panel("Pause", panels);
       Build.Add<CEPausePanel>(panels.gameObject,
         "m_panel", pause,
-        "m_resumeButton", Build.Add<UIButton>(Build.Object("Resume", pause.transform)),
-        "m_quitButton", Build.Add<UIButton>(Build.Object("Quit", pause.transform)));
+        "m_resumeButton", Build.Button("Resume", pause.transform),
+        "m_quitButton", Build.Button("Quit", pause.transform));
 
       GameObject loading = Build.Object("Loading");
       CERotatingButton loadingWheel = Build.Add<CERotatingButton>(Build.Object("LoadingWheel", loading.transform), "m_hidden", true);

@@ -142,7 +142,7 @@ namespace Example
     /// <summary>
     /// The value in that format, with no sign when it shows as zero.
     /// </summary>
-    static string Number(float value, string format)
+    public static string Number(float value, string format)
     {
       string text = value.ToString(format, CultureInfo.InvariantCulture);
       return float.Parse(text, CultureInfo.InvariantCulture) == 0.0f ? text.TrimStart('-') : text;

@@ -53,14 +53,14 @@ namespace Example
         "m_timeBetweenLines", 0.5f,
         "m_resultLines", lines,
         "m_moneyText", Build.Add<SpriteText>(Build.Object("Money", t)),
-        "m_nextButton", Button("Next", t),
-        "m_tryAgainButton", Button("TryAgain", t),
-        "m_levelsButton", Button("Levels", t),
-        "m_levelsLostButton", Button("LevelsLost", t),
-        "m_quitButton", Button("Quit", t),
-        "m_shopButton", Button("Shop", t),
+        "m_nextButton", Build.Button("Next", t),
+        "m_tryAgainButton", Build.Button("TryAgain", t),
+        "m_levelsButton", Build.Button("Levels", t),
+        "m_levelsLostButton", Build.Button("LevelsLost", t),
+        "m_quitButton", Build.Button("Quit", t),
+        "m_shopButton", Build.Button("Shop", t),
         "m_audioSource", Build.Add<AudioSource>(prefab, "playOnAwake", false),
-        "m_levelCompletionSounds", new[] { HomeScene.Clip("First", 0.5f), HomeScene.Clip("Top2", 0.5f), HomeScene.Clip("Top3", 0.5f) });
+        "m_levelCompletionSounds", new[] { Build.Clip("First", 0.5f), Build.Clip("Top2", 0.5f), Build.Clip("Top3", 0.5f) });
       return prefab;
     }
 
@@ -94,11 +94,6 @@ namespace Example
         "m_moneyText", Build.Add<SpriteText>(Build.Object("Money", line.transform)),
         "m_doneIcon", Build.Add<SpriteRoot>(Build.Object("done", line.transform)));
       return line;
-    }
-
-    static UIButton Button(string name, Transform parent)
-    {
-      return Build.Add<UIButton>(Build.Object(name, parent));
     }
 
     /// <summary>

@@ -47,8 +47,8 @@ namespace Example
       Build.Add<Analytics>(prefab);
       Build.Add<CEClickSoundManager>(prefab,
         "m_audioSource", Build.Add<AudioSource>(prefab, "playOnAwake", false),
-        "m_validClickSound", HomeScene.Clip("Click", 0.1f),
-        "m_refusedClickSound", HomeScene.Clip("Refused", 0.1f));
+        "m_validClickSound", Build.Clip("Click", 0.1f),
+        "m_refusedClickSound", Build.Clip("Refused", 0.1f));
       return prefab;
     }
 

@@ -73,7 +73,7 @@ namespace Example
     /// The point of a half circle (its centre at x = C_RADIUS, z = centreZ) at that angle from +x
     /// towards +z.
     /// </summary>
-    static Vector3 Arc(float centreZ, int angle)
+    public static Vector3 Arc(float centreZ, int angle)
     {
       float radians = angle * Mathf.Deg2Rad;
       return new Vector3(C_RADIUS + C_RADIUS * Mathf.Cos(radians), 0.0f, centreZ + C_RADIUS * Mathf.Sin(radians));

@@ -352,9 +352,9 @@ namespace Example
       CEMaterialLoader materialLoader = Build.Add<CEMaterialLoader>(vehicle, "m_renderers", new[] { parts.model });
       CEVehicleSoundFxManager sounds = Build.Add<CEVehicleSoundFxManager>(vehicle,
         "m_fxSource", Build.Add<AudioSource>(vehicle, "playOnAwake", false),
-        "m_skidSource", Build.Add<AudioSource>(vehicle, "playOnAwake", false, "clip", Clip("Skid")),
-        "m_engineSource", Build.Add<AudioSource>(vehicle, "loop", true, "clip", Clip("Engine")),
-        "m_sounds", new[] { Clip("Collision") });
+        "m_skidSource", Build.Add<AudioSource>(vehicle, "playOnAwake", false, "clip", Build.Clip("Skid", 0.1f)),
+        "m_engineSource", Build.Add<AudioSource>(vehicle, "loop", true, "clip", Build.Clip("Engine", 0.1f)),
+        "m_sounds", new[] { Build.Clip("Collision", 0.1f) });
       GameObject aspiration = Build.Object("AspirationFx", parts.renderers);
       MeshRenderer aspirationRenderer = Build.Add<MeshRenderer>(aspiration);
       aspirationRenderer.enabled = false;
@@ -364,11 +364,6 @@ namespace Example
         "m_materialLoader", materialLoader,
         "m_soundFxManager", sounds,
         "m_geometryInfo", Build.Data<GeometryInfo>("m_vehicleSize", body.size));
-    }
-
-    static AudioClip Clip(string name)
-    {
-      return AudioClip.Create(name, 4410, 1, 44100, false);
     }
 
     /// <summary>

@@ -48,7 +48,7 @@ public class CEHomePanel : Singleton<CEHomePanel>
 
   /// <summary>
   /// Called by CEMenuManager when the panel is shown: its buttons answer from now on, and its promo
-  /// carousel, if any, shows.
+  /// carousel shows.
   /// </summary>
   public void OnDisplay()
   {
@@ -56,17 +56,12 @@ public class CEHomePanel : Singleton<CEHomePanel>
     m_optionsButton.SetValueChangedDelegate(OnOptionsClick);
     m_garageButton.SetValueChangedDelegate(OnGarageClick);
 
-    // The promo carousel on the panel, in the games that have one, shows its icons.
-    CEAutopromoCarousel carousel = Singleton<CEAutopromoCarousel>.Instance;
-    if (carousel != null)
-    {
-      carousel.DisplayAutopromo();
-    }
+    Singleton<CEAutopromoCarousel>.Instance.DisplayAutopromo();
   }
 
   /// <summary>
   /// Called by CEMenuManager when the panel is hidden: its buttons stop answering, also while a
-  /// popup covers the panel, and its promo carousel, if any, hides.
+  /// popup covers the panel, and its promo carousel hides.
   /// </summary>
   public void OnHidePanel()
   {
@@ -74,11 +69,7 @@ public class CEHomePanel : Singleton<CEHomePanel>
     m_optionsButton.SetValueChangedDelegate(null);
     m_garageButton.SetValueChangedDelegate(null);
 
-    CEAutopromoCarousel carousel = Singleton<CEAutopromoCarousel>.Instance;
-    if (carousel != null)
-    {
-      carousel.OnPanelHidden();
-    }
+    Singleton<CEAutopromoCarousel>.Instance.OnPanelHidden();
   }
 
   #endregion

@@ -136,11 +136,8 @@ public class CELevelButton : FlashReadyMonoBehaviour
                 m_lockedIcon.Hide(true);
             }
 
-            // A button reused across pages may have hidden its time for a locked level.
             if (m_bestTimeText != null)
-            {
                 m_bestTimeText.Hide(false);
-            }
 
             if (!resultInfo.isLevelCompleted)
             {

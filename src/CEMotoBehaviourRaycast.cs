@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using CE.Utils;
 
 public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The skidmarks of one vehicle: chains of marks laid on the ground, the oldest given up for the
-/// newest once m_maxMarks are laid.
+/// The skidmarks of one vehicle: marks laid on the ground, the oldest given up for the newest once
+/// m_maxMarks are laid.
 /// </summary>
 public class CESkidmark : MonoBehaviour
 {
@@ -30,19 +30,9 @@ public class CESkidmark : MonoBehaviour
   private Vector3[] m_positions;
 
   /// <summary>
-  /// Ground normal under each mark.
-  /// </summary>
-  private Vector3[] m_normals;
-
-  /// <summary>
   /// Intensity of each mark, from 0 to 1.
   /// </summary>
   private float[] m_intensities;
-
-  /// <summary>
-  /// The mark each mark is joined to, -1 for the first of a chain.
-  /// </summary>
-  private int[] m_previousMarks;
 
   /// <summary>
   /// Index the next mark takes.
@@ -56,17 +46,13 @@ public class CESkidmark : MonoBehaviour
   private void Awake()
   {
     m_positions = new Vector3[m_maxMarks];
-    m_normals = new Vector3[m_maxMarks];
     m_intensities = new float[m_maxMarks];
-    m_previousMarks = new int[m_maxMarks];
   }
 
   private void OnDestroy()
   {
     m_positions = null;
-    m_normals = null;
     m_intensities = null;
-    m_previousMarks = null;
   }
 
   #endregion
@@ -74,8 +60,8 @@ public class CESkidmark : MonoBehaviour
   #region public methods
 
   /// <summary>
-  /// Adds a mark at pos on the ground of that normal, of that intensity, joined to the mark of
-  /// index lastIndex (-1 starts a new chain). Returns the new mark's index.
+  /// Adds a mark at pos on the ground of that normal, of that intensity, after the mark of index
+  /// lastIndex (-1 for the first of a trail). Returns the new mark's index.
   /// </summary>
   public int AddSkidMark(Vector3 pos, Vector3 normal, float intensity, int lastIndex)
   {
@@ -83,9 +69,7 @@ public class CESkidmark : MonoBehaviour
     m_nextMark = (m_nextMark + 1) % m_maxMarks;
 
     m_positions[index] = pos + normal * m_groundOffset;
-    m_normals[index] = normal;
     m_intensities[index] = Mathf.Clamp01(intensity);
-    m_previousMarks[index] = lastIndex;
 
     return index;
   }

@@ -64,7 +64,7 @@ public class PanelDraggingManager : MonoBehaviour
   void Update()
   {
     Camera camera = Camera.main;
-    if (m_draggingPart == null || m_panel == null || !m_panel.gameObject.activeInHierarchy || camera == null)
+    if (m_draggingPart == null || !m_panel.gameObject.activeInHierarchy)
     {
       m_fingerId = -1;
       return;
@@ -75,7 +75,7 @@ public class PanelDraggingManager : MonoBehaviour
     {
       if (m_fingerId == -1 && touch.phase == TouchPhase.Began)
       {
-        Vector3 centre = m_draggingPart.parent != null ? m_draggingPart.parent.position : Vector3.zero;
+        Vector3 centre = m_draggingPart.parent.position;
         Vector3 touchPoint = camera.ScreenToWorldPoint(new Vector3(touch.position.x, touch.position.y, depth));
         if (Mathf.Abs(touchPoint.x - centre.x) <= m_halfVisibleWidth)
         {

@@ -18,3 +18,9 @@ public static class PlaneUtils
 
   #endregion
 }
+
+// The utilities' namespace, which CEMotoBehaviourRaycast names; they stand in the global one, where
+// the other vehicle behaviours use them without it.
+namespace CE.Utils
+{
+}

@@ -85,9 +85,7 @@ public abstract class TObjectPool<T> where T : class
   /// <summary>
   /// Adds GetSize() new objects to m_availableObjects.
   /// </summary>
-  protected virtual void Fill()
-  {
-  }
+  protected abstract void Fill();
 
   #endregion
 }

@@ -22,7 +22,7 @@ public class AdsTests : RaceTest
     Run("wait 0.5");
     Assert.Equal(2, Application.loadedLevel);
     Assert.False(AdMob.IsBannerCreated);
-    Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("Exception:"));
+    AssertNoException();
   }
 
   /// <summary>

@@ -44,6 +44,23 @@ public abstract class GameTest : IDisposable
     Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("Exception:"));
   }
 
+  /// <summary>
+  /// The vehicle's speed along its forward.
+  /// </summary>
+  protected static float Speed(CEVehicle vehicle)
+  {
+    return vehicle.GetLocalVelocity().z;
+  }
+
+  /// <summary>
+  /// The vehicle's heading in degrees, clockwise from +z seen from above.
+  /// </summary>
+  protected static float Heading(CEVehicle vehicle)
+  {
+    Vector3 forward = vehicle.GetForwardDirection();
+    return Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
+  }
+
   protected static T[] Live<T>() where T : Component
   {
     return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();

@@ -10,14 +10,6 @@ using Xunit;
 public class GamesTests : RaceTest
 {
   /// <summary>
-  /// Level 1 is one lap.
-  /// </summary>
-  static void OneLap()
-  {
-    Singleton<CEGameManager>.Instance.GetLevelInfo(1).lapsToWin = 1;
-  }
-
-  /// <summary>
   /// The skin of the quality in use, in that folder of the vehicles' materials.
   /// </summary>
   static Material Skin(string folder, string name)
@@ -28,20 +20,6 @@ public class GamesTests : RaceTest
   static Material SkinOf(CEMaterialLoader materialLoader)
   {
     return materialLoader.m_renderers[0].sharedMaterial;
-  }
-
-  static float RaceTime()
-  {
-    return Time.time - (float)EngineHost.GetField(Singleton<CETrackManager>.Instance, "m_goTime");
-  }
-
-  /// <summary>
-  /// What `show` prints from the panel shown over the race.
-  /// </summary>
-  static string Panel()
-  {
-    string show = Run("show");
-    return show.Substring(show.IndexOf("\npanel ") + 1);
   }
 
   [Fact]

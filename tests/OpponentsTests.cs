@@ -11,25 +11,6 @@ using Xunit;
 /// </summary>
 public class OpponentsTests : RaceTest
 {
-  /// <summary>
-  /// An opponent that stays where it is put.
-  /// </summary>
-  class Parked : CEIVehicleController
-  {
-    public override void InitializeComponent()
-    {
-    }
-
-    public override void OnRespawn()
-    {
-    }
-  }
-
-  static CEVehicle[] Opponents()
-  {
-    return Singleton<CETrackManager>.Instance.m_vehicles.Where(vehicle => vehicle != Player()).ToArray();
-  }
-
   static CEAIVehicleController Ai(CEVehicle opponent)
   {
     return opponent.GetComponent<CEAIVehicleController>();
@@ -137,9 +118,8 @@ public class OpponentsTests : RaceTest
   {
     StartRace(0, () =>
     {
-      CEGameManager gameManager = Singleton<CEGameManager>.Instance;
-      gameManager.GetLevelInfo(1).opponents = new[] { new CEGameManager.OpponentInfo { opponentCarInfoIndex = 0 }, new CEGameManager.OpponentInfo { opponentCarInfoIndex = 1 }, new CEGameManager.OpponentInfo { opponentCarInfoIndex = 2 } };
-      EngineHost.RegisterResource(Vehicles.C_PATH + gameManager.GetAICarInfo(0).prefabName, Vehicles.Vehicle(Vehicles.C_RAYCAST_CAR, typeof(Parked)));
+      Singleton<CEGameManager>.Instance.GetLevelInfo(1).opponents = new[] { new CEGameManager.OpponentInfo { opponentCarInfoIndex = 0 }, new CEGameManager.OpponentInfo { opponentCarInfoIndex = 1 }, new CEGameManager.OpponentInfo { opponentCarInfoIndex = 2 } };
+      FirstAICarDrivenBy(typeof(Idle));
     });
 
     // the car of the pole, stopped 30 m further on, right in front of the third one
@@ -195,7 +175,7 @@ public class OpponentsTests : RaceTest
     StartRace(0, () =>
     {
       OneSlowOpponent();
-      Singleton<CEGameManager>.Instance.GetLevelInfo(1).lapsToWin = 1;
+      OneLap();
     });
     opponent = Opponents()[0];
     Run("wait 2.5");
@@ -241,11 +221,6 @@ public class OpponentsTests : RaceTest
     Run("wait 6");
     Assert.True(opponent.m_currentCheckpoint.id >= 2, "drives on");
     AssertNoException();
-  }
-
-  static CETrackManager.ResultsInfo Results()
-  {
-    return (CETrackManager.ResultsInfo)EngineHost.GetField(Singleton<CEIGameSpecificInfo>.Instance, "m_resultsInfo");
   }
 
   [Fact]

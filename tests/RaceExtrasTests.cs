@@ -10,35 +10,6 @@ using Xunit;
 /// </summary>
 public class RaceExtrasTests : RaceTest
 {
-  /// <summary>
-  /// An opponent that stays where it is put.
-  /// </summary>
-  class Idle : CEIVehicleController
-  {
-    public override void InitializeComponent()
-    {
-    }
-
-    public override void OnRespawn()
-    {
-    }
-  }
-
-  /// <summary>
-  /// Level 1 with one opponent on the pole, which never moves by itself.
-  /// </summary>
-  static void IdleOpponent()
-  {
-    CEGameManager gameManager = Singleton<CEGameManager>.Instance;
-    gameManager.GetLevelInfo(1).opponents = new[] { new CEGameManager.OpponentInfo { opponentCarInfoIndex = 0, useMaxSpeed = false } };
-    EngineHost.RegisterResource(Vehicles.C_PATH + gameManager.GetAICarInfo(0).prefabName, Vehicles.Vehicle(Vehicles.C_RAYCAST_CAR, typeof(Idle)));
-  }
-
-  static CEVehicle Opponent()
-  {
-    return Singleton<CETrackManager>.Instance.m_vehicles.First(vehicle => vehicle != Player());
-  }
-
   static T Field<T>(object target, string name)
   {
     return (T)EngineHost.GetField(target, name);
@@ -112,7 +83,7 @@ public class RaceExtrasTests : RaceTest
     StartRace(0, () =>
     {
       IdleOpponent();
-      Singleton<CEGameManager>.Instance.GetLevelInfo(1).lapsToWin = 1;
+      OneLap();
     });
     CECollectible[] coins = Field<CECollectible[]>(CECollectiblesManager.Instance, "m_collectibles");
     Assert.Equal(RaceExtras.CoinPositions(), coins.Select(coin => coin.transform.position));
@@ -126,7 +97,7 @@ public class RaceExtrasTests : RaceTest
     Assert.Equal(behind, coins[7].m_meshTransform.localRotation);
 
     // an opponent put on the first coin does not take it
-    CEVehicle opponent = Opponent();
+    CEVehicle opponent = Opponents()[0];
     Vector3 grid = opponent.GetPosition();
     opponent.transform.position = coins[0].transform.position;
     Run("wait 0.1");
@@ -160,7 +131,7 @@ public class RaceExtrasTests : RaceTest
     StartRace(0, () =>
     {
       IdleOpponent();
-      Singleton<CEGameManager>.Instance.GetLevelInfo(1).lapsToWin = 1;
+      OneLap();
     });
     CEVehicle car = Player();
     CEIVehicleBehaviour behaviour = car.GetBehaviour();
@@ -206,7 +177,7 @@ public class RaceExtrasTests : RaceTest
     Assert.True(changes >= 1 && particles > 0);
 
     // right behind a car, in its wake
-    CEVehicle opponent = Opponent();
+    CEVehicle opponent = Opponents()[0];
     Vector3 grid = opponent.GetPosition();
     opponent.transform.position = car.GetPosition() + car.GetForwardDirection() * 10.0f;
     Run("wait 0.04");

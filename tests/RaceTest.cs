@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Example;
 using UnityEngine;
 
@@ -9,6 +10,20 @@ using UnityEngine;
 /// </summary>
 public abstract class RaceTest : GameTest
 {
+  /// <summary>
+  /// An opponent that stays where it is put.
+  /// </summary>
+  protected class Idle : CEIVehicleController
+  {
+    public override void InitializeComponent()
+    {
+    }
+
+    public override void OnRespawn()
+    {
+    }
+  }
+
   /// <summary>
   /// Starts the game, makes the changes given to it, chooses the input type in the options, then
   /// starts the level (1 unless given) from the level selection; returns while the countdown runs.
@@ -42,19 +57,65 @@ public abstract class RaceTest : GameTest
     Singleton<CEGameManager>.Instance.GetLevelInfo(1).opponents = new CEGameManager.OpponentInfo[0];
   }
 
+  /// <summary>
+  /// Level 1 is one lap.
+  /// </summary>
+  protected static void OneLap()
+  {
+    Singleton<CEGameManager>.Instance.GetLevelInfo(1).lapsToWin = 1;
+  }
+
+  /// <summary>
+  /// The first AI car is the car game's car driven by that controller.
+  /// </summary>
+  protected static void FirstAICarDrivenBy(System.Type controller)
+  {
+    CEGameManager gameManager = Singleton<CEGameManager>.Instance;
+    EngineHost.RegisterResource(Vehicles.C_PATH + gameManager.GetAICarInfo(0).prefabName, Vehicles.Vehicle(Vehicles.C_RAYCAST_CAR, controller));
+  }
+
+  /// <summary>
+  /// Level 1 with one opponent on the pole, which never moves by itself.
+  /// </summary>
+  protected static void IdleOpponent()
+  {
+    Singleton<CEGameManager>.Instance.GetLevelInfo(1).opponents = new[] { new CEGameManager.OpponentInfo { opponentCarInfoIndex = 0, useMaxSpeed = false } };
+    FirstAICarDrivenBy(typeof(Idle));
+  }
+
   protected static CEVehicle Player()
   {
     return Singleton<CETrackManager>.Instance.GetPlayerCar();
   }
 
-  protected static float Speed(CEVehicle vehicle)
+  protected static CEVehicle[] Opponents()
   {
-    return vehicle.GetLocalVelocity().z;
+    return Singleton<CETrackManager>.Instance.m_vehicles.Where(vehicle => vehicle != Player()).ToArray();
   }
 
-  protected static string Tilt(float x)
+  /// <summary>
+  /// The seconds since the go.
+  /// </summary>
+  protected static float RaceTime()
   {
-    return "tilt " + x.ToString(CultureInfo.InvariantCulture);
+    return Time.time - (float)EngineHost.GetField(Singleton<CETrackManager>.Instance, "m_goTime");
+  }
+
+  /// <summary>
+  /// The player's result, as the race's end hands it to the game's track info.
+  /// </summary>
+  protected static CETrackManager.ResultsInfo Results()
+  {
+    return (CETrackManager.ResultsInfo)EngineHost.GetField(Singleton<CEIGameSpecificInfo>.Instance, "m_resultsInfo");
+  }
+
+  /// <summary>
+  /// What `show` prints from the panel shown over the race.
+  /// </summary>
+  protected static string Panel()
+  {
+    string show = Run("show");
+    return show.Substring(show.IndexOf("\npanel ") + 1);
   }
 
   /// <summary>
@@ -85,7 +146,7 @@ public abstract class RaceTest : GameTest
       float angle = Mathf.Atan2(forward.z * toTarget.x - forward.x * toTarget.z, forward.x * toTarget.x + forward.z * toTarget.z) * Mathf.Rad2Deg;
       // the steer grows with the square of the tilt past a tenth
       float steer = Mathf.Clamp(angle / 10.0f, -1.0f, 1.0f);
-      Run(Tilt(Mathf.Sign(steer) * (0.1f + Mathf.Sqrt(0.01f + 4.0f * Mathf.Abs(steer))) * 0.5f));
+      Run("tilt " + (Mathf.Sign(steer) * (0.1f + Mathf.Sqrt(0.01f + 4.0f * Mathf.Abs(steer))) * 0.5f).ToString(CultureInfo.InvariantCulture));
       Run("wait 0.1");
     }
     Run("tilt 0");

@@ -9,36 +9,6 @@ using Xunit;
 /// </summary>
 public class RaceTests : RaceTest
 {
-  /// <summary>
-  /// An opponent that stays where the grid puts it.
-  /// </summary>
-  class Idle : CEIVehicleController
-  {
-    public override void InitializeComponent()
-    {
-    }
-
-    public override void OnRespawn()
-    {
-    }
-  }
-
-  /// <summary>
-  /// Level 1 gets an opponent on the pole, which never moves.
-  /// </summary>
-  static void AddIdleOpponent()
-  {
-    CEGameManager gameManager = Singleton<CEGameManager>.Instance;
-    gameManager.GetLevelInfo(1).opponents = new[] { new CEGameManager.OpponentInfo { opponentCarInfoIndex = 0, useMaxSpeed = false } };
-    EngineHost.RegisterResource(Vehicles.C_PATH + gameManager.GetAICarInfo(0).prefabName, Vehicles.Vehicle(Vehicles.C_RAYCAST_CAR, typeof(Idle)));
-  }
-
-  static float Heading(CEVehicle vehicle)
-  {
-    Vector3 forward = vehicle.GetForwardDirection();
-    return Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
-  }
-
   [Fact]
   public void TheWorldTrackAndCarLoadOnTheGridAndNothingMovesBeforeTheCountdownEnds()
   {
@@ -162,7 +132,7 @@ public class RaceTests : RaceTest
   [Fact]
   public void LapsCountAtTheLineAfterTheLastCheckpointPlacesFollowProgressAndTheEndGetsThePlace()
   {
-    StartRace(0, AddIdleOpponent);
+    StartRace(0, IdleOpponent);
     Assert.Contains("\n  place 1: RaycastCar at -3 -10: laps 0/2, checkpoint 0, 0 km/h\n  place 2: RaycastCar (player) at 3 -16: laps 0/2, checkpoint 0, 0 km/h\n", Run("show"));
     CEVehicle car = Player();
 
@@ -182,9 +152,8 @@ public class RaceTests : RaceTest
     Run("wait 4");
     Assert.Matches(@"\n  place 1: RaycastCar \(player\) at -?\d+ -?\d+: laps 2/2, checkpoint 0, \d+ km/h, finished\n  place 2: RaycastCar at -?\d+ -?\d+: laps 0/2, ", Run("show"));
     Assert.Contains("\nhud: \n", Run("show"));
-    CETrackManager.ResultsInfo results = (CETrackManager.ResultsInfo)EngineHost.GetField(Singleton<CEIGameSpecificInfo>.Instance, "m_resultsInfo");
-    Assert.Equal(1, results.carPosition);
-    Assert.Equal(2, results.carsTotalNumber);
+    Assert.Equal(1, Results().carPosition);
+    Assert.Equal(2, Results().carsTotalNumber);
   }
 
   [Fact]

@@ -43,15 +43,14 @@ public class ResultsTests : RaceTest
   {
     StartRace(0, () =>
     {
-      CEGameManager gameManager = Singleton<CEGameManager>.Instance;
-      CEGameManager.LevelInfo levelInfo = gameManager.GetLevelInfo(level);
+      CEGameManager.LevelInfo levelInfo = Singleton<CEGameManager>.Instance.GetLevelInfo(level);
       levelInfo.lapsToWin = 1;
       levelInfo.opponents = new CEGameManager.OpponentInfo[opponentsAhead];
       for (int i = 0; i < opponentsAhead; i++)
       {
         levelInfo.opponents[i] = new CEGameManager.OpponentInfo { opponentCarInfoIndex = 0 };
       }
-      EngineHost.RegisterResource(Vehicles.C_PATH + gameManager.GetAICarInfo(0).prefabName, Vehicles.Vehicle(Vehicles.C_RAYCAST_CAR, typeof(FinishedAtTheStart)));
+      FirstAICarDrivenBy(typeof(FinishedAtTheStart));
       if (setUp != null)
       {
         setUp();
@@ -59,15 +58,6 @@ public class ResultsTests : RaceTest
     }, level);
     DriveUntil(() => Player().m_currentLap >= 1, 40.0f);
     Assert.Equal(1, Player().m_currentLap);
-  }
-
-  /// <summary>
-  /// What `show` prints from the panel shown over the race.
-  /// </summary>
-  static string Panel()
-  {
-    string show = Run("show");
-    return show.Substring(show.IndexOf("\npanel ") + 1);
   }
 
   [Fact]
@@ -105,7 +95,7 @@ public class ResultsTests : RaceTest
   public void AWinUnlocksTheNextLevelAndTheLevelSelectionShowsTheBestPlaceAndTime()
   {
     RaceToTheEnd(() => CEOptionsManager.SetDifficulty(1));
-    float raceTime = Time.time - (float)EngineHost.GetField(Singleton<CETrackManager>.Instance, "m_goTime");
+    float raceTime = RaceTime();
     int bestTime = CEGameManager.GetLevelBestTime(1);
     Assert.InRange(bestTime, (raceTime - 0.15f) * 1000.0f, raceTime * 1000.0f);
     Assert.Equal(new[] { 1, 1, -1 }, new[] { CEGameManager.GetLevelBestPositionPerDifficulty(1, 0), CEGameManager.GetLevelBestPositionPerDifficulty(1, 1), CEGameManager.GetLevelBestPositionPerDifficulty(1, 2) });

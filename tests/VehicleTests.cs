@@ -12,6 +12,11 @@ public class VehicleTests : GameTest
   const float C_TOP_SPEED = C_TOP_SPEED_KMH / 3.6f;
 
   /// <summary>
+  /// The four vehicles, one per driving behaviour.
+  /// </summary>
+  public static readonly TheoryData<string> s_vehicles = new TheoryData<string> { Vehicles.C_RAYCAST_CAR, Vehicles.C_WHEEL_COLLIDER_CAR, Vehicles.C_MOTORBIKE, Vehicles.C_BOAT };
+
+  /// <summary>
   /// Fills the vehicle's command each frame as the controllers do: what the test asks for, or a
   /// full brake once the race's end forces it.
   /// </summary>
@@ -79,22 +84,8 @@ public class VehicleTests : GameTest
     return vehicle.GetComponent<Driver>();
   }
 
-  static float Speed(CEVehicle vehicle)
-  {
-    return vehicle.GetLocalVelocity().z;
-  }
-
-  static float Heading(CEVehicle vehicle)
-  {
-    Vector3 forward = vehicle.GetForwardDirection();
-    return Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
-  }
-
   [Theory]
-  [InlineData(Vehicles.C_RAYCAST_CAR)]
-  [InlineData(Vehicles.C_WHEEL_COLLIDER_CAR)]
-  [InlineData(Vehicles.C_MOTORBIKE)]
-  [InlineData(Vehicles.C_BOAT)]
+  [MemberData(nameof(s_vehicles))]
   public void ThrottleTakesItThroughItsGearsToTopSpeedItTurnsBrakesAndReverses(string name)
   {
     Track();
@@ -160,10 +151,7 @@ public class VehicleTests : GameTest
   }
 
   [Theory]
-  [InlineData(Vehicles.C_RAYCAST_CAR)]
-  [InlineData(Vehicles.C_WHEEL_COLLIDER_CAR)]
-  [InlineData(Vehicles.C_MOTORBIKE)]
-  [InlineData(Vehicles.C_BOAT)]
+  [MemberData(nameof(s_vehicles))]
   public void ItWaitsForTheStartUnderThrottleThenRacesAndIsBrakedAtTheEnd(string name)
   {
     Track();
@@ -184,10 +172,7 @@ public class VehicleTests : GameTest
   }
 
   [Theory]
-  [InlineData(Vehicles.C_RAYCAST_CAR)]
-  [InlineData(Vehicles.C_WHEEL_COLLIDER_CAR)]
-  [InlineData(Vehicles.C_MOTORBIKE)]
-  [InlineData(Vehicles.C_BOAT)]
+  [MemberData(nameof(s_vehicles))]
   public void InTheAirForThreeSecondsItAsksForARespawnAndLandsWithItsConstraintsBack(string name)
   {
     Track();
@@ -225,10 +210,7 @@ public class VehicleTests : GameTest
   }
 
   [Theory]
-  [InlineData(Vehicles.C_RAYCAST_CAR)]
-  [InlineData(Vehicles.C_WHEEL_COLLIDER_CAR)]
-  [InlineData(Vehicles.C_MOTORBIKE)]
-  [InlineData(Vehicles.C_BOAT)]
+  [MemberData(nameof(s_vehicles))]
   public void OnTheGrassItsFieldHandicapSlowsItAnotherMaterialDoesNot(string name)
   {
     Track();

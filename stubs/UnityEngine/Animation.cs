@@ -1,6 +1,6 @@
 // Stands in for the engine's legacy animation: Animation, AnimationState, AnimationClip,
-// AnimationPlayMode, WrapMode, and the Animator type. Clips move nothing here; their states keep
-// time (advanced each frame by the scaled delta time) so playing/finished is as in the engine.
+// AnimationPlayMode, and the Animator type. Clips move nothing here; their states keep time
+// (advanced each frame by the scaled delta time) so playing/finished is as in the engine.
 using System;
 using System.Collections.Generic;
 
@@ -9,23 +9,11 @@ namespace UnityEngine
 	public enum AnimationPlayMode
 	{
 		Stop = 0,
-		Queue = 1,
-		Mix = 2,
-	}
-
-	public enum WrapMode
-	{
-		Default = 0,
-		Once = 1,
-		Loop = 2,
-		ClampForever = 8,
 	}
 
 	public sealed class AnimationClip : Object
 	{
 		private readonly List<AnimationCurve> m_curves = new List<AnimationCurve>();
-
-		public WrapMode wrapMode;
 
 		/// <summary>Adds a curve; the clip lasts until the last key of its curves.</summary>
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
@@ -54,13 +42,9 @@ namespace UnityEngine
 		[NonSerialized] internal float m_time;
 
 		public float speed = 1f;
-		public WrapMode wrapMode;
 
-		public string name { get { return m_name; } }
-		public AnimationClip clip { get { return m_clip; } }
 		public float length { get { return m_clip.length; } }
-		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-		public float time { get { return m_time; } set { m_time = value; } }
+		public bool enabled { get { return m_enabled; } }
 
 		public float normalizedTime
 		{
@@ -72,7 +56,6 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour
 	{
 		private List<AnimationState> m_states = new List<AnimationState>();
-		public WrapMode wrapMode;
 
 		public AnimationState this[string name]
 		{
@@ -92,7 +75,6 @@ namespace UnityEngine
 				m_states.Add(s);
 			}
 			s.m_clip = clip;
-			s.wrapMode = clip.wrapMode;
 		}
 
 		public bool isPlaying
@@ -104,8 +86,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool Play(string animation) { return Play(animation, AnimationPlayMode.Stop); }
-
 		/// <summary>Plays the named state from its current time, stopping the others; false when absent.</summary>
 		public bool Play(string animation, AnimationPlayMode mode)
 		{
@@ -115,15 +95,12 @@ namespace UnityEngine
 				Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
 				return false;
 			}
-			if (mode == AnimationPlayMode.Stop)
+			foreach (AnimationState s in m_states)
 			{
-				foreach (AnimationState s in m_states)
+				if (s != target && s.m_enabled)
 				{
-					if (s != target && s.m_enabled)
-					{
-						s.m_enabled = false;
-						s.m_time = 0f;
-					}
+					s.m_enabled = false;
+					s.m_time = 0f;
 				}
 			}
 			target.m_enabled = true;
@@ -139,24 +116,14 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Moves the playing states on by dt; a state that is not looping stops at its end.</summary>
+		/// <summary>Moves the playing states on by dt; a state stops at its end (its start when played backwards).</summary>
 		internal void Tick(float dt)
 		{
 			foreach (AnimationState s in m_states)
 			{
 				if (!s.m_enabled) continue;
-				float len = s.length;
 				s.m_time += dt * s.speed;
-				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
-				if (mode == WrapMode.Loop)
-				{
-					if (len > 0f) s.m_time = Mathf.Repeat(s.m_time, len);
-				}
-				else if (mode == WrapMode.ClampForever)
-				{
-					s.m_time = Mathf.Clamp(s.m_time, 0f, len);
-				}
-				else if ((s.speed >= 0f && s.m_time >= len) || (s.speed < 0f && s.m_time <= 0f))
+				if ((s.speed >= 0f && s.m_time >= s.length) || (s.speed < 0f && s.m_time <= 0f))
 				{
 					s.m_enabled = false;
 					s.m_time = 0f;

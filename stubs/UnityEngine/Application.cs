@@ -1,6 +1,6 @@
 // Stands in for the engine's UnityEngine.Application, Debug and Handheld: level loading, the data
-// folder, and the outputs a player would notice (log lines, opened URLs, quitting, vibration),
-// printed and recorded in EngineHost.Log.
+// folder, and the outputs a player would notice (log lines, opened URLs, quitting), printed and
+// recorded in EngineHost.Log.
 using System;
 using System.IO;
 
@@ -66,9 +66,7 @@ namespace UnityEngine
 			EngineHost.Output("Exception: " + exception.GetType().Name + ": " + exception.Message + Environment.NewLine + exception.StackTrace);
 		}
 
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 
 		private static string ToText(object message) { return message != null ? message.ToString() : "Null"; }
@@ -76,9 +74,10 @@ namespace UnityEngine
 
 	public static class Handheld
 	{
+		/// <summary>Shakes the device; there is none here, so the shake is logged where the player sees it.</summary>
 		public static void Vibrate()
 		{
-			EngineHost.VibrateCount++;
+			EngineHost.Output("Vibrate");
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace UnityEngine
 			return clip;
 		}
 
-		public float length { get { return m_frequency > 0 ? (float)m_samples / m_frequency : 0f; } }
+		public float length { get { return (float)m_samples / m_frequency; } }
 	}
 
 	public static class AudioListener
@@ -35,7 +35,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 
 		[NonSerialized] private bool m_playing;
@@ -47,7 +46,6 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!m_enabled || !m_gameObject.activeInHierarchy) return false;
 				if (!m_playing || m_paused || (object)clip == null) return false;
 				if (loop) return true;
 				float p = Math.Abs(pitch);
@@ -58,7 +56,7 @@ namespace UnityEngine
 		/// <summary>Plays the clip from its start (nothing on a disabled or inactive source).</summary>
 		public void Play()
 		{
-			if ((object)clip == null || !m_enabled || (object)m_gameObject == null || !m_gameObject.activeInHierarchy) return;
+			if ((object)clip == null || !m_enabled || !m_gameObject.activeInHierarchy) return;
 			m_playing = true;
 			m_paused = false;
 			m_startTime = Time.s_unscaledTime;
@@ -72,8 +70,7 @@ namespace UnityEngine
 
 		public void Pause()
 		{
-			if (!m_playing || m_paused) return;
-			m_paused = true;
+			if (m_playing) m_paused = true;
 		}
 
 		internal override void OnEngineEnable()

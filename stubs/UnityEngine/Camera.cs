@@ -11,9 +11,6 @@ namespace UnityEngine
 		public float farClipPlane = 1000f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		private float m_aspect = -1f;
-
-		public Camera() { }
 
 		/// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
 		public static Camera main
@@ -26,12 +23,8 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Width over height of the screen unless set.</summary>
-		public float aspect
-		{
-			get { return m_aspect > 0f ? m_aspect : (float)Screen.width / Math.Max(1, Screen.height); }
-			set { m_aspect = value; }
-		}
+		/// <summary>Width over height of the screen.</summary>
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
@@ -48,7 +41,6 @@ namespace UnityEngine
 			Transform t = transform;
 			Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
 			float hh = HalfHeight(local.z);
-			if (hh == 0f) return new Vector3(0.5f, 0.5f, local.z);
 			float hw = hh * aspect;
 			return new Vector3(local.x / hw * 0.5f + 0.5f, local.y / hh * 0.5f + 0.5f, local.z);
 		}
@@ -80,20 +72,6 @@ namespace UnityEngine
 		public Vector3 ViewportToScreenPoint(Vector3 position)
 		{
 			return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
-		}
-
-		/// <summary>The ray from the near plane through the viewport point.</summary>
-		public Ray ViewportPointToRay(Vector3 position)
-		{
-			Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-			if (orthographic) return new Ray(near, transform.forward);
-			Vector3 far = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f));
-			return new Ray(near, far - near);
-		}
-
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			return ViewportPointToRay(ScreenToViewportPoint(position));
 		}
 
 		/// <summary>Whether a world point is inside the view frustum.</summary>

@@ -1,6 +1,6 @@
 // Stands in for the engine's Object.Instantiate: clones a GameObject hierarchy as the engine's
 // serializer would (serialized fields copied, arrays/lists/[Serializable] classes deep-copied,
-// references into the cloned hierarchy pointed at the clones), or copies an asset.
+// references into the cloned hierarchy pointed at the clones).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,17 +14,12 @@ namespace UnityEngine
 {
 	internal static class Cloner
 	{
-		private const int MaxDepth = 10;
 		private static readonly Assembly s_engine = typeof(Object).Assembly;
 		private static readonly Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
 
 		internal static Object Instantiate(Object original, bool placed, Vector3 position, Quaternion rotation)
 		{
-			if ((object)original == null || original.m_destroyed)
-				throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject source = original as GameObject;
-			if ((object)source == null && original is Component) source = ((Component)original).m_gameObject;
-			if ((object)source == null) return CloneAsset(original);
+			GameObject source = (GameObject)original;
 
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
@@ -34,11 +29,10 @@ namespace UnityEngine
 				GameObject root = CloneTree(source, null, map, pairs);
 				root.m_name = source.m_name + "(Clone)";
 				Transform rt = root.m_transform;
-				rt.m_localScale = source.m_transform.m_localScale;
 				rt.m_localPosition = placed ? position : source.m_transform.position;
 				rt.m_localRotation = placed ? rotation : source.m_transform.rotation;
 				foreach (KeyValuePair<Component, Component> pair in pairs)
-					CopyFields(pair.Key, pair.Value, map, 0);
+					CopyFields(pair.Key, pair.Value, map);
 			}
 			finally
 			{
@@ -77,51 +71,36 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>A copy of an asset (material, texture...): same type, its fields copied.</summary>
-		private static Object CloneAsset(Object original)
-		{
-			Object copy = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
-			for (Type t = original.GetType(); t != null && t != typeof(Object); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					f.SetValue(copy, CloneValue(f.GetValue(original), null, 0));
-			copy.m_instanceId = Object.NewInstanceId();
-			copy.m_objectName = original.m_objectName + "(Clone)";
-			return copy;
-		}
-
 		/// <summary>Copies the serialized fields of src (up to Component) onto dst.</summary>
-		private static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
+		private static void CopyFields(object src, object dst, Dictionary<object, object> map)
 		{
 			foreach (FieldInfo f in SerializedFields(src.GetType()))
-				f.SetValue(dst, CloneValue(f.GetValue(src), map, depth));
+				f.SetValue(dst, CloneValue(f.GetValue(src), map));
 		}
 
 		private static FieldInfo[] SerializedFields(Type type)
 		{
-			lock (s_fields)
+			FieldInfo[] fields;
+			if (s_fields.TryGetValue(type, out fields)) return fields;
+			List<FieldInfo> list = new List<FieldInfo>();
+			for (Type t = type; t != typeof(Component) && t != typeof(object); t = t.BaseType)
 			{
-				FieldInfo[] fields;
-				if (s_fields.TryGetValue(type, out fields)) return fields;
-				List<FieldInfo> list = new List<FieldInfo>();
-				for (Type t = type; t != null && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+				bool engine = t.Assembly == s_engine;
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					bool engine = t.Assembly == s_engine;
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
+					if (engine)
 					{
-						if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
-						if (engine)
-						{
-							list.Add(f);
-							continue;
-						}
-						if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-						if (IsSerializable(f.FieldType)) list.Add(f);
+						list.Add(f);
+						continue;
 					}
+					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+					if (IsSerializable(f.FieldType)) list.Add(f);
 				}
-				fields = list.ToArray();
-				s_fields[type] = fields;
-				return fields;
 			}
+			fields = list.ToArray();
+			s_fields[type] = fields;
+			return fields;
 		}
 
 		/// <summary>Whether the engine's serializer keeps a field of this type.</summary>
@@ -141,30 +120,28 @@ namespace UnityEngine
 			return type.IsClass && !type.IsAbstract && (type.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(type);
 		}
 
-		private static object CloneValue(object value, Dictionary<object, object> map, int depth)
+		private static object CloneValue(object value, Dictionary<object, object> map)
 		{
 			if (value == null) return null;
 			Object obj = value as Object;
 			if ((object)obj != null)
 			{
 				object mapped;
-				return map != null && map.TryGetValue(obj, out mapped) ? mapped : obj;
+				return map.TryGetValue(obj, out mapped) ? mapped : obj;
 			}
 			Type type = value.GetType();
 			if (type.IsValueType || type == typeof(string)) return value;
-			if (depth >= MaxDepth) return null;
 			Array array = value as Array;
 			if (array != null)
 			{
-				if (array.Rank != 1) return array.Clone();
 				Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
-				for (int i = 0; i < array.Length; i++) copy.SetValue(CloneValue(array.GetValue(i), map, depth + 1), i);
+				for (int i = 0; i < array.Length; i++) copy.SetValue(CloneValue(array.GetValue(i), map), i);
 				return copy;
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList list = (IList)Activator.CreateInstance(type);
-				foreach (object item in (IList)value) list.Add(CloneValue(item, map, depth + 1));
+				foreach (object item in (IList)value) list.Add(CloneValue(item, map));
 				return list;
 			}
 			if ((type.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(type))
@@ -172,7 +149,7 @@ namespace UnityEngine
 				object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 					? Activator.CreateInstance(type, true)
 					: RuntimeHelpers.GetUninitializedObject(type);
-				CopyFields(value, copy, map, depth + 1);
+				CopyFields(value, copy, map);
 				return copy;
 			}
 			return value;

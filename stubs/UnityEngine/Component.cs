@@ -15,26 +15,17 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return (object)m_gameObject != null ? m_gameObject.m_transform : null; } }
 
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
-		public bool CompareTag(string tag) { return m_gameObject.CompareTag(tag); }
-
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }
 		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
-		public Component GetComponentInChildren(Type type) { return m_gameObject.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 
-		/// <summary>Whether the component counts as enabled for the OnEnable/OnDisable cycle.</summary>
+		/// <summary>Whether the component counts as enabled for the enable/disable cycle.</summary>
 		internal virtual bool EngineEnabled { get { return true; } }
 
 		/// <summary>What an engine component does when it becomes enabled on an active object.</summary>
@@ -58,8 +49,6 @@ namespace UnityEngine
 				EngineHost.OnBehaviourEnabledChanged(this);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return m_enabledSent && !m_destroyed; } }
 
 		internal override bool EngineEnabled { get { return m_enabled; } }
 	}

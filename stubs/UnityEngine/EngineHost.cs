@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal enum PhysicsMessage
 		{
 			TriggerEnter,
-			TriggerExit,
 			CollisionEnter,
 			CollisionExit,
 		}
@@ -41,12 +40,7 @@ namespace UnityEngine
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool QuitRequested;
 
-		/// <summary>How many times Handheld.Vibrate was called.</summary>
-		public static int VibrateCount;
-
-		/// <summary>The unscaled duration of one frame (0.02 s).</summary>
-		public static float FrameTime { get { return (float)FrameSeconds; } }
-
+		// the unscaled duration of one frame
 		private const double FrameSeconds = 0.02;
 
 		#region Setup
@@ -75,12 +69,9 @@ namespace UnityEngine
 			Resources.s_assets.Clear();
 			Time.Reset();
 			Input.Reset();
-			Screen.s_width = 800;
-			Screen.s_height = 480;
 			Application.s_loadedLevel = 0;
 			Log = new List<string>();
 			QuitRequested = false;
-			VibrateCount = 0;
 			Random.Reseed();
 			AudioListener.volume = 1f;
 			RenderSettings.Reset();
@@ -139,8 +130,7 @@ namespace UnityEngine
 		/// <summary>Sets a field by name as the engine's serializer does: any access level, searched up the base chain.</summary>
 		public static void SetField(object target, string fieldName, object value)
 		{
-			FieldInfo f = FindField(target, fieldName);
-			f.SetValue(target, Convert(value, f.FieldType));
+			FindField(target, fieldName).SetValue(target, value);
 		}
 
 		public static object GetField(object target, string fieldName)
@@ -157,30 +147,6 @@ namespace UnityEngine
 				if (f != null) return f;
 			}
 			throw new MissingFieldException(target.GetType().FullName, fieldName);
-		}
-
-		// converts plain values (numbers, enums, arrays and lists of them) to the field's type
-		private static object Convert(object value, Type type)
-		{
-			if (value == null || type.IsInstanceOfType(value)) return value;
-			if (type.IsEnum) return value is string s ? Enum.Parse(type, s) : Enum.ToObject(type, value);
-			if (type.IsArray && value is System.Collections.IEnumerable items)
-			{
-				List<object> list = new List<object>();
-				foreach (object o in items) list.Add(Convert(o, type.GetElementType()));
-				Array arr = Array.CreateInstance(type.GetElementType(), list.Count);
-				for (int i = 0; i < list.Count; i++) arr.SetValue(list[i], i);
-				return arr;
-			}
-			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && value is System.Collections.IEnumerable seq)
-			{
-				System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(type);
-				foreach (object o in seq) list.Add(Convert(o, type.GetGenericArguments()[0]));
-				return list;
-			}
-			if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
-				return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
-			return value;
 		}
 
 		#endregion
@@ -201,7 +167,7 @@ namespace UnityEngine
 			Input.BeginFrame();
 			RunStarts();
 
-			double fixedStep = Time.s_fixedDeltaTime;
+			double fixedStep = Time.FixedDeltaTime;
 			while (Time.s_fixedTime + fixedStep <= Time.s_time + 1E-7)
 			{
 				Time.s_fixedTime += fixedStep;
@@ -254,7 +220,7 @@ namespace UnityEngine
 					Message start = mb.m_info.Start;
 					if (start == null) continue;
 					object result = start.Invoke(mb, null);
-					if (start.m_returnsEnumerator && result is System.Collections.IEnumerator routine && !mb.m_destroyed)
+					if (result is System.Collections.IEnumerator routine && !mb.m_destroyed)
 						mb.StartCoroutine(routine);
 				}
 			}
@@ -421,12 +387,6 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
 		public static void SetAcceleration(Vector3 acceleration) { Input.SetAcceleration(acceleration); }
 
-		public static void SetScreenSize(int width, int height)
-		{
-			Screen.s_width = width;
-			Screen.s_height = height;
-		}
-
 		/// <summary>The live root objects of the scene (kept ones included), in creation order.</summary>
 		public static IEnumerable<GameObject> SceneRoots
 		{
@@ -455,12 +415,8 @@ namespace UnityEngine
 
 		internal static IEnumerable<GameObject> LiveGameObjects()
 		{
-			int count = s_gameObjects.Count;
-			for (int i = 0; i < count && i < s_gameObjects.Count; i++)
-			{
-				GameObject go = s_gameObjects[i];
+			foreach (GameObject go in s_gameObjects)
 				if (!go.m_destroyed && !go.m_isAsset) yield return go;
-			}
 		}
 
 		internal static IEnumerable<Camera> LiveCameras()
@@ -573,12 +529,7 @@ namespace UnityEngine
 		{
 			if (!c.m_enabledSent) return;
 			c.m_enabledSent = false;
-			MonoBehaviour mb = c as MonoBehaviour;
-			if ((object)mb != null)
-			{
-				if (mb.m_info.OnDisable != null) mb.m_info.OnDisable.Invoke(mb, null);
-			}
-			else c.OnEngineDisable();
+			c.OnEngineDisable();
 		}
 
 		internal static void OnBehaviourEnabledChanged(Behaviour b)
@@ -591,7 +542,7 @@ namespace UnityEngine
 			else Disable(b);
 		}
 
-		/// <summary>go's activeInHierarchy changed: Awake/OnEnable or OnDisable down its active subtree.</summary>
+		/// <summary>go's activeInHierarchy changed: Awake/OnEnable or disable down its active subtree.</summary>
 		internal static void OnActiveChanged(GameObject go, bool active)
 		{
 			if (go.m_isAsset) return;
@@ -627,12 +578,12 @@ namespace UnityEngine
 			s_destroyQueue.Add(new KeyValuePair<Object, double>(obj, delay > 0f ? Time.s_time + delay : double.NegativeInfinity));
 		}
 
-		/// <summary>Destroys now: OnDisable then OnDestroy for the scripts, then the object counts as null.</summary>
-		internal static void DestroyNow(Object obj, bool allowDestroyingAssets = false)
+		/// <summary>Destroys now: disables, then OnDestroy for the scripts, then the object counts as null.</summary>
+		internal static void DestroyNow(Object obj)
 		{
 			if ((object)obj == null || obj.m_destroyed || obj.m_destroying) return;
 			GameObject owner = obj is Component comp ? comp.m_gameObject : obj as GameObject;
-			if ((object)owner != null && owner.m_isAsset && !allowDestroyingAssets)
+			if ((object)owner != null && owner.m_isAsset)
 			{
 				Debug.LogError("Destroying assets is not permitted to avoid data loss.");
 				return;
@@ -653,19 +604,10 @@ namespace UnityEngine
 				g.m_destroying = true;
 				foreach (Component c in g.m_components) c.m_destroying = true;
 			}
-			if (!go.m_isAsset)
-			{
-				foreach (GameObject g in all)
-					foreach (Component c in g.m_components.ToArray()) Disable(c);
-				foreach (GameObject g in all)
-				{
-					foreach (Component c in g.m_components.ToArray())
-					{
-						MonoBehaviour mb = c as MonoBehaviour;
-						if ((object)mb != null && mb.m_awoken && mb.m_info.OnDestroy != null) mb.m_info.OnDestroy.Invoke(mb, null);
-					}
-				}
-			}
+			foreach (GameObject g in all)
+				foreach (Component c in g.m_components.ToArray()) Disable(c);
+			foreach (GameObject g in all)
+				foreach (Component c in g.m_components.ToArray()) SendOnDestroy(c);
 			Transform parent = go.m_transform.m_parent;
 			if ((object)parent != null) parent.m_children.Remove(go.m_transform);
 			foreach (GameObject g in all)
@@ -688,15 +630,17 @@ namespace UnityEngine
 		private static void DestroyComponent(Component c)
 		{
 			c.m_destroying = true;
-			if (!c.m_gameObject.m_isAsset)
-			{
-				Disable(c);
-				MonoBehaviour mb = c as MonoBehaviour;
-				if ((object)mb != null && mb.m_awoken && mb.m_info.OnDestroy != null) mb.m_info.OnDestroy.Invoke(mb, null);
-			}
+			Disable(c);
+			SendOnDestroy(c);
 			c.m_gameObject.m_components.Remove(c);
 			c.m_destroyed = true;
 			if (c is MonoBehaviour script) script.StopAllCoroutines();
+		}
+
+		private static void SendOnDestroy(Component c)
+		{
+			MonoBehaviour mb = c as MonoBehaviour;
+			if ((object)mb != null && mb.m_awoken && mb.m_info.OnDestroy != null) mb.m_info.OnDestroy.Invoke(mb, null);
 		}
 
 		/// <summary>Sends a trigger/collision message to the scripts of an active object (the physics step's dispatch).</summary>
@@ -711,7 +655,6 @@ namespace UnityEngine
 				switch (kind)
 				{
 					case PhysicsMessage.TriggerEnter: m = mb.m_info.OnTriggerEnter; break;
-					case PhysicsMessage.TriggerExit: m = mb.m_info.OnTriggerExit; break;
 					case PhysicsMessage.CollisionEnter: m = mb.m_info.OnCollisionEnter; break;
 					default: m = mb.m_info.OnCollisionExit; break;
 				}

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public sealed class GameObject : Object
 	{
-		[NonSerialized] internal string m_name = "New Game Object";
+		[NonSerialized] internal string m_name;
 		[NonSerialized] internal string m_tag = "Untagged";
 		[NonSerialized] internal int m_layer;
 		[NonSerialized] internal bool m_activeSelf = true;
@@ -15,8 +15,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_dontDestroyOnLoad;
 		[NonSerialized] internal Transform m_transform;
 		[NonSerialized] internal readonly List<Component> m_components = new List<Component>();
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name)
 		{
@@ -27,17 +25,10 @@ namespace UnityEngine
 			EngineHost.RegisterGameObject(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		public Transform transform { get { return m_transform; } }
-		public GameObject gameObject { get { return this; } }
 
 		public int layer { get { return m_layer; } set { m_layer = value; } }
 		public string tag { get { return m_tag; } set { m_tag = value ?? "Untagged"; } }
-		public bool CompareTag(string tag) { return m_tag == tag; }
 
 		public bool activeSelf { get { return m_activeSelf; } }
 
@@ -69,8 +60,6 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
-			if (componentType == typeof(Transform) || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
-				throw new ArgumentException("Cannot add a component of type " + componentType + " to " + m_name);
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			EngineHost.AttachComponent(this, c);
 			return c;
@@ -83,26 +72,11 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponent(Type type)
-		{
-			for (int i = 0; i < m_components.Count; i++)
-				if (type.IsInstanceOfType(m_components[i])) return m_components[i];
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> result = new List<T>();
 			for (int i = 0; i < m_components.Count; i++)
 				if (m_components[i] is T t) result.Add(t);
-			return result.ToArray();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> result = new List<Component>();
-			for (int i = 0; i < m_components.Count; i++)
-				if (type.IsInstanceOfType(m_components[i])) result.Add(m_components[i]);
 			return result.ToArray();
 		}
 
@@ -112,14 +86,6 @@ namespace UnityEngine
 			List<T> result = new List<T>();
 			CollectInChildren(this, false, result, true);
 			return result.Count > 0 ? result[0] : default(T);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			List<Component> result = new List<Component>();
-			CollectInChildren(this, false, result, true);
-			foreach (Component c in result) if (type.IsInstanceOfType(c)) return c;
-			return null;
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -159,31 +125,15 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 
 		#endregion
 
 		#region Find
 
-		/// <summary>The first active scene object with that name (or "a/b" path from a root).</summary>
+		/// <summary>The first active scene object with that name.</summary>
 		public static GameObject Find(string name)
 		{
-			if (name == null) return null;
-			if (name.IndexOf('/') >= 0)
-			{
-				string path = name.TrimStart('/');
-				int slash = path.IndexOf('/');
-				string rootName = slash >= 0 ? path.Substring(0, slash) : path;
-				foreach (GameObject root in EngineHost.SceneRoots)
-				{
-					if (root.m_name != rootName || !root.m_activeSelf) continue;
-					Transform found = slash >= 0 ? root.m_transform.Find(path.Substring(slash + 1)) : root.m_transform;
-					if ((object)found != null && found.m_gameObject.activeInHierarchy) return found.m_gameObject;
-				}
-				return null;
-			}
 			foreach (GameObject go in EngineHost.LiveGameObjects())
 				if (go.m_name == name && go.activeInHierarchy) return go;
 			return null;
@@ -195,7 +145,6 @@ namespace UnityEngine
 				if (go.m_tag == tag && go.activeInHierarchy) return go;
 			return null;
 		}
-
 
 		#endregion
 	}

@@ -16,16 +16,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Return = 13,
 		Escape = 27,
-		Space = 32,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276,
-		Menu = 319,
 	}
 
 	public struct Touch
@@ -71,10 +62,8 @@ namespace UnityEngine
 		private static Touch[] s_touches = new Touch[0];
 		private static readonly HashSet<KeyCode> s_hostHeld = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> s_pressEvents = new HashSet<KeyCode>();
-		private static readonly HashSet<KeyCode> s_releaseEvents = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
-		private static readonly HashSet<KeyCode> s_up = new HashSet<KeyCode>();
 		private static Vector3 s_acceleration = new Vector3(0f, 0f, -1f);
 
 		internal static void Reset()
@@ -83,10 +72,8 @@ namespace UnityEngine
 			s_touches = new Touch[0];
 			s_hostHeld.Clear();
 			s_pressEvents.Clear();
-			s_releaseEvents.Clear();
 			s_held.Clear();
 			s_down.Clear();
-			s_up.Clear();
 			s_acceleration = new Vector3(0f, 0f, -1f);
 		}
 
@@ -113,10 +100,7 @@ namespace UnityEngine
 			{
 				if (s_hostHeld.Add(key)) s_pressEvents.Add(key);
 			}
-			else if (s_hostHeld.Remove(key))
-			{
-				s_releaseEvents.Add(key);
-			}
+			else s_hostHeld.Remove(key);
 		}
 
 		internal static void SetAcceleration(Vector3 acceleration) { s_acceleration = acceleration; }
@@ -158,40 +142,26 @@ namespace UnityEngine
 			foreach (Finger f in gone) s_fingers.Remove(f);
 			s_touches = touches.ToArray();
 
+			// a key pressed and released between two frames is down (and held) for this frame
 			s_down.Clear();
-			s_up.Clear();
-			// a key pressed and released between two frames is down this frame and up the next
-			HashSet<KeyCode> carry = new HashSet<KeyCode>();
 			foreach (KeyCode k in s_pressEvents) s_down.Add(k);
-			foreach (KeyCode k in s_releaseEvents)
-			{
-				if (s_down.Contains(k)) carry.Add(k);
-				else s_up.Add(k);
-			}
 			s_held.Clear();
 			foreach (KeyCode k in s_hostHeld) s_held.Add(k);
 			foreach (KeyCode k in s_down) s_held.Add(k);
 			s_pressEvents.Clear();
-			s_releaseEvents.Clear();
-			foreach (KeyCode k in carry) s_releaseEvents.Add(k);
 		}
 
 		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
-		public static int touchCount { get { return s_touches.Length; } }
-		public static Touch GetTouch(int index) { return s_touches[index]; }
 		public static Vector3 acceleration { get { return s_acceleration; } }
 
 		public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
 	}
 
+	/// <summary>The 800 x 480 screen of the device played on.</summary>
 	public static class Screen
 	{
-		internal static int s_width = 800;
-		internal static int s_height = 480;
-
-		public static int width { get { return s_width; } }
-		public static int height { get { return s_height; } }
+		public static int width { get { return 800; } }
+		public static int height { get { return 480; } }
 	}
 }

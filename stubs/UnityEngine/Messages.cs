@@ -11,13 +11,11 @@ namespace UnityEngine
 	{
 		private readonly MethodInvoker m_invoker;
 		private readonly bool m_takesArgument;
-		internal readonly bool m_returnsEnumerator;
 
 		internal Message(MethodInfo method)
 		{
 			m_invoker = MethodInvoker.Create(method);
 			m_takesArgument = method.GetParameters().Length == 1;
-			m_returnsEnumerator = typeof(System.Collections.IEnumerator).IsAssignableFrom(method.ReturnType);
 		}
 
 		/// <summary>Calls the message; an exception is logged as the engine does, and the frame goes on.</summary>
@@ -26,10 +24,6 @@ namespace UnityEngine
 			try
 			{
 				return m_takesArgument ? m_invoker.Invoke(target, argument) : m_invoker.Invoke(target);
-			}
-			catch (TargetInvocationException e)
-			{
-				Debug.LogException(e.InnerException ?? e);
 			}
 			catch (Exception e)
 			{
@@ -44,15 +38,14 @@ namespace UnityEngine
 	{
 		private static readonly Dictionary<Type, ScriptInfo> s_cache = new Dictionary<Type, ScriptInfo>();
 
-		internal readonly Message Awake, OnEnable, OnDisable, Start, Update, LateUpdate, FixedUpdate, OnDestroy;
-		internal readonly Message OnLevelWasLoaded, OnTriggerEnter, OnTriggerExit, OnCollisionEnter, OnCollisionExit;
+		internal readonly Message Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDestroy;
+		internal readonly Message OnLevelWasLoaded, OnTriggerEnter, OnCollisionEnter, OnCollisionExit;
 		internal readonly Message OnBecameVisible, OnBecameInvisible;
 
 		private ScriptInfo(Type type)
 		{
 			Awake = Find(type, "Awake", null);
 			OnEnable = Find(type, "OnEnable", null);
-			OnDisable = Find(type, "OnDisable", null);
 			Start = Find(type, "Start", null);
 			Update = Find(type, "Update", null);
 			LateUpdate = Find(type, "LateUpdate", null);
@@ -60,7 +53,6 @@ namespace UnityEngine
 			OnDestroy = Find(type, "OnDestroy", null);
 			OnLevelWasLoaded = Find(type, "OnLevelWasLoaded", typeof(int));
 			OnTriggerEnter = Find(type, "OnTriggerEnter", typeof(Collider));
-			OnTriggerExit = Find(type, "OnTriggerExit", typeof(Collider));
 			OnCollisionEnter = Find(type, "OnCollisionEnter", typeof(Collision));
 			OnCollisionExit = Find(type, "OnCollisionExit", typeof(Collision));
 			OnBecameVisible = Find(type, "OnBecameVisible", null);
@@ -69,16 +61,13 @@ namespace UnityEngine
 
 		internal static ScriptInfo Get(Type type)
 		{
-			lock (s_cache)
+			ScriptInfo info;
+			if (!s_cache.TryGetValue(type, out info))
 			{
-				ScriptInfo info;
-				if (!s_cache.TryGetValue(type, out info))
-				{
-					info = new ScriptInfo(type);
-					s_cache[type] = info;
-				}
-				return info;
+				info = new ScriptInfo(type);
+				s_cache[type] = info;
 			}
+			return info;
 		}
 
 		/// <summary>The named method declared lowest in the type chain (above MonoBehaviour), taking
@@ -86,12 +75,12 @@ namespace UnityEngine
 		private static Message Find(Type type, string name, Type argument)
 		{
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
 			{
 				MethodInfo withArg = null, without = null;
 				foreach (MethodInfo m in t.GetMethods(flags))
 				{
-					if (m.Name != name || m.IsGenericMethodDefinition || m.IsAbstract) continue;
+					if (m.Name != name) continue;
 					ParameterInfo[] ps = m.GetParameters();
 					if (ps.Length == 0) without = m;
 					else if (ps.Length == 1 && argument != null && ps[0].ParameterType.IsAssignableFrom(argument)) withArg = m;

@@ -17,10 +17,8 @@ namespace UnityEngine
 
 		public Object()
 		{
-			m_instanceId = NewInstanceId();
+			m_instanceId = ++s_nextInstanceId;
 		}
-
-		internal static int NewInstanceId() { return System.Threading.Interlocked.Increment(ref s_nextInstanceId); }
 
 		public string name
 		{
@@ -30,7 +28,7 @@ namespace UnityEngine
 				if ((object)g != null) return g.m_name;
 				Component c = this as Component;
 				if ((object)c != null && (object)c.m_gameObject != null) return c.m_gameObject.m_name;
-				return m_objectName;
+				return m_name;
 			}
 			set
 			{
@@ -38,11 +36,9 @@ namespace UnityEngine
 				Component c = this as Component;
 				if ((object)g != null) g.m_name = value ?? "";
 				else if ((object)c != null && (object)c.m_gameObject != null) c.m_gameObject.m_name = value ?? "";
-				else m_objectName = value;
+				else m_name = value ?? "";
 			}
 		}
-
-		internal string m_objectName { get { return m_name; } set { m_name = value ?? ""; } }
 
 		public int GetInstanceID() { return m_instanceId; }
 
@@ -73,7 +69,7 @@ namespace UnityEngine
 
 		#region Instantiate / Destroy
 
-		/// <summary>Clones the object (a GameObject with its hierarchy, the GameObject of a component, or an asset copy).</summary>
+		/// <summary>Clones a GameObject with its hierarchy.</summary>
 		public static Object Instantiate(Object original)
 		{
 			return Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
@@ -93,27 +89,18 @@ namespace UnityEngine
 		/// <summary>Destroys the object after t seconds of scaled time (at the end of that frame).</summary>
 		public static void Destroy(Object obj, float t)
 		{
-			if ((object)obj == null || obj.m_destroyed) return;
 			EngineHost.QueueDestroy(obj, t);
 		}
 
 		public static void DestroyImmediate(Object obj)
 		{
-			EngineHost.DestroyNow(obj, false);
+			EngineHost.DestroyNow(obj);
 		}
 
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			EngineHost.DestroyNow(obj, allowDestroyingAssets);
-		}
-
-		/// <summary>Keeps the root object of obj (and its hierarchy) through level loads.</summary>
+		/// <summary>Keeps the root object of the GameObject (and its hierarchy) through level loads.</summary>
 		public static void DontDestroyOnLoad(Object target)
 		{
-			GameObject go = target as GameObject;
-			if ((object)go == null && target is Component) go = ((Component)target).m_gameObject;
-			if ((object)go == null || go.m_destroyed) return;
-			go.transform.root.gameObject.m_dontDestroyOnLoad = true;
+			((GameObject)target).transform.root.gameObject.m_dontDestroyOnLoad = true;
 		}
 
 		#endregion
@@ -142,11 +129,6 @@ namespace UnityEngine
 			List<Object> result = new List<Object>();
 			EngineHost.CollectSceneObjects(type, result, true);
 			return result.Count > 0 ? result[0] : null;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return (T)FindObjectOfType(typeof(T));
 		}
 
 		#endregion

@@ -16,45 +16,39 @@ namespace UnityEngine
 		public int maxParticles = 1000;
 
 		[NonSerialized] private bool m_playing;
-		[NonSerialized] private bool m_paused;
 		[NonSerialized] private double m_startTime;
 
 		public bool isPlaying
 		{
 			get
 			{
-				if (!m_playing || m_paused || !m_gameObject.activeInHierarchy) return false;
+				if (!m_playing || !m_gameObject.activeInHierarchy) return false;
 				return loop || Time.s_time - m_startTime < duration + startLifetime;
 			}
 		}
 
 		public void Play() { Play(true); }
 
+		/// <summary>Starts emitting, unless it already is.</summary>
 		public void Play(bool withChildren)
 		{
-			if (!m_playing || m_paused || !isPlaying)
+			if (!isPlaying)
 			{
-				if (!m_paused) m_startTime = Time.s_time;
+				m_startTime = Time.s_time;
 				m_playing = true;
-				m_paused = false;
 			}
 			if (withChildren) ForChildren(p => p.Play(false));
 		}
 
-		public void Stop() { Stop(true); }
-
-		public void Stop(bool withChildren)
+		public void Stop()
 		{
 			m_playing = false;
-			m_paused = false;
-			if (withChildren) ForChildren(p => p.Stop(false));
+			ForChildren(p => p.m_playing = false);
 		}
 
-		public void Clear() { Clear(true); }
-
-		public void Clear(bool withChildren)
+		/// <summary>Removes the particles alive; there are none here.</summary>
+		public void Clear()
 		{
-			if (withChildren) ForChildren(p => p.Clear(false));
 		}
 
 		private void ForChildren(Action<ParticleSystem> action)

@@ -13,43 +13,21 @@ namespace UnityEngine
 	public enum ForceMode
 	{
 		Force = 0,
-		Impulse = 1,
 		VelocityChange = 2,
-		Acceleration = 5,
 	}
 
 	[Flags]
 	public enum RigidbodyConstraints
 	{
 		None = 0,
-		FreezePositionX = 2,
 		FreezePositionY = 4,
-		FreezePositionZ = 8,
 		FreezeRotationX = 16,
-		FreezeRotationY = 32,
 		FreezeRotationZ = 64,
-		FreezePosition = 14,
-		FreezeRotation = 112,
-		FreezeAll = 126,
 	}
 
-	public enum PhysicMaterialCombine
-	{
-		Average = 0,
-		Minimum = 2,
-		Multiply = 1,
-		Maximum = 3,
-	}
-
+	/// <summary>A surface's material, known by its name.</summary>
 	public class PhysicMaterial : Object
 	{
-		public float dynamicFriction = 0.6f;
-		public float staticFriction = 0.6f;
-		public float bounciness;
-		public PhysicMaterialCombine frictionCombine;
-		public PhysicMaterialCombine bounceCombine;
-
-		public PhysicMaterial() { }
 		public PhysicMaterial(string name) { this.name = name; }
 	}
 
@@ -59,11 +37,8 @@ namespace UnityEngine
 		public float drag;
 		public float angularDrag = 0.05f;
 		public bool useGravity = true;
-		public bool isKinematic;
 		public RigidbodyConstraints constraints;
-		public float maxAngularVelocity = 7f;
 		internal Vector3 m_centerOfMass;
-		internal bool m_centerOfMassSet;
 
 		[NonSerialized] internal Vector3 m_velocity;
 		[NonSerialized] internal Vector3 m_angularVelocity;
@@ -73,14 +48,11 @@ namespace UnityEngine
 
 		// what was added since the last physics step: linear accelerations (m/s²) applied over the
 		// step and velocity changes (m/s) applied at once; torques (N·m) and angular impulses
-		// (N·m·s), which the step turns into angular velocity through the inertia; angular
-		// accelerations and velocity changes that ignore the inertia
+		// (N·m·s), which the step turns into angular velocity through the inertia
 		[NonSerialized] internal Vector3 m_accumAcceleration;
 		[NonSerialized] internal Vector3 m_accumVelocityChange;
 		[NonSerialized] internal Vector3 m_accumTorque;
 		[NonSerialized] internal Vector3 m_accumAngularImpulse;
-		[NonSerialized] internal Vector3 m_accumAngularAcceleration;
-		[NonSerialized] internal Vector3 m_accumAngularVelocityChange;
 
 		// worked out by each physics step: the wheel colliders under the body and the bounds of its
 		// other colliders in its own space (for the inertia)
@@ -92,57 +64,31 @@ namespace UnityEngine
 		public Vector3 centerOfMass
 		{
 			get { return m_centerOfMass; }
-			set { m_centerOfMass = value; m_centerOfMassSet = true; }
+			set { m_centerOfMass = value; }
 		}
 
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(m_centerOfMass); } }
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
 
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
-			switch (mode)
-			{
-				case ForceMode.Force: m_accumAcceleration += force / Mass; break;
-				case ForceMode.Acceleration: m_accumAcceleration += force; break;
-				case ForceMode.Impulse: m_accumVelocityChange += force / Mass; break;
-				case ForceMode.VelocityChange: m_accumVelocityChange += force; break;
-			}
+			if (mode == ForceMode.Force) m_accumAcceleration += force / mass;
+			else m_accumVelocityChange += force;
 		}
 
-		public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force), ForceMode.Force); }
 		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
-
-		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-
-		/// <summary>Torque in world space; Acceleration and VelocityChange ignore the inertia.</summary>
-		public void AddTorque(Vector3 torque, ForceMode mode)
-		{
-			switch (mode)
-			{
-				case ForceMode.Force: m_accumTorque += torque; break;
-				case ForceMode.Acceleration: m_accumAngularAcceleration += torque; break;
-				case ForceMode.Impulse: m_accumAngularImpulse += torque; break;
-				case ForceMode.VelocityChange: m_accumAngularVelocityChange += torque; break;
-			}
-		}
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForceAtPosition(force, position, ForceMode.Force); }
 
 		/// <summary>A force at a world point: the force plus the torque it makes about the centre of
-		/// mass (for Acceleration and VelocityChange, the torque of the force times the mass).</summary>
+		/// mass (for VelocityChange, the angular impulse of the force times the mass).</summary>
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
 		{
 			AddForce(force, mode);
 			Vector3 arm = position - worldCenterOfMass;
-			switch (mode)
-			{
-				case ForceMode.Force: m_accumTorque += Vector3.Cross(arm, force); break;
-				case ForceMode.Acceleration: m_accumTorque += Vector3.Cross(arm, force * Mass); break;
-				case ForceMode.Impulse: m_accumAngularImpulse += Vector3.Cross(arm, force); break;
-				case ForceMode.VelocityChange: m_accumAngularImpulse += Vector3.Cross(arm, force * Mass); break;
-			}
+			if (mode == ForceMode.Force) m_accumTorque += Vector3.Cross(arm, force);
+			else m_accumAngularImpulse += Vector3.Cross(arm, force * mass);
 		}
 
 		/// <summary>The velocity of a world point of the body.</summary>
@@ -151,15 +97,12 @@ namespace UnityEngine
 			return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
 		}
 
-		internal float Mass { get { return mass > 0f ? mass : 1f; } }
-
 		internal override void OnEngineEnable() { Physics.s_bodies.Add(this); }
 		internal override void OnEngineDisable() { Physics.s_bodies.Remove(this); }
 	}
 
 	public class Collider : Component
 	{
-		internal bool m_enabled = true;
 		public bool isTrigger;
 		internal PhysicMaterial m_sharedMaterial;
 		[NonSerialized] internal PhysicMaterial m_instancedMaterial;
@@ -167,8 +110,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_registered;
 		// the rigidbody it moves with, found by each physics step
 		[NonSerialized] internal Rigidbody m_body;
-
-		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 
 		public PhysicMaterial sharedMaterial
 		{
@@ -182,23 +123,13 @@ namespace UnityEngine
 			get
 			{
 				if ((object)m_sharedMaterial == null) return null;
-				if ((object)m_instancedMaterial == null || !ReferenceEquals(m_instancedMaterial, m_sharedMaterial))
+				if ((object)m_instancedMaterial == null)
 				{
-					PhysicMaterial src = m_sharedMaterial;
-					PhysicMaterial m = new PhysicMaterial(src.name + " (Instance)")
-					{
-						dynamicFriction = src.dynamicFriction,
-						staticFriction = src.staticFriction,
-						bounciness = src.bounciness,
-						frictionCombine = src.frictionCombine,
-						bounceCombine = src.bounceCombine,
-					};
-					m_sharedMaterial = m;
-					m_instancedMaterial = m;
+					m_instancedMaterial = new PhysicMaterial(m_sharedMaterial.name + " (Instance)");
+					m_sharedMaterial = m_instancedMaterial;
 				}
 				return m_instancedMaterial;
 			}
-			set { m_sharedMaterial = value; m_instancedMaterial = value; }
 		}
 
 		/// <summary>The rigidbody on this object or the nearest parent.</summary>
@@ -215,28 +146,13 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>World-space axis-aligned bounds.</summary>
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-
-		// axis-aligned bounds of a local box transformed to world space
-		internal Bounds BoxBounds(Vector3 center, Vector3 size)
-		{
-			Transform t = transform;
-			Vector3 h = size * 0.5f;
-			Bounds b = new Bounds(t.TransformPoint(center - h), Vector3.zero);
-			for (int i = 1; i < 8; i++)
-				b.Encapsulate(t.TransformPoint(center + new Vector3((i & 1) != 0 ? h.x : -h.x, (i & 2) != 0 ? h.y : -h.y, (i & 4) != 0 ? h.z : -h.z)));
-			return b;
-		}
-
 		internal float MaxScale()
 		{
 			Vector3 s = transform.lossyScale;
 			return Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
 		}
 
-		// the collider takes part in the physics while its object is active; enabled is checked
-		// by each query
+		// the collider takes part in the physics while its object is active
 		internal override void OnEngineEnable()
 		{
 			m_registered = true;
@@ -255,29 +171,31 @@ namespace UnityEngine
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
-		public override Bounds bounds { get { return BoxBounds(center, size); } }
+		/// <summary>World-space axis-aligned bounds of the box.</summary>
+		public Bounds bounds
+		{
+			get
+			{
+				Transform t = transform;
+				Vector3 h = size * 0.5f;
+				Bounds b = new Bounds(t.TransformPoint(center - h), Vector3.zero);
+				for (int i = 1; i < 8; i++)
+					b.Encapsulate(t.TransformPoint(center + new Vector3((i & 1) != 0 ? h.x : -h.x, (i & 2) != 0 ? h.y : -h.y, (i & 4) != 0 ? h.z : -h.z)));
+				return b;
+			}
+		}
 	}
 
 	public class SphereCollider : Collider
 	{
 		public Vector3 center;
 		public float radius = 0.5f;
-
-		public override Bounds bounds
-		{
-			get
-			{
-				float r = radius * MaxScale();
-				return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
-			}
-		}
 	}
 
 	public struct JointSpring
 	{
 		public float spring;
 		public float damper;
-		public float targetPosition;
 	}
 
 	public struct WheelFrictionCurve
@@ -294,11 +212,7 @@ namespace UnityEngine
 		public Collider collider;
 		public Vector3 point;
 		public Vector3 normal;
-		public Vector3 forwardDir;
-		public Vector3 sidewaysDir;
 		public float force;
-		public float forwardSlip;
-		public float sidewaysSlip;
 	}
 
 	/// <summary>
@@ -310,13 +224,11 @@ namespace UnityEngine
 	/// </summary>
 	public sealed class WheelCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 		public float suspensionDistance = 0.3f;
-		public JointSpring suspensionSpring = new JointSpring { spring = 5500f, damper = 1000f, targetPosition = 0.5f };
+		public JointSpring suspensionSpring = new JointSpring { spring = 5500f, damper = 1000f };
 		public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
 		public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
-		public float mass = 1f;
 		public float motorTorque;
 		public float brakeTorque;
 		public float steerAngle;
@@ -331,17 +243,8 @@ namespace UnityEngine
 
 		public bool GetGroundHit(out WheelHit hit)
 		{
-			hit = m_isGrounded ? m_hit : new WheelHit();
+			hit = m_hit;
 			return m_isGrounded;
-		}
-
-		public override Bounds bounds
-		{
-			get
-			{
-				float r = radius * MaxScale();
-				return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
-			}
 		}
 
 		internal void Simulate(float dt)
@@ -352,7 +255,7 @@ namespace UnityEngine
 			float r = radius * MaxScale();
 			float length = suspensionDistance + r;
 			RaycastHit hit;
-			if (!Physics.Cast(t.TransformPoint(center), -up, length, Physics.DefaultRaycastLayers, body, false, out hit))
+			if (!Physics.Cast(t.position, -up, length, Physics.DefaultRaycastLayers, body, false, out hit))
 			{
 				m_isGrounded = false;
 				m_hit = new WheelHit();
@@ -370,7 +273,7 @@ namespace UnityEngine
 			Vector3 sideways = OnPlane(steer * t.right, hit.m_normal);
 			float forwardSpeed = Vector3.Dot(velocity, forward);
 			float sidewaysSpeed = Vector3.Dot(velocity, sideways);
-			float massShare = body.Mass / Math.Max(body.m_wheelCount, 1);
+			float massShare = body.mass / body.m_wheelCount;
 
 			// the brake stops the wheel's forward speed at most, never pushes it back
 			float brake = Math.Min(Math.Abs(brakeTorque) / r, Math.Abs(forwardSpeed) * massShare / dt);
@@ -390,10 +293,7 @@ namespace UnityEngine
 				collider = hit.m_collider,
 				point = hit.m_point,
 				normal = hit.m_normal,
-				forwardDir = forward,
-				sidewaysDir = sideways,
 				force = load,
-				sidewaysSlip = sidewaysSpeed,
 			};
 			m_rpm = forwardSpeed / (2f * Mathf.PI * r) * 60f;
 		}
@@ -412,30 +312,28 @@ namespace UnityEngine
 		internal float m_distance;
 
 		public Collider collider { get { return m_collider; } }
-		public Vector3 point { get { return m_point; } set { m_point = value; } }
-		public Vector3 normal { get { return m_normal; } set { m_normal = value; } }
-		public float distance { get { return m_distance; } set { m_distance = value; } }
-		public Transform transform { get { return (object)m_collider != null ? m_collider.transform : null; } }
-		public Rigidbody rigidbody { get { return (object)m_collider != null ? m_collider.attachedRigidbody : null; } }
+		public Vector3 point { get { return m_point; } }
+		public Vector3 normal { get { return m_normal; } }
+		public float distance { get { return m_distance; } }
 	}
 
 	public class Collision
 	{
 		internal Rigidbody m_rigidbody;
 		internal Collider m_collider;
-		internal Vector3 m_relativeVelocity;
 
 		public Collider collider { get { return m_collider; } }
 		public Rigidbody rigidbody { get { return m_rigidbody; } }
-		public Transform transform { get { return (object)m_rigidbody != null ? m_rigidbody.transform : (object)m_collider != null ? m_collider.transform : null; } }
-		public GameObject gameObject { get { return (object)m_rigidbody != null ? m_rigidbody.gameObject : (object)m_collider != null ? m_collider.gameObject : null; } }
-		public Vector3 relativeVelocity { get { return m_relativeVelocity; } }
+		public Transform transform { get { return (object)m_rigidbody != null ? m_rigidbody.transform : m_collider.transform; } }
+		public GameObject gameObject { get { return (object)m_rigidbody != null ? m_rigidbody.gameObject : m_collider.gameObject; } }
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;
-		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+		private static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
+		// the engine's limit on a body's angular velocity (rad/s)
+		private const float MaxAngularVelocity = 7f;
 
 		// colliders are in contact up to this far apart, so that resting ones do not flicker
 		private const float ContactMargin = 0.01f;
@@ -480,7 +378,6 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			gravity = new Vector3(0f, -9.81f, 0f);
 			s_colliders.Clear();
 			s_bodies.Clear();
 			s_contacts.Clear();
@@ -503,13 +400,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			return (s_ignoredLayers[layer1] & (1 << layer2)) != 0;
-		}
-
 		#region Step
 
 		/// <summary>One physics step of dt seconds, run after FixedUpdate in each fixed step: wheels,
@@ -525,15 +415,14 @@ namespace UnityEngine
 			foreach (Collider c in colliders)
 			{
 				c.m_body = c.attachedRigidbody;
-				if ((object)c.m_body == null || !c.m_enabled) continue;
+				if ((object)c.m_body == null) continue;
 				if (c is WheelCollider) c.m_body.m_wheelCount++;
 				else if (!c.isTrigger) AddToLocalBounds(c);
 			}
 			foreach (Collider c in colliders)
 			{
 				WheelCollider wheel = c as WheelCollider;
-				if ((object)wheel != null && wheel.m_enabled && (object)wheel.m_body != null && !wheel.m_body.isKinematic && !wheel.m_destroyed)
-					wheel.Simulate(dt);
+				if ((object)wheel != null && (object)wheel.m_body != null) wheel.Simulate(dt);
 			}
 			foreach (Rigidbody body in s_bodies.ToArray())
 				Integrate(body, dt);
@@ -564,32 +453,27 @@ namespace UnityEngine
 
 		private static void Integrate(Rigidbody body, float dt)
 		{
-			if (!body.isKinematic && !body.m_destroyed)
-			{
-				Transform t = body.transform;
-				Quaternion rotation = t.rotation;
-				Vector3 v = body.m_velocity + body.m_accumAcceleration * dt + body.m_accumVelocityChange;
-				if (body.useGravity) v += gravity * dt;
-				Vector3 w = body.m_angularVelocity + body.m_accumAngularAcceleration * dt + body.m_accumAngularVelocityChange
-					+ InverseInertia(body, rotation, body.m_accumTorque * dt + body.m_accumAngularImpulse);
-				v *= Mathf.Clamp01(1f - body.drag * dt);
-				w *= Mathf.Clamp01(1f - body.angularDrag * dt);
-				float spin = w.magnitude;
-				if (spin > body.maxAngularVelocity) w *= body.maxAngularVelocity / spin;
-				body.m_velocity = ConstrainPosition(body, v);
-				body.m_angularVelocity = ConstrainRotation(body, w);
+			Transform t = body.transform;
+			Quaternion rotation = t.rotation;
+			Vector3 v = body.m_velocity + body.m_accumAcceleration * dt + body.m_accumVelocityChange;
+			if (body.useGravity) v += Gravity * dt;
+			Vector3 w = body.m_angularVelocity + InverseInertia(body, rotation, body.m_accumTorque * dt + body.m_accumAngularImpulse);
+			v *= Mathf.Clamp01(1f - body.drag * dt);
+			w *= Mathf.Clamp01(1f - body.angularDrag * dt);
+			float spin = w.magnitude;
+			if (spin > MaxAngularVelocity) w *= MaxAngularVelocity / spin;
+			body.m_velocity = ConstrainPosition(body, v);
+			body.m_angularVelocity = ConstrainRotation(body, w);
 
-				Vector3 center = t.TransformPoint(body.m_centerOfMass) + body.m_velocity * dt;
-				spin = body.m_angularVelocity.magnitude * dt;
-				if (spin > 1E-09f) t.rotation = Quaternion.AngleAxis(spin * Mathf.Rad2Deg, body.m_angularVelocity) * rotation;
-				t.position += center - t.TransformPoint(body.m_centerOfMass);
-			}
+			Vector3 center = t.TransformPoint(body.m_centerOfMass) + body.m_velocity * dt;
+			spin = body.m_angularVelocity.magnitude * dt;
+			if (spin > 1E-09f) t.rotation = Quaternion.AngleAxis(spin * Mathf.Rad2Deg, body.m_angularVelocity) * rotation;
+			t.position += center - t.TransformPoint(body.m_centerOfMass);
+
 			body.m_accumAcceleration = Vector3.zero;
 			body.m_accumVelocityChange = Vector3.zero;
 			body.m_accumTorque = Vector3.zero;
 			body.m_accumAngularImpulse = Vector3.zero;
-			body.m_accumAngularAcceleration = Vector3.zero;
-			body.m_accumAngularVelocityChange = Vector3.zero;
 		}
 
 		// the angular velocity change an angular impulse gives, through the inertia of a solid box
@@ -598,7 +482,7 @@ namespace UnityEngine
 		{
 			if (impulse == Vector3.zero) return Vector3.zero;
 			Vector3 size = body.m_hasBounds ? body.m_localBounds.size : Vector3.one;
-			float k = body.Mass / 12f;
+			float k = body.mass / 12f;
 			Vector3 local = Quaternion.Inverse(rotation) * impulse;
 			local.x /= Math.Max(k * (size.y * size.y + size.z * size.z), 1E-04f);
 			local.y /= Math.Max(k * (size.x * size.x + size.z * size.z), 1E-04f);
@@ -608,10 +492,7 @@ namespace UnityEngine
 
 		private static Vector3 ConstrainPosition(Rigidbody body, Vector3 v)
 		{
-			RigidbodyConstraints c = body.constraints;
-			if ((c & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
-			if ((c & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
-			if ((c & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+			if ((body.constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
 			return v;
 		}
 
@@ -619,7 +500,6 @@ namespace UnityEngine
 		{
 			RigidbodyConstraints c = body.constraints;
 			if ((c & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
-			if ((c & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
 			if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
 			return w;
 		}
@@ -629,14 +509,14 @@ namespace UnityEngine
 		#region Contacts
 
 		// every pair of overlapping colliders (one of them on a body, their layers not ignoring each
-		// other): triggers enter and exit, solid ones collide and are pushed apart
+		// other): triggers are entered, solid ones collide (enter and exit) and are pushed apart
 		private static void Contacts()
 		{
 			s_shapes.Clear();
 			foreach (Collider c in s_colliders)
 			{
 				Shape s;
-				if (c.m_enabled && !(c is WheelCollider) && GetShape(c, out s)) s_shapes.Add(s);
+				if (!(c is WheelCollider) && GetShape(c, out s)) s_shapes.Add(s);
 			}
 			s_touching.Clear();
 			for (int i = 0; i < s_shapes.Count; i++)
@@ -650,7 +530,7 @@ namespace UnityEngine
 						|| a.min.y > b.max.y + ContactMargin || b.min.y > a.max.y + ContactMargin
 						|| a.min.z > b.max.z + ContactMargin || b.min.z > a.max.z + ContactMargin) continue;
 					bool isTrigger = a.collider.isTrigger || b.collider.isTrigger;
-					if (!isTrigger && !IsDynamic(a.body) && !IsDynamic(b.body)) continue;
+					if (!isTrigger && (object)a.body == null && (object)b.body == null) continue;
 					Vector3 normal;
 					float depth;
 					if (!Overlap(a, b, out normal, out depth) || (isTrigger && depth < 0f)) continue;
@@ -670,7 +550,7 @@ namespace UnityEngine
 			{
 				Contact contact = s_contacts[key];
 				s_contacts.Remove(key);
-				if (IsLive(contact.a) && IsLive(contact.b)) Notify(contact.a, contact.b, contact.isTrigger, false);
+				if (!contact.isTrigger && IsLive(contact.a) && IsLive(contact.b)) Notify(contact.a, contact.b, false, false);
 			}
 
 			Message[] messages = s_messages.ToArray();
@@ -678,14 +558,9 @@ namespace UnityEngine
 			foreach (Message m in messages) EngineHost.SendPhysicsMessage(m.target, m.kind, m.argument);
 		}
 
-		private static bool IsDynamic(Rigidbody body)
-		{
-			return (object)body != null && !body.isKinematic;
-		}
-
 		private static bool IsLive(Collider c)
 		{
-			return !c.m_destroyed && !c.m_destroying && c.m_registered && c.m_enabled;
+			return !c.m_destroyed && !c.m_destroying && c.m_registered;
 		}
 
 		private static long Key(Collider a, Collider b)
@@ -703,29 +578,21 @@ namespace UnityEngine
 
 		private static void Queue(Collider self, Collider other, bool isTrigger, bool enter)
 		{
-			EngineHost.PhysicsMessage kind = isTrigger
-				? (enter ? EngineHost.PhysicsMessage.TriggerEnter : EngineHost.PhysicsMessage.TriggerExit)
-				: (enter ? EngineHost.PhysicsMessage.CollisionEnter : EngineHost.PhysicsMessage.CollisionExit);
-			object argument = other;
-			if (!isTrigger)
-			{
-				Vector3 velocity = (object)self.m_body != null ? self.m_body.m_velocity : Vector3.zero;
-				Vector3 otherVelocity = (object)other.m_body != null ? other.m_body.m_velocity : Vector3.zero;
-				argument = new Collision { m_collider = other, m_rigidbody = other.m_body, m_relativeVelocity = velocity - otherVelocity };
-			}
+			EngineHost.PhysicsMessage kind = isTrigger ? EngineHost.PhysicsMessage.TriggerEnter
+				: enter ? EngineHost.PhysicsMessage.CollisionEnter : EngineHost.PhysicsMessage.CollisionExit;
+			object argument = isTrigger ? other : new Collision { m_collider = other, m_rigidbody = other.m_body };
 			s_messages.Add(new Message { target = self.gameObject, kind = kind, argument = argument });
 			if ((object)self.m_body != null && (object)self.m_body.gameObject != (object)self.gameObject)
 				s_messages.Add(new Message { target = self.m_body.gameObject, kind = kind, argument = argument });
 		}
 
 		// pushes the bodies apart along the normal (from b to a) by the depth, shared by their
-		// inverse masses, and takes away their approaching speed (returned by the bounciness)
+		// inverse masses, and takes away their approaching speed
 		private static void Resolve(Shape a, Shape b, Vector3 normal, float depth)
 		{
-			float inverseA = IsDynamic(a.body) ? 1f / a.body.Mass : 0f;
-			float inverseB = IsDynamic(b.body) ? 1f / b.body.Mass : 0f;
+			float inverseA = (object)a.body != null ? 1f / a.body.mass : 0f;
+			float inverseB = (object)b.body != null ? 1f / b.body.mass : 0f;
 			float inverse = inverseA + inverseB;
-			if (inverse == 0f) return;
 			if (depth > 0f)
 			{
 				if (inverseA > 0f) a.body.transform.position += ConstrainPosition(a.body, normal * (depth * inverseA / inverse));
@@ -735,16 +602,9 @@ namespace UnityEngine
 			Vector3 vb = inverseB > 0f ? b.body.m_velocity : Vector3.zero;
 			float approach = Vector3.Dot(va - vb, normal);
 			if (approach >= 0f) return;
-			float impulse = -(1f + Bounciness(a.collider, b.collider)) * approach / inverse;
+			float impulse = -approach / inverse;
 			if (inverseA > 0f) a.body.m_velocity = ConstrainPosition(a.body, va + normal * (impulse * inverseA));
 			if (inverseB > 0f) b.body.m_velocity = ConstrainPosition(b.body, vb - normal * (impulse * inverseB));
-		}
-
-		private static float Bounciness(Collider a, Collider b)
-		{
-			float ba = (object)a.m_sharedMaterial != null ? a.m_sharedMaterial.bounciness : 0f;
-			float bb = (object)b.m_sharedMaterial != null ? b.m_sharedMaterial.bounciness : 0f;
-			return (ba + bb) * 0.5f;
 		}
 
 		#endregion
@@ -940,14 +800,12 @@ namespace UnityEngine
 		internal static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, Rigidbody ignoredBody, bool hitTriggers, out RaycastHit hitInfo)
 		{
 			hitInfo = new RaycastHit();
-			float length = direction.magnitude;
-			if (length < 1E-09f) return false;
-			direction /= length;
+			direction = direction.normalized;
 			bool found = false;
 			float best = maxDistance;
 			foreach (Collider c in s_colliders)
 			{
-				if (!c.m_enabled || c is WheelCollider || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+				if (c is WheelCollider || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				if (c.isTrigger && !hitTriggers) continue;
 				if ((object)ignoredBody != null && (object)c.m_body == (object)ignoredBody) continue;
 				Shape s;
@@ -973,43 +831,6 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			return Cast(origin, direction, maxDistance, layerMask, null, true, out hitInfo);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
-		{
-			return Raycast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
-		{
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
-		{
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-		{
-			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-		{
-			return Raycast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 		}
 
 		#endregion

@@ -32,14 +32,10 @@ namespace UnityEngine
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 
 		/// <summary>Writes every key to the file, one line each: type, key and value, tab separated and escaped.</summary>
 		public static void Save()
@@ -53,7 +49,6 @@ namespace UnityEngine
 				else { type = "string"; text = (string)kv.Value; }
 				sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(text)).Append('\n');
 			}
-			Directory.CreateDirectory(Application.persistentDataPath);
 			File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
 		}
 

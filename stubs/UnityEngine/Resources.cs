@@ -12,18 +12,14 @@ namespace UnityEngine
 		public static Object Load(string path)
 		{
 			Object asset;
-			return path != null && s_assets.TryGetValue(path, out asset) && !asset.m_destroyed ? asset : null;
+			return s_assets.TryGetValue(path, out asset) ? asset : null;
 		}
 
-		/// <summary>The asset at path if it is of systemTypeInstance (a component type finds it on a prefab).</summary>
+		/// <summary>The asset at path if it is of systemTypeInstance.</summary>
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object asset = Load(path);
-			if ((object)asset == null) return null;
-			if (systemTypeInstance.IsInstanceOfType(asset)) return asset;
-			GameObject go = asset as GameObject;
-			if ((object)go != null && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
-			return null;
+			return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
 		}
 
 		public static T Load<T>(string path) where T : Object

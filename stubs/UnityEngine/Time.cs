@@ -7,10 +7,9 @@ namespace UnityEngine
 		internal static double s_fixedTime;
 		internal static double s_unscaledTime;
 		internal static float s_deltaTime;
-		internal static float s_unscaledDeltaTime;
 		internal static float s_smoothDeltaTime;
 		internal static float s_timeScale = 1f;
-		internal static double s_fixedDeltaTime = 0.02;
+		internal const double FixedDeltaTime = 0.02;
 		internal static int s_frameCount;
 		internal static bool s_inFixedStep;
 
@@ -20,10 +19,8 @@ namespace UnityEngine
 			s_fixedTime = 0;
 			s_unscaledTime = 0;
 			s_deltaTime = 0f;
-			s_unscaledDeltaTime = 0f;
 			s_smoothDeltaTime = 0f;
 			s_timeScale = 1f;
-			s_fixedDeltaTime = 0.02;
 			s_frameCount = 0;
 			s_inFixedStep = false;
 		}
@@ -32,7 +29,6 @@ namespace UnityEngine
 		internal static void BeginFrame(double frameTime)
 		{
 			s_frameCount++;
-			s_unscaledDeltaTime = (float)frameTime;
 			s_unscaledTime += frameTime;
 			s_deltaTime = (float)(frameTime * s_timeScale);
 			s_time += frameTime * s_timeScale;
@@ -42,26 +38,17 @@ namespace UnityEngine
 		/// <summary>Scaled seconds since the start (the fixed-step time inside FixedUpdate).</summary>
 		public static float time { get { return (float)(s_inFixedStep ? s_fixedTime : s_time); } }
 
-		/// <summary>The frame's scaled duration (fixedDeltaTime inside FixedUpdate).</summary>
-		public static float deltaTime { get { return s_inFixedStep ? (float)s_fixedDeltaTime : s_deltaTime; } }
+		/// <summary>The frame's scaled duration (the fixed step inside FixedUpdate).</summary>
+		public static float deltaTime { get { return s_inFixedStep ? (float)FixedDeltaTime : s_deltaTime; } }
 
 		public static float smoothDeltaTime { get { return s_smoothDeltaTime; } }
-		public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
-		public static float unscaledTime { get { return (float)s_unscaledTime; } }
 		public static float realtimeSinceStartup { get { return (float)s_unscaledTime; } }
-		public static float fixedTime { get { return (float)s_fixedTime; } }
 		public static int frameCount { get { return s_frameCount; } }
 
 		public static float timeScale
 		{
 			get { return s_timeScale; }
 			set { s_timeScale = value < 0f ? 0f : value; }
-		}
-
-		public static float fixedDeltaTime
-		{
-			get { return (float)s_fixedDeltaTime; }
-			set { s_fixedDeltaTime = value > 0.0001f ? value : 0.0001f; }
 		}
 	}
 }

@@ -6,12 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space
-	{
-		World = 0,
-		Self = 1,
-	}
-
 	public class Transform : Component, IEnumerable
 	{
 		[NonSerialized] internal Vector3 m_localPosition = Vector3.zero;
@@ -24,44 +18,32 @@ namespace UnityEngine
 
 		#region Hierarchy
 
+		/// <summary>Setting it moves the transform under the parent, keeping its world pose.</summary>
 		public Transform parent
 		{
 			get { return m_parent; }
-			set { SetParent(value, true); }
-		}
-
-		public void SetParent(Transform parent) { SetParent(parent, true); }
-
-		/// <summary>Moves the transform under parent; with worldPositionStays the world pose is kept.</summary>
-		public void SetParent(Transform parent, bool worldPositionStays)
-		{
-			if ((object)parent != null && parent.m_destroyed) parent = null;
-			if (ReferenceEquals(parent, m_parent)) return;
-			for (Transform t = parent; (object)t != null; t = t.m_parent)
-				if (ReferenceEquals(t, this)) throw new InvalidOperationException("Cannot parent " + name + " under its own child");
-			Vector3 worldPos = position;
-			Quaternion worldRot = rotation;
-			Vector3 worldScale = lossyScale;
-			bool wasActive = m_gameObject.activeInHierarchy;
-			if ((object)m_parent != null) m_parent.m_children.Remove(this);
-			m_parent = parent;
-			if ((object)parent != null)
+			set
 			{
-				parent.m_children.Add(this);
-				if (parent.m_gameObject.m_isAsset) EngineHost.MarkAsset(m_gameObject);
-			}
-			if (worldPositionStays)
-			{
+				if (ReferenceEquals(value, m_parent)) return;
+				Vector3 worldPos = position;
+				Quaternion worldRot = rotation;
+				Vector3 worldScale = lossyScale;
+				bool wasActive = m_gameObject.activeInHierarchy;
+				if ((object)m_parent != null) m_parent.m_children.Remove(this);
+				m_parent = value;
+				if ((object)value != null)
+				{
+					value.m_children.Add(this);
+					if (value.m_gameObject.m_isAsset) EngineHost.MarkAsset(m_gameObject);
+				}
 				position = worldPos;
 				rotation = worldRot;
-				Vector3 ps = (object)parent != null ? parent.lossyScale : Vector3.one;
-				m_localScale = new Vector3(Div(worldScale.x, ps.x), Div(worldScale.y, ps.y), Div(worldScale.z, ps.z));
+				Vector3 ps = (object)value != null ? value.lossyScale : Vector3.one;
+				m_localScale = new Vector3(worldScale.x / ps.x, worldScale.y / ps.y, worldScale.z / ps.z);
+				bool isActive = m_gameObject.activeInHierarchy;
+				if (wasActive != isActive) EngineHost.OnActiveChanged(m_gameObject, isActive);
 			}
-			bool isActive = m_gameObject.activeInHierarchy;
-			if (wasActive != isActive) EngineHost.OnActiveChanged(m_gameObject, isActive);
 		}
-
-		private static float Div(float a, float b) { return b != 0f ? a / b : a; }
 
 		public Transform root
 		{
@@ -77,27 +59,12 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return m_children[index]; }
 
-		/// <summary>The child with that name, or the descendant at a "a/b" path.</summary>
+		/// <summary>The child with that name.</summary>
 		public Transform Find(string name)
 		{
-			if (name == null) return null;
-			Transform current = this;
-			foreach (string part in name.Split('/'))
-			{
-				if (part.Length == 0) continue;
-				Transform next = null;
-				foreach (Transform child in current.m_children)
-				{
-					if (child.m_gameObject.m_name == part)
-					{
-						next = child;
-						break;
-					}
-				}
-				if ((object)next == null) return null;
-				current = next;
-			}
-			return current;
+			foreach (Transform child in m_children)
+				if (child.m_gameObject.m_name == name) return child;
+			return null;
 		}
 
 		public Transform FindChild(string name) { return Find(name); }
@@ -141,23 +108,9 @@ namespace UnityEngine
 			get { return (object)m_parent != null ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale; }
 		}
 
-		public Vector3 forward
-		{
-			get { return rotation * Vector3.forward; }
-			set { rotation = Quaternion.LookRotation(value); }
-		}
-
-		public Vector3 right
-		{
-			get { return rotation * Vector3.right; }
-			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-		}
-
-		public Vector3 up
-		{
-			get { return rotation * Vector3.up; }
-			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-		}
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		private static Quaternion Normalize(Quaternion q)
 		{
@@ -181,20 +134,16 @@ namespace UnityEngine
 		{
 			Vector3 p = (object)m_parent != null ? m_parent.InverseTransformPoint(position) : position;
 			p = Quaternion.Inverse(m_localRotation) * (p - m_localPosition);
-			return new Vector3(Div(p.x, m_localScale.x), Div(p.y, m_localScale.y), Div(p.z, m_localScale.z));
+			return new Vector3(p.x / m_localScale.x, p.y / m_localScale.y, p.z / m_localScale.z);
 		}
 
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 TransformDirection(float x, float y, float z) { return rotation * new Vector3(x, y, z); }
 		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return Quaternion.Inverse(rotation) * new Vector3(x, y, z); }
 
 		#endregion
 
 		#region Moves
 
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -204,33 +153,8 @@ namespace UnityEngine
 			rotation = Quaternion.LookRotation(dir, worldUp);
 		}
 
-		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
-
-		public void Rotate(Vector3 eulerAngles, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(eulerAngles);
-			if (relativeTo == Space.Self) localRotation = m_localRotation * q;
-			else rotation = q * rotation;
-		}
-
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			if (relativeTo == Space.Self) localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			if (relativeTo == Space.World) position += translation;
-			else position += TransformDirection(translation);
-		}
+		/// <summary>Turns by the Euler angles about the transform's own axes.</summary>
+		public void Rotate(float xAngle, float yAngle, float zAngle) { localRotation = m_localRotation * Quaternion.Euler(xAngle, yAngle, zAngle); }
 
 		#endregion
 	}

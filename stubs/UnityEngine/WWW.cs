@@ -1,10 +1,8 @@
-// Stands in for the engine's UnityEngine.WWW: a GET of an http(s) or file: URL, started by the
-// constructor and finished in the background while a coroutine waits on it. It goes through the
-// proxy that the HTTP_PROXY (HTTPS_PROXY for https) environment variable names when the request is
-// made.
+// Stands in for the engine's UnityEngine.WWW: an HTTP GET, started by the constructor and
+// finished in the background while a coroutine waits on it. It goes through the proxy that the
+// HTTP_PROXY environment variable names when the request is made.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -21,18 +19,8 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			m_task = Fetch(url);
-		}
-
-		private static Task<byte[]> Fetch(string url)
-		{
-			if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
-			{
-				string path = Uri.TryCreate(url, UriKind.Absolute, out Uri uri) ? uri.LocalPath : url.Substring(7);
-				return Task.Run(() => File.ReadAllBytes(path));
-			}
-			HttpClient client = Client(url);
-			return Task.Run(async () =>
+			HttpClient client = Client();
+			m_task = Task.Run(async () =>
 			{
 				using (HttpResponseMessage response = await client.GetAsync(url).ConfigureAwait(false))
 				{
@@ -43,22 +31,18 @@ namespace UnityEngine
 			});
 		}
 
-		private static HttpClient Client(string url)
+		private static HttpClient Client()
 		{
-			string variable = url != null && url.StartsWith("https:", StringComparison.OrdinalIgnoreCase) ? "HTTPS_PROXY" : "HTTP_PROXY";
-			string proxy = Environment.GetEnvironmentVariable(variable) ?? Environment.GetEnvironmentVariable(variable.ToLowerInvariant()) ?? string.Empty;
-			lock (s_clients)
+			string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY") ?? string.Empty;
+			HttpClient client;
+			if (!s_clients.TryGetValue(proxy, out client))
 			{
-				HttpClient client;
-				if (!s_clients.TryGetValue(proxy, out client))
-				{
-					HttpClientHandler handler = new HttpClientHandler { UseProxy = proxy.Length > 0 };
-					if (proxy.Length > 0) handler.Proxy = new WebProxy(proxy);
-					client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
-					s_clients[proxy] = client;
-				}
-				return client;
+				HttpClientHandler handler = new HttpClientHandler { UseProxy = proxy.Length > 0 };
+				if (proxy.Length > 0) handler.Proxy = new WebProxy(proxy);
+				client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
+				s_clients[proxy] = client;
 			}
+			return client;
 		}
 
 		/// <summary>A frame of the engine lasts about 0.02 s of real time, while the download goes on:

@@ -21,19 +21,13 @@ public static class AdMobAndroidManager
 	public static event Action interstitialDismissingScreenEvent;
 	public static event Action interstitialLeavingApplicationEvent;
 
-	/// <summary>Forgets every handler, as a fresh start of the application.</summary>
+	/// <summary>Forgets the handlers of the events raised here, as a fresh start of the application.</summary>
 	internal static void Reset()
 	{
 		receivedAdEvent = null;
-		failedToReceiveAdEvent = null;
-		presentingScreenEvent = null;
-		dismissingScreenEvent = null;
-		leavingApplicationEvent = null;
 		interstitialReceivedAdEvent = null;
-		interstitialFailedToReceiveAdEvent = null;
 		interstitialPresentingScreenEvent = null;
 		interstitialDismissingScreenEvent = null;
-		interstitialLeavingApplicationEvent = null;
 	}
 
 	internal static void OnReceivedAd()

@@ -7,11 +7,5 @@ public enum AdMobBanner
 
 public enum AdMobLocation
 {
-	TOP_LEFT,
-	TOP_CENTER,
-	TOP_RIGHT,
-	CENTER,
-	BOTTOM_LEFT,
-	BOTTOM_CENTER,
 	BOTTOM_RIGHT,
 }

@@ -10,9 +10,6 @@ public class AutoSpriteControlBase : SpriteRoot, IUIObject
 	/// <summary>Text drawn on the control; when absent the control keeps its text itself.</summary>
 	public SpriteText spriteText;
 
-	/// <summary>A disabled control ignores presses.</summary>
-	public bool controlIsEnabled = true;
-
 	[SerializeField]
 	protected string m_text = string.Empty;
 
@@ -61,13 +58,13 @@ public class AutoSpriteControlBase : SpriteRoot, IUIObject
 	}
 
 	/// <summary>
-	/// A touch landing on the control: does nothing and returns false when the control is hidden,
-	/// its object inactive or the control disabled; otherwise reacts and calls the value-changed
-	/// delegate with the control.
+	/// A touch landing on the control: does nothing and returns false when the control is hidden
+	/// or its object inactive; otherwise reacts and calls the value-changed delegate with the
+	/// control.
 	/// </summary>
 	public bool Press()
 	{
-		if (m_hidden || !gameObject.activeInHierarchy || !controlIsEnabled)
+		if (m_hidden || !gameObject.activeInHierarchy)
 		{
 			return false;
 		}

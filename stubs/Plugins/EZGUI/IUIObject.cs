@@ -6,7 +6,7 @@
 public interface IUIObject
 {
 	/// <summary>Any value the scripts attach to the control.</summary>
-	object Data { get; set; }
+	object Data { get; }
 }
 
 /// <summary>

@@ -2,8 +2,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A sprite: a quad of width x height, with a colour, a texture and the UVs taken from it, hidden
-/// or shown, drawn by a camera.
+/// A sprite: a quad of width x height, with a colour and a texture, hidden or shown, drawn by a
+/// camera.
 /// </summary>
 public class SpriteRoot : MonoBehaviour
 {
@@ -11,7 +11,6 @@ public class SpriteRoot : MonoBehaviour
 	public float height;
 	public Color color = Color.white;
 	public Texture2D texture;
-	public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 
 	/// <summary>Camera drawing the sprite; the main camera when none is set.</summary>
 	public Camera renderCamera;
@@ -31,7 +30,6 @@ public class SpriteRoot : MonoBehaviour
 			}
 			return renderCamera;
 		}
-		set { renderCamera = value; }
 	}
 
 	public ISpriteMesh spriteMesh
@@ -78,9 +76,9 @@ public class SpriteRoot : MonoBehaviour
 		color = c;
 	}
 
+	/// <summary>Which part of the texture is drawn; nothing is drawn here.</summary>
 	public void SetUVs(Rect uv)
 	{
-		uvRect = uv;
 	}
 
 	public void SetTexture(Texture2D tex)

@@ -10,7 +10,6 @@ public class UIPanelManager : MonoBehaviour
 {
 	public enum MENU_DIRECTION
 	{
-		Auto,
 		Forwards,
 		Backwards,
 	}
@@ -61,10 +60,7 @@ public class UIPanelManager : MonoBehaviour
 	/// <summary>Puts a panel's object under the manager, last; nothing when it already is.</summary>
 	public void AddChild(GameObject go)
 	{
-		if (go.transform.parent != transform)
-		{
-			go.transform.parent = transform;
-		}
+		go.transform.parent = transform;
 	}
 
 	public void MakeChild(GameObject go)
@@ -93,10 +89,6 @@ public class UIPanelManager : MonoBehaviour
 	/// <summary>Dismisses the current panel, which leaves no current panel.</summary>
 	public void Dismiss(MENU_DIRECTION dir)
 	{
-		if (m_currentPanel == null)
-		{
-			return;
-		}
 		UIPanelBase panel = m_currentPanel;
 		m_currentPanel = null;
 		panel.StartDismiss(dir);
