@@ -5,13 +5,13 @@ namespace Example
 {
   /// <summary>
   /// The track and world prefabs. The track is a stadium loop of road boxes on the road layer (of
-  /// water for the boats), driven clockwise seen from above: the home straight goes along +z at
-  /// x = 0 from z = -60 to 60, a half circle of radius C_RADIUS turns right to the back straight at
-  /// x = 2 C_RADIUS, which comes back along -z, and a second half circle leads to the home straight
-  /// again. The start line crosses the home straight at z = 0, the grid is behind it and the
-  /// checkpoints go round from the end of the home straight to its beginning, a metre above the
-  /// road (where a respawned car drops from). The world is the ground around, a metre under the
-  /// road and off the road layer: a car there is off the road.
+  /// water for the boats), driven clockwise seen from above: the home straight goes along +z at x = 0
+  /// from z = -C_STRAIGHT_END to C_STRAIGHT_END, a half circle of radius C_RADIUS turns right to the
+  /// back straight at x = 2 C_RADIUS, which comes back along -z, and a second half circle leads to
+  /// the home straight again. The start line crosses the home straight at z = 0, the grid is behind
+  /// it and the checkpoints go round from the end of the home straight to its beginning, a metre
+  /// above the road (where a respawned car drops from). The world is the ground around, a metre under
+  /// the road and off the road layer: a car there is off the road.
   /// </summary>
   public static class Track
   {
@@ -38,7 +38,7 @@ namespace Example
     {
       List<Vector3> points = new List<Vector3>();
       points.Add(new Vector3(0.0f, 0.0f, -C_STRAIGHT_END));
-      for (int angle = 180; angle > 0; angle -= 30)
+      for (int angle = 180; angle >= 0; angle -= 30)
       {
         points.Add(Arc(C_STRAIGHT_END, angle));
       }

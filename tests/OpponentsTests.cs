@@ -241,7 +241,8 @@ public class OpponentsTests : RaceTest
     StartRace();
     Run("wait 2.5");
     DriveUntil(() => Player().m_currentLap == 1, 40.0f);
-    DriveUntil(() => Player().m_currentCheckpoint.id == 7, 20.0f);
+    DriveUntil(() => Player().m_currentCheckpoint.id == 8, 20.0f);
+    Assert.InRange(Player().GetPosition().z, -Track.C_STRAIGHT_END, Track.C_STRAIGHT_END);
     bool[] finished = (bool[])EngineHost.GetField(Singleton<CETrackManager>.Instance, "m_hasFinished");
     EngineHost.SetTouch(0, new Vector2(700.0f, 100.0f));
     for (int i = 0; i < 900 && finished.Take(3).Contains(false); i++)

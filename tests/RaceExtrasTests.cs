@@ -87,7 +87,7 @@ public class RaceExtrasTests : RaceTest
     });
     CECollectible[] coins = Field<CECollectible[]>(CECollectiblesManager.Instance, "m_collectibles");
     Assert.Equal(RaceExtras.CoinPositions(), coins.Select(coin => coin.transform.position));
-    Assert.Contains("\ncoins: 0 of 8 picked up, left at -1 20 spinning, -1 45 spinning, 8 60 spinning, 60 90 spinning, 112 60, 112 -60, 60 -90, 8 -60\n", Run("show"));
+    Assert.Contains("\ncoins: 0 of 8 picked up, left at -1 20 spinning, -1 45 spinning, 8 60 spinning, 60 90 spinning, 112 60, 120 -30, 90 -82, 30 -82\n", Run("show"));
 
     // seen from the grid, the first coin spins; the last, behind the camera, does not
     Quaternion seen = coins[0].m_meshTransform.localRotation;
