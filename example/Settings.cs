@@ -33,7 +33,7 @@ namespace Example
 
     /// <summary>
     /// An opponent driving the AI vehicle info of that index (-1: a random one, which the car
-    /// loader draws among the first three not yet in the race), at the level's AI speed and
+    /// loader draws among those not yet in the race), at the level's AI speed and
     /// acceleration. Every level has three: the pole's fixed, the two behind random.
     /// </summary>
     static CEGameManager.OpponentInfo Opponent(int aiIndex)

@@ -43,6 +43,10 @@ public class CEAmbientSound : MonoBehaviour
     private void OnDestroy()
     {
     	m_audioSource = null;
+    	if (CEAmbientSound.s_ambientSounds != null)
+    	{
+    		CEAmbientSound.s_ambientSounds.Remove(this);
+    	}
     }
 
 	public static void OnTrackEnd()

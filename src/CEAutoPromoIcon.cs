@@ -27,10 +27,7 @@ public class CEAutoPromoIcon : MonoBehaviour
 		m_autopromoButton.SetUVs(new Rect(0,0,1,1));
 		m_autopromoButton.SetValueChangedDelegate(OnIconClick);
 
-		if(!wasInstalled)
-		{
-			m_moneyIcon.Hide(false);
-		}
+		m_moneyIcon.Hide(wasInstalled);
 	}
 	
 	void OnDestroy()

@@ -401,7 +401,9 @@ public class CEAutoPromoManager : Singleton<CEAutoPromoManager>
 		}
 		catch
 		{
-			
+			m_isDownloadingImage = false;
+			m_lastImageDownloadedSuccessfully = false;
+			yield break;
 		}
 		finally
 		{

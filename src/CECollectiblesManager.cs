@@ -63,11 +63,15 @@ public class CECollectiblesManager : Singleton<CECollectiblesManager>
 				}
 				else
 				{
-					// Once the effect has finished, it goes back to the pool and the collectible
-					// is disabled. The deactivated flag stops any further checks.
-					if(!collectible.m_collectedFX.isPlaying)
+					// Once the effect has finished (or none was left in the pool), it goes back to
+					// the pool and the collectible is disabled. The deactivated flag stops any
+					// further checks.
+					if(collectible.m_collectedFX == null || !collectible.m_collectedFX.isPlaying)
 					{
-						m_particleSystemPool.Release(collectible.m_collectedFX);
+						if(collectible.m_collectedFX != null)
+						{
+							m_particleSystemPool.Release(collectible.m_collectedFX);
+						}
 						collectible.gameObject.SetActive(false);
 						collectible.m_wasDeactivated = true;
 					}

@@ -228,7 +228,7 @@ public class CEGameButtonsManager : Singleton<CEGameButtonsManager>
 	{
 		if(!m_raceEnded)
 		{
-			if(m_homeButton.IsClicked() || Input.GetKey(KeyCode.Escape))
+			if(m_homeButton.IsClicked() || Input.GetKeyDown(KeyCode.Escape))
 			{
 				if(m_displayPausePopup)
 				{

@@ -680,13 +680,11 @@ public class CEGameManager : Singleton<CEGameManager>
     /// </summary>
     public static int GetItemCnt(int itemId)
     {
-      // Any missing item key seeds item 0 (turbo) with C_MAX_TURBO_COUNT, replacing a stored turbo
-      // count, and returns that count for the asked id. For other ids their own key stays unset
-      // until SetItemCnt stores it.
+      // A missing item key is seeded with C_MAX_TURBO_COUNT, which is returned.
       if (!PlayerPrefs.HasKey("item-" + itemId))
       {
         // Give player extra turbo now
-        SetTurboCnt(C_MAX_TURBO_COUNT);
+        SetItemCnt(itemId, C_MAX_TURBO_COUNT);
 
         return C_MAX_TURBO_COUNT;
       }

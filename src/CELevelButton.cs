@@ -276,7 +276,8 @@ public class CELevelButton : FlashReadyMonoBehaviour
                 if (m_lockedIcon != null)
                 {
                     m_lockedIcon.Hide(false);
-                    m_completedIcon.Hide(true);
+                    if (m_completedIcon != null)
+                        m_completedIcon.Hide(true);
                 }
             }
             else if (m_lockedIcon != null)

@@ -48,8 +48,8 @@ public class CELevelSelectionPanel : Singleton<CELevelSelectionPanel>
         public float m_buttonSizePct = 1;
 
         /// <summary>
-        /// Buttons per page. A negative value makes CreateButtons build one button per level. This
-        /// value divides the page arithmetic, so it must not be zero.
+        /// Buttons per page. A negative value makes CreateButtons build one button per level, on
+        /// one page. This value divides the page arithmetic, so it must not be zero.
         /// </summary>
         public int m_displayedButtonsCnt = 20;
     }
@@ -187,6 +187,7 @@ public class CELevelSelectionPanel : Singleton<CELevelSelectionPanel>
         if (buttonsCnt < 0)
         {
             buttonsCnt = gameManager.GetLevelsNumber();
+            m_levelButtonsSettings.m_displayedButtonsCnt = buttonsCnt;
         }
 
         m_levelButtons = new CELevelButton[buttonsCnt];
@@ -401,8 +402,10 @@ public class CELevelSelectionPanel : Singleton<CELevelSelectionPanel>
                 m_worldMaterials[m_currentPage] = Resources.Load(m_worldBackgroundsMaterialNames[m_currentPage], typeof(Material)) as Material;
             }
 
-            // sharedMaterial assigns the material without creating a per-renderer copy.
-            m_worldBackgroundButton.renderer.sharedMaterial = m_worldMaterials[m_currentPage];
+            // sharedMaterial assigns the material without creating a per-renderer copy. Pages
+            // beyond the list keep the material shown.
+            if (m_currentPage < m_worldMaterials.Length)
+                m_worldBackgroundButton.renderer.sharedMaterial = m_worldMaterials[m_currentPage];
         }
     }
 

@@ -146,7 +146,10 @@ public class CEMenuManager : Singleton<CEMenuManager>
             yield return null;
         }
 
-        TryDisplayRatePopup();
+        if (m_lastPanelDisplayed != Panels.LOADING)
+        {
+            TryDisplayRatePopup();
+        }
     }
 
     void TryDisplayRatePopup()
@@ -307,6 +310,7 @@ public class CEMenuManager : Singleton<CEMenuManager>
                 // Zeroes x only, the same adjustment CELoadingPopup.Display makes.
                 loadingPanel.position = loadingPanel.position - Vector3.right * loadingPanel.position.x; 
                 m_loadingWheel.Hide(false);
+                m_lastPanelDisplayed = panelType;
                 return; // do not hide anything or bring the panel 
 
             case Panels.RATE_GAME:

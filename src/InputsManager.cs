@@ -216,7 +216,7 @@ public class InputsManager : Singleton<InputsManager>
 		for (int i = 0; i < m_buttons.Length; i++)
 		{
 			// Relies on m_buttons being sorted; unsorted, a later button can still win.
-			if(topButton != null && m_buttons[i].GetClickPriority() > priority)
+			if(topButton != null && m_buttons[i] != null && m_buttons[i].GetClickPriority() > priority)
 				return topButton;
 			
 			if (m_buttons[i] != null

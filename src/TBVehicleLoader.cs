@@ -81,12 +81,12 @@ public class TBVehicleLoader : CEIVehicleLoader
                 }
                 else
                 {
-                    // Picks from 0 to count-2 and retries until the index is unused, so enough
-                    // unused indices must remain or the loop never exits.
-                    int num2 = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount() - 1);
+                    // Picks from 0 to count-1 and retries until the index is unused, so an unused
+                    // index must remain or the loop never exits.
+                    int num2 = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount());
                     while (opponents.Contains(num2))
                     {
-                        num2 = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount() - 1);
+                        num2 = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount());
                     }
                     carInfo = gameManager.GetAICarInfo(num2);
                     vehicles[i] = trackManager.SpawnVehicle(trackManager.m_vehicleResourcesPath + carInfo.prefabName, startingPositions[i].transform, false, i);

@@ -141,8 +141,21 @@ public class TFTrackInfo : CEIGameSpecificInfo
                 objectiveMoney += moneyPerPosition[2];
             }
 
-            m_resultPanel.InitResultLine(5, "+" + objectiveMoney + " $" + "  +" + Singleton<CETrackManager>.Instance.GetCollectedCollectibles() + "$");
+            objectiveMoney *= Singleton<CEOptionsManager>.Instance.GetMoneyCoefCurrentDifficulty();
+            float coinsMoney = Singleton<CETrackManager>.Instance.GetCollectedCollectibles() * currentLevelInfo.collectibleValue;
+            m_resultPanel.InitResultLine(5, "+" + objectiveMoney + " $" + "  +" + coinsMoney + "$");
             yield return new WaitForSeconds(m_resultPanel.m_timeBetweenLines);
+
+            CEGameManager.AddMoney(objectiveMoney + coinsMoney);
+            m_resultPanel.RefreshTopBar();
+            if (!CEGameManager.IsInGamePlusMode())
+            {
+                Singleton<Analytics>.Instance.SendEvent("RaceEnd-" + Singleton<CESceneManager>.Instance.GetTrackIdx(), m_resultsInfo.carPosition.ToString(), CEOptionsManager.GetSelectedVehicle().ToString(), CEOptionsManager.GetDifficulty());
+            }
+            else
+            {
+                Singleton<Analytics>.Instance.SendEvent("RaceEnd-" + (Singleton<CEGameManager>.Instance.GetLevelsNumber() + Singleton<CESceneManager>.Instance.GetTrackIdx()), m_resultsInfo.carPosition.ToString(), CEOptionsManager.GetSelectedVehicle().ToString(), CEOptionsManager.GetDifficulty());
+            }
         }
         else
         {
@@ -270,7 +283,7 @@ public class TFTrackInfo : CEIGameSpecificInfo
         }
 
         CEEndGameScreen endGameScreen = CETrackManager.LoadEndGameScreen(Vector3.right * 20f);
-        StartCoroutine(DisplayEndGameScreen(endGameScreen, 0f));
+        StartCoroutine(DisplayEndGameScreen(endGameScreen, delay));
     }
 
     private IEnumerator DisplayEndGameScreen(CEEndGameScreen endGameScreen, float delay)

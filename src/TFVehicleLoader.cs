@@ -97,13 +97,12 @@ public class TFVehicleLoader : CEIVehicleLoader {
 				}
 				else
 				{
-					// The integer Range excludes its upper bound, so the last AI car index is
-					// never drawn at random.
-					int aiRandIndex = UnityEngine.Random.Range (0, Singleton<CEGameManager>.Instance.GetAICarCount() - 1);
+					// The integer Range excludes its upper bound, the AI car count.
+					int aiRandIndex = UnityEngine.Random.Range (0, Singleton<CEGameManager>.Instance.GetAICarCount());
 					// Redraws until an index not used by earlier opponents comes up; if every
-					// drawable index is already taken this loop never ends.
+					// index is already taken this loop never ends.
 					while (aiIndexes.Contains(aiRandIndex))
-						aiRandIndex = UnityEngine.Random.Range (0, Singleton<CEGameManager>.Instance.GetAICarCount() - 1);
+						aiRandIndex = UnityEngine.Random.Range (0, Singleton<CEGameManager>.Instance.GetAICarCount());
 					carInfo = gameManager.GetAICarInfo(aiRandIndex);
 					vehicles[i] = trackManager.SpawnVehicle(trackManager.m_vehicleResourcesPath + carInfo.prefabName, startingPositions[i].transform, false, i);
 					aiIndexes.Add(aiRandIndex);

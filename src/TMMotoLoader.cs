@@ -87,11 +87,10 @@ public class TMMotoLoader : CEIVehicleLoader {
 				}
 				else
 				{
-					// The upper bound is excluded, so the last AI car is never picked at random,
-					// and the loop never ends once every drawable index is taken.
-					int aiRandIndex = UnityEngine.Random.Range (0, Singleton<CEGameManager>.Instance.GetAICarCount() - 1);
+					// The loop never ends once every AI car index is taken.
+					int aiRandIndex = UnityEngine.Random.Range (0, Singleton<CEGameManager>.Instance.GetAICarCount());
 					while (aiIndexes.Contains(aiRandIndex))
-						aiRandIndex = UnityEngine.Random.Range (0, Singleton<CEGameManager>.Instance.GetAICarCount() - 1);
+						aiRandIndex = UnityEngine.Random.Range (0, Singleton<CEGameManager>.Instance.GetAICarCount());
 					carInfo = gameManager.GetAICarInfo(aiRandIndex);
 					vehicles[i] = trackManager.SpawnVehicle(trackManager.m_vehicleResourcesPath + carInfo.prefabName, startingPositions[i].transform, false, i);
 					aiIndexes.Add(aiRandIndex);

@@ -93,8 +93,8 @@ public class TMTrackInfo : CEIGameSpecificInfo
 			yield return new WaitForSeconds(m_resultPanel.m_timeBetweenLines);
 		}
 		
-		// Cumulative mode adds every objective met, so first place earns all three awards; this
-		// branch pays no money and sends no analytics.
+		// Cumulative mode adds every objective met, so first place earns all three awards, times
+		// the difficulty money coefficient, with the coins' value.
 		if(Singleton<CEGameManager>.Instance.m_awardGainType == CEGameManager.AwardGainType.ADDING)
 		{
 			float objectiveMoney = 0f;
@@ -105,8 +105,17 @@ public class TMTrackInfo : CEIGameSpecificInfo
 			if(objective3Done)
 				objectiveMoney += moneyPerPosition[2];
 			
-			m_resultPanel.InitResultLine(5, "+" + objectiveMoney + " $  +" + Singleton<CETrackManager>.Instance.GetCollectedCollectibles() + "$");
+			objectiveMoney *= Singleton<CEOptionsManager>.Instance.GetMoneyCoefCurrentDifficulty();
+			float coinsMoney = Singleton<CETrackManager>.Instance.GetCollectedCollectibles() * currentLevelInfo.collectibleValue;
+			m_resultPanel.InitResultLine(5, "+" + objectiveMoney + " $  +" + coinsMoney + "$");
 			yield return new WaitForSeconds(m_resultPanel.m_timeBetweenLines);
+			
+			CEGameManager.AddMoney(objectiveMoney + coinsMoney);
+			m_resultPanel.RefreshTopBar();
+			if(!CEGameManager.IsInGamePlusMode())
+				Singleton<Analytics>.Instance.SendEvent("RaceEnd-" + Singleton<CESceneManager>.Instance.GetTrackIdx(), m_resultsInfo.carPosition.ToString(), CEOptionsManager.GetSelectedVehicle().ToString(), CEOptionsManager.GetDifficulty());
+			else
+				Singleton<Analytics>.Instance.SendEvent("RaceEnd-" + (Singleton<CEGameManager>.Instance.GetLevelsNumber() + Singleton<CESceneManager>.Instance.GetTrackIdx()), m_resultsInfo.carPosition.ToString(), CEOptionsManager.GetSelectedVehicle().ToString(), CEOptionsManager.GetDifficulty());
 		} else {
 			float objectiveMoney = 0f;
 			// Otherwise only the highest objective met pays; for example, 2nd place pays
@@ -193,13 +202,13 @@ public class TMTrackInfo : CEIGameSpecificInfo
 	}
 	
 	/// <summary>
-	/// Shows the end screen only once; the delay passed in is not used and 0 is sent instead.
+	/// Shows the end screen only once, after the delay passed in.
 	/// </summary>
 	public override void OnGameEnd(float delay = 0f) {
 		if(Singleton<CEEndGameScreen>.Instance != null)
 			return;
 		CEEndGameScreen endGameScreen = CETrackManager.LoadEndGameScreen(Vector3.right * 20f);
-		base.StartCoroutine(DisplayEndGameScreen(endGameScreen, 0f));
+		base.StartCoroutine(DisplayEndGameScreen(endGameScreen, delay));
 	}
 	
 	IEnumerator DisplayEndGameScreen(CEEndGameScreen endGameScreen, float delay) {

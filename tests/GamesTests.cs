@@ -152,6 +152,8 @@ public class GamesTests : RaceTest
       bool isMale = bike == Player() || (name[name.Length - 1] - '0') % 2 == 1;
       Assert.Equal((isMale ? Vehicles.C_RIDER : Vehicles.C_FEMALE_RIDER) + "(Clone)", bike.GetComponentInChildren<CEPilot>().name);
     }
+    // the random slots are drawn among every AI bike, the last too
+    Assert.Contains(bikes, bike => bike.name == "OpponentMoto4(Clone)");
 
     Animation rider = Player().GetComponentInChildren<Animation>();
     Assert.False(rider.isPlaying);

@@ -49,13 +49,13 @@ public class ProgressTests : GameTest
   }
 
   [Fact]
-  public void AMissingItemKeySeedsTheTurboCount()
+  public void AMissingItemKeyIsSeededWithAFullStockAndTheTurbosSpentStay()
   {
     Boot();
     CEGameManager.SetTurboCnt(2);
-    // Item 1 was never stored: reading it gives a full turbo stock, and that replaces the two.
+    // Item 1 was never stored: reading it gives a full stock; the two turbos stay.
     Assert.Equal(CEGameManager.C_MAX_TURBO_COUNT, CEGameManager.GetItemCnt(1));
-    Assert.Equal(CEGameManager.C_MAX_TURBO_COUNT, CEGameManager.GetTurboCnt());
+    Assert.Equal(2, CEGameManager.GetTurboCnt());
   }
 
   [Fact]

@@ -118,6 +118,16 @@ public class RaceExtrasTests : RaceTest
     Assert.False(coins[0].gameObject.activeSelf);
     Assert.Equal(40 - coins.Count(coin => coin.m_wasCollected && !coin.m_wasDeactivated), Field<System.Collections.Generic.List<ParticleSystem>>(Field<CEParticleSystemPool>(CECollectiblesManager.Instance, "m_particleSystemPool"), "m_availableObjects").Count);
 
+    // with every effect in use, the next coin goes at once, without one
+    while (CECollectiblesManager.Instance.GetCollectedFx() != null)
+    {
+    }
+    CECollectible next = coins.First(coin => !coin.m_wasCollected);
+    next.transform.position = Player().GetPosition() + Player().GetForwardDirection() * 10.0f;
+    DriveUntil(() => next.m_wasCollected, 2.0f);
+    Run("wait 0.1");
+    Assert.False(next.gameObject.activeSelf);
+
     // the count reaches the results
     DriveUntil(() => Player().m_currentLap == 1, 40.0f);
     Run("wait 6");
@@ -225,6 +235,24 @@ public class RaceExtrasTests : RaceTest
     Assert.False(engine.isPlaying);
     Run("wait 10");
     Assert.False(crowd.isPlaying);
+    AssertNoException();
+  }
+
+  [Fact]
+  public void ARaceLeftByTheHomeButtonWithoutThePausePopupLeavesItsCrowdOutOfTheNextRacesPause()
+  {
+    StartRace(0, NoOpponents);
+    Build.Set(Singleton<CEGameButtonsManager>.Instance, "m_displayPausePopup", false);
+    Run("key Escape");
+    Run("wait 1");
+    Assert.Contains("\npanel Home\n", Run("show"));
+    Run("click Play");
+    Run("wait 0.5");
+    Run("click 1");
+    Run("wait 1");
+    Run("key Escape");
+    Assert.Contains("\npanel Pause", Run("show"));
+    Assert.False(GameObject.Find("Crowd").audio.isPlaying);
     AssertNoException();
   }
 

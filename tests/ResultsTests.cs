@@ -39,7 +39,7 @@ public class ResultsTests : RaceTest
   /// The level (1 unless given) is one lap, with that many opponents finished at the start, then
   /// the changes given; the player drives the lap.
   /// </summary>
-  void RaceToTheEnd(System.Action setUp = null, int level = 1, int opponentsAhead = 0)
+  void RaceToTheEnd(System.Action setUp = null, int level = 1, int opponentsAhead = 0, string game = Game.C_DEFAULT_GAME)
   {
     StartRace(0, () =>
     {
@@ -55,7 +55,7 @@ public class ResultsTests : RaceTest
       {
         setUp();
       }
-    }, level);
+    }, level, game);
     DriveUntil(() => Player().m_currentLap >= 1, 40.0f);
     Assert.Equal(1, Player().m_currentLap);
   }
@@ -81,13 +81,24 @@ public class ResultsTests : RaceTest
     AssertNoException();
   }
 
-  [Fact]
-  public void CumulativeAwardsSumTheObjectivesReachedInOneLine()
+  [Theory]
+  [InlineData(Game.C_CAR)]
+  [InlineData(Game.C_FORMULA)]
+  [InlineData(Game.C_MOTO)]
+  public void CumulativeAwardsSumTheObjectivesReachedInOneLineAndArePaidOnce(string game)
   {
-    RaceToTheEnd(() => Singleton<CEGameManager>.Instance.m_awardGainType = CEGameManager.AwardGainType.ADDING);
+    RaceToTheEnd(() =>
+    {
+      Singleton<CEGameManager>.Instance.m_awardGainType = CEGameManager.AwardGainType.ADDING;
+      CEOptionsManager.SetDifficulty(1);
+    }, 1, 0, game);
     Run("wait 4");
     int coins = Singleton<CETrackManager>.Instance.GetCollectedCollectibles();
-    Assert.Contains("\n  First: FIRST +2000 done\n  Award: +3500 $  +" + coins + "$\n  Money: 0\n  Next: NEXT LEVEL\n", Panel());
+    float total = 3500.0f * 1.5f + coins * 10.0f;
+    Assert.Contains("\n  First: FIRST +2000 done\n  Award: +5250 $  +" + coins * 10 + "$\n  Money: " + total + "\n  Next: NEXT LEVEL\n", Panel());
+    Run("wait 5");
+    Assert.Equal(total, CEGameManager.GetMoney());
+    Assert.Single(EngineHost.Log, line => line.StartsWith("Analytics: RaceEnd-1/1/0"));
     AssertNoException();
   }
 
