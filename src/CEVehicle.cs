@@ -329,6 +329,10 @@ public class CEVehicle : FlashReadyMonoBehaviour
 
     public void DisableSoundFx()
     {
+        if (m_soundFxManager == null)
+        {
+            return;
+        }
         m_soundFxManager.Enable(false);
     }
     #endregion

@@ -171,6 +171,21 @@ public class VehicleTests : GameTest
     AssertNoException();
   }
 
+  [Fact]
+  public void WithoutASoundFxManagerItIsBrakedAtTheEndAllTheSame()
+  {
+    Track();
+    CEVehicle vehicle = Spawn(Vehicles.C_RAYCAST_CAR, new Vector3(0.0f, 0.0f, -900.0f));
+    EngineHost.SetField(vehicle, "m_soundFxManager", null);
+    vehicle.BeginRace();
+    DriverOf(vehicle).throttle = 1.0f;
+    Run("wait 5");
+    vehicle.OnEndRace();
+    Run("wait 10");
+    Assert.InRange(Speed(vehicle), -0.5f, 0.5f);
+    AssertNoException();
+  }
+
   [Theory]
   [MemberData(nameof(s_vehicles))]
   public void InTheAirForThreeSecondsItAsksForARespawnAndLandsWithItsConstraintsBack(string name)
