@@ -82,8 +82,8 @@ public class CEVehicleSimplePathfindingMap : CETPathfindinMap<CEVehicleSimpleWay
 			}
 			else
 			{
-				// Without looping, closestNodeID + road.Length must stay within the node array.
-				roadIndex = (closestNodeID + i);
+				// Without looping, the road stays on the last node once past the end of the array.
+				roadIndex = Mathf.Min(closestNodeID + i, m_pathfindingNodes.Length - 1);
 			}
             
 			var node = m_pathfindingNodes[roadIndex];

@@ -70,6 +70,11 @@ public class OpponentsTests : RaceTest
     Assert.Equal(20.0f, road[0].position.z);
     Assert.InRange((road[1].position - new Vector3(0.0f, 0.0f, Track.C_STRAIGHT_END)).magnitude, 0.0f, 0.01f);
     Assert.Equal(6.0f, road[1].allowedDistance);
+
+    // on a map that does not loop, a road past its last node stays on that node
+    EngineHost.SetField(EngineHost.GetField(manager, "m_map"), "m_isLooping", false);
+    Assert.True(manager.RequestPathSimple(last, road));
+    Assert.Equal(new[] { last, last + 1, last + 1, last + 1 }, road.Select(node => node.pathfindingNodeID));
     AssertNoException();
   }
 
