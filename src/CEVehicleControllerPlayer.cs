@@ -477,7 +477,7 @@ public class CEVehicleControllerPlayer : CEIVehicleController
                     m_vehicleCommand.throttle = 0;
                     m_vehicleCommand.isBraking = true;
                 }		
-                else if (m_driftAutomatically && !mustBrake)
+                else if (!mustBrake)
                 {
                     m_vehicleCommand.isBraking = false;
                 }

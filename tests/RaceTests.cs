@@ -68,6 +68,16 @@ public class RaceTests : RaceTest
     Run("touch 700 100 1");
     Assert.True(Speed(car) < speed - 2.0f, "slows");
 
+    // without automatic drifts too, it brakes only while the button is held
+    StartRace();
+    car = Player();
+    EngineHost.SetField(car.GetComponent<CEVehicleControllerPlayer>(), "m_driftAutomatically", false);
+    Run("wait 5");
+    Run("touch 700 100 0.5");
+    speed = Speed(car);
+    Run("wait 0.5");
+    Assert.True(Speed(car) > speed + 1.0f, "goes on");
+
     StartRace(1);
     Run("wait 5");
     car = Player();
