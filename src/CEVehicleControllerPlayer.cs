@@ -199,11 +199,11 @@ public class CEVehicleControllerPlayer : CEIVehicleController
                     {
                         m_steerTimeBegin = Time.time;
                     }
-                    // Steering again within m_timeToReDrift of a drift's end shifts the start
-                    // back, so the drift resumes sooner.
+                    // Steering again within m_timeToReDrift of a drift's end takes the start as
+                    // a full drift delay before that end, so the drift resumes at once.
                     if (Time.time - m_driftStopTime < m_timeToReDrift)
                     {
-                        m_steerTimeBegin = Time.time - m_steerTimeBegin;
+                        m_steerTimeBegin = m_driftStopTime - m_steerTimeBeforeDrift;
                     }
                     // if the player has steered for  enough time, and the car is at a speed above 25 kph, the car begins to brake and drift
                     if ((Time.time - m_steerTimeBegin > m_steerTimeBeforeDrift && carSpeed == CarState.HIGH_SPEED && m_driftAutomatically) || carSpeed == CarState.IMMOBILE_OR_BACK)
@@ -223,7 +223,7 @@ public class CEVehicleControllerPlayer : CEIVehicleController
                     }
                     if (Time.time - m_driftStopTime < m_timeToReDrift)
                     {
-                        m_steerTimeBegin = Time.time - m_steerTimeBegin;
+                        m_steerTimeBegin = m_driftStopTime - m_steerTimeBeforeDrift;
                     }
                     // if the player has steered for  enough time, and the car is at a speed above 25 kph, the car begins to brake and drift
                     if ((Time.time - m_steerTimeBegin > m_steerTimeBeforeDrift && carSpeed == CarState.HIGH_SPEED && m_driftAutomatically) || carSpeed == CarState.IMMOBILE_OR_BACK)
@@ -338,7 +338,7 @@ public class CEVehicleControllerPlayer : CEIVehicleController
                     }
                     if (Time.time - m_driftStopTime < m_timeToReDrift)
                     {
-                        m_steerTimeBegin = Time.time - m_steerTimeBegin;
+                        m_steerTimeBegin = m_driftStopTime - m_steerTimeBeforeDrift;
                     }
                     // if the player has steered for  enough time, and the car is at a speed above 25 kph, the car begins to brake and drift
                     if ((Time.time - m_steerTimeBegin > m_steerTimeBeforeDrift && carSpeed == CarState.HIGH_SPEED && m_driftAutomatically) || carSpeed == CarState.IMMOBILE_OR_BACK)
@@ -358,7 +358,7 @@ public class CEVehicleControllerPlayer : CEIVehicleController
                     }
                     if (Time.time - m_driftStopTime < m_timeToReDrift)
                     {
-                        m_steerTimeBegin = Time.time - m_steerTimeBegin;
+                        m_steerTimeBegin = m_driftStopTime - m_steerTimeBeforeDrift;
                     }
                     // if the player has steered for  enough time, and the car is at a speed above 25 kph, the car begins to brake and drift
                     if ((Time.time - m_steerTimeBegin > m_steerTimeBeforeDrift && carSpeed == CarState.HIGH_SPEED && m_driftAutomatically) || carSpeed == CarState.IMMOBILE_OR_BACK)

@@ -93,6 +93,27 @@ public class RaceTests : RaceTest
   }
 
   [Fact]
+  public void AButtonPressedAgainSoonAfterADriftBrakesIntoItAgainAtOnce()
+  {
+    StartRace(2);
+    CEVehicle car = Player();
+    for (int frame = 0; frame < 500 && car.GetPosition().z < 20.0f; frame++)
+    {
+      Run("wait 0.02");
+    }
+    Run("touch 700 100 0.5");
+    Run("wait 0.08");
+    EngineHost.SetTouch(0, new Vector2(700.0f, 100.0f));
+    for (int frame = 0; frame < 8; frame++)
+    {
+      Run("wait 0.02");
+      Assert.True(car.GetBehaviour().CarCommand.isBraking, "brakes at frame " + frame);
+    }
+    EngineHost.ReleaseTouch(0);
+    AssertNoException();
+  }
+
+  [Fact]
   public void AHardTiltHeldAtSpeedDriftsAndTwoButtonsTogetherGoStraight()
   {
     StartRace();
