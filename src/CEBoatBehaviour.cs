@@ -638,9 +638,9 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 			}
 		}
 		
-		// Above 10 units/s, the push direction is rotated by the last steer angle towards the
-		// steer side. m_lastSteerAngle is in degrees.
-		if(Mathf.Abs(v3RelativeVelocity.z) > 10) {
+		// Above 10 units/s and while steering, the push direction is rotated by the last steer
+		// angle towards the steer side. m_lastSteerAngle is in degrees.
+		if(Mathf.Abs(v3RelativeVelocity.z) > 10 && m_vehicleCommand.steer != 0.0f) {
 			float fMovementX = movementDir.x, fMovementZ = movementDir.z;
 			float fAngleToRotate = (m_lastSteerAngle * Mathf.Deg2Rad) * Mathf.Sign(m_vehicleCommand.steer);
 			

@@ -806,7 +806,7 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
         }
 
         // Try with little delay to prevent rotation
-        if (Mathf.Abs(v3RelativeVelocity.z) > 10.0f) {
+        if (Mathf.Abs(v3RelativeVelocity.z) > 10.0f && m_vehicleCommand.steer != 0.0f) {
             // Correct current driving direction with rotation angle
             float x = v3OMFacingNormalized.x;
             float z = v3OMFacingNormalized.z;

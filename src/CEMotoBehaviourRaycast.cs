@@ -599,10 +599,10 @@ public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 			}
 		}
 		
-		// Above 10 units/s, thrust is rotated about Y by the last steer angle toward the steer
-		// side, pushing the bike into the turn. m_lastSteerAngle only changes when ApplySteering
-		// runs past its low-speed exit.
-		if (Mathf.Abs(v3RelativeVelocity.z) > 10.0f) {
+		// Above 10 units/s and while steering, thrust is rotated about Y by the last steer angle
+		// toward the steer side, pushing the bike into the turn. m_lastSteerAngle only changes
+		// when ApplySteering runs past its low-speed exit.
+		if (Mathf.Abs(v3RelativeVelocity.z) > 10.0f && m_vehicleCommand.steer != 0.0f) {
 			float xComponent = v3MovementDirection.x;
 			float zComponent = v3MovementDirection.z;
 			float directionFlag = m_lastSteerAngle * Mathf.Deg2Rad * Mathf.Sign(m_vehicleCommand.steer);

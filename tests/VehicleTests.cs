@@ -127,6 +127,26 @@ public class VehicleTests : GameTest
   [InlineData(Vehicles.C_RAYCAST_CAR)]
   [InlineData(Vehicles.C_MOTORBIKE)]
   [InlineData(Vehicles.C_BOAT)]
+  public void LetGoOfTheSteerAfterATurnItGoesOnWhereItHeads(string name)
+  {
+    Track();
+    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    Driver driver = DriverOf(vehicle);
+    vehicle.BeginRace();
+    driver.throttle = 1.0f;
+    Run("wait 6");
+    driver.steer = 0.5f;
+    Run("wait 0.5");
+    driver.steer = 0.0f;
+    Run("wait 3");
+    Assert.InRange(vehicle.GetLocalVelocity().x, -0.05f, 0.05f);
+    AssertNoException();
+  }
+
+  [Theory]
+  [InlineData(Vehicles.C_RAYCAST_CAR)]
+  [InlineData(Vehicles.C_MOTORBIKE)]
+  [InlineData(Vehicles.C_BOAT)]
   public void TheTurboLiftsItPastTopSpeedForItsTimeThenRecharges(string name)
   {
     Track();
