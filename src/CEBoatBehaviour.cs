@@ -316,7 +316,7 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 				}
 			}
 
-			PhysicMaterial raycastMaterial = m_lastRaycastHit.collider.material;
+			PhysicMaterial raycastMaterial = m_lastRaycastHit.collider.sharedMaterial;
 			if(raycastMaterial != null) {
 				m_fieldType = CEVehiclePhysicsManager.Instance.GetFieldFromMaterial(raycastMaterial);
 			}

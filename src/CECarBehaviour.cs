@@ -232,7 +232,7 @@ public class CECarBehaviour : CEIVehicleBehaviour {
 			
 			// Only the last grounded wheel's material is kept, so with mixed surfaces the field
 			// type comes from the last wheel in array order.
-			if (grounded && wheelHit.collider.material != null) {
+			if (grounded && wheelHit.collider.sharedMaterial != null) {
 				pmCurrentMaterial = wheelHit.collider.sharedMaterial;
 				nbGrounded++;
 			}

@@ -427,7 +427,7 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
 
             // A road collider with no physic material counts as on-road. Only a material known to
             // the physics manager gives a field type.
-            PhysicMaterial physicMaterial = m_lastRaycastHit.collider.material;
+            PhysicMaterial physicMaterial = m_lastRaycastHit.collider.sharedMaterial;
             if (physicMaterial != null) {
                 m_fieldType = CEVehiclePhysicsManager.Instance.GetFieldFromMaterial(physicMaterial);
             } else {

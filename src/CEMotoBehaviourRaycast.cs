@@ -347,7 +347,7 @@ public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 			
 			// A null field type means plain road or no hit. Throttle, steer and brake penalties
 			// apply only when it is set.
-			PhysicMaterial material = m_lastRaycastHit.collider.material;
+			PhysicMaterial material = m_lastRaycastHit.collider.sharedMaterial;
 			
 			if (material != null) {
 				m_fieldType = CEVehiclePhysicsManager.Instance.GetFieldFromMaterial(material);

@@ -262,6 +262,8 @@ public class VehicleTests : GameTest
     Run("wait 8");
     Assert.True(Speed(onGrass) < 0.75f * Speed(onRoad), Speed(onGrass) + " on grass, " + Speed(onRoad) + " on the road");
     Assert.InRange(Speed(onAsphalt), Speed(onRoad) - 0.1f, Speed(onRoad) + 0.1f);
+    // the grass keeps the material it shares with the other grounds of grass
+    Assert.Same(((GameObject)Resources.Load(Vehicles.C_PATH + Vehicles.C_GRASS)).GetComponent<Collider>().sharedMaterial, GameObject.Find("Grass(Clone)").GetComponent<Collider>().sharedMaterial);
     AssertNoException();
   }
 
