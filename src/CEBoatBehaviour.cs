@@ -745,7 +745,7 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 
 			// Within 0.2 s of releasing the steer, inertia is fixed at 0.4.
 			if(Time.time - m_timeSinceNoSteering < 0.2f) {
-				m_timeSinceSteering		= 0.4f / (m_timeSinceSteering * m_carTurnInverseInertia);
+				m_timeSinceSteering		= 0.4f / m_carTurnInverseInertia * Mathf.Sign(m_timeSinceSteering);
 				inertiaFactor			= 0.4f;
 			}
 			

@@ -909,7 +909,7 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
             if ((Time.time - m_timeSinceNoSteering) < 0.2f) {
                 // Within 0.2 s of going straight, the timer is rescaled so the next steps see a
                 // ramp factor near 0.4. This avoids a dead start after a quick re-steer.
-                m_timeSinceSteering = (0.4f) / (m_timeSinceSteering * m_carTurnInverseInertia);
+                m_timeSinceSteering = (0.4f) / m_carTurnInverseInertia * Mathf.Sign(m_timeSinceSteering);
                 fTimeSinceSteering = 0.4f;
             }
 

@@ -711,7 +711,7 @@ public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 			
 			// A steer that restarts within 0.2 s of a release uses a fixed inertia of 0.4.
 			if (Time.time - m_timeSinceNoSteering < 0.2f) { // Mouse Flick function
-				m_timeSinceSteering = 0.4f / (m_timeSinceSteering * m_vehicleTurnInverseInertia);
+				m_timeSinceSteering = 0.4f / m_vehicleTurnInverseInertia * Mathf.Sign(m_timeSinceSteering);
 				fInertia = 0.4f;
 			}
 			

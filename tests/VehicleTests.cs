@@ -146,6 +146,35 @@ public class VehicleTests : GameTest
   [Theory]
   [InlineData(Vehicles.C_RAYCAST_CAR)]
   [InlineData(Vehicles.C_MOTORBIKE)]
+  public void SteeredAgainJustAfterLettingGoItTurnsOnWithoutFaltering(string name)
+  {
+    Track();
+    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    Driver driver = DriverOf(vehicle);
+    vehicle.BeginRace();
+    driver.throttle = 1.0f;
+    Run("wait 6");
+    driver.steer = 1.0f;
+    Run("wait 0.5");
+    driver.steer = 0.0f;
+    Run("wait 0.1");
+    driver.steer = 1.0f;
+    Run("wait 0.06");
+    // degrees a frame
+    float turn = 0.0f;
+    for (int frame = 0; frame < 20; frame++)
+    {
+      float heading = Heading(vehicle);
+      Run("wait 0.02");
+      Assert.True(Heading(vehicle) - heading > turn - 0.01f, "falters at frame " + frame);
+      turn = Heading(vehicle) - heading;
+    }
+    AssertNoException();
+  }
+
+  [Theory]
+  [InlineData(Vehicles.C_RAYCAST_CAR)]
+  [InlineData(Vehicles.C_MOTORBIKE)]
   [InlineData(Vehicles.C_BOAT)]
   public void TheTurboLiftsItPastTopSpeedForItsTimeThenRecharges(string name)
   {
