@@ -1050,9 +1050,9 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
                         && !m_vehicleCommand.isMovingBack && fTimeBasedBrakePower > m_minBrakeCoefForSkids
                         ? NoColliderWheel.wheelVelocity.magnitude * 0.01f * fTimeBasedBrakePower : 0.0f;
 
-                    // The slip measure is (sideways / forward)². At a standstill z is 0, and this
-                    // yields infinity or NaN.
-                    float fLateralImpulseCoef = v3RelativeVelocity.x / v3RelativeVelocity.z;
+                    // The slip measure is (sideways / forward)², forward taken as at least 2 (the
+                    // speed steering needs), so near a standstill it follows the sideways slide.
+                    float fLateralImpulseCoef = v3RelativeVelocity.x / Mathf.Max(Mathf.Abs(v3RelativeVelocity.z), 2.0f);
                     fLateralImpulseCoef *= fLateralImpulseCoef;
 
                     float fLateralImpulse = Mathf.Abs(m_vehicleCommand.steer) * fLateralImpulseCoef * 10.0f;

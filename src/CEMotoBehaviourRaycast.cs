@@ -927,8 +927,9 @@ public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 					
 					// This is the squared ratio of lateral to forward speed. Worked example: 3
 					// lateral and 10 forward give 0.09, and at full steer turnSlip is 0.9, above
-					// 0.5. At zero forward speed the float division gives infinity or NaN.
-					float speedPercent = v3RelativeVelocity.x / v3RelativeVelocity.z;
+					// 0.5. Forward counts as at least 2 (the speed steering needs), so near a
+					// standstill it follows the sideways slide.
+					float speedPercent = v3RelativeVelocity.x / Mathf.Max(Mathf.Abs(v3RelativeVelocity.z), 2.0f);
 					speedPercent *= speedPercent;
 					
 					float turnSlip = Mathf.Abs(m_vehicleCommand.steer) * speedPercent * 10.0f;

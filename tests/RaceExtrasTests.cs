@@ -257,6 +257,25 @@ public class RaceExtrasTests : RaceTest
   }
 
   [Fact]
+  public void BrakedToAStopWhileSteeringItsSkidIsOverBeforeItStandsStill()
+  {
+    StartRace(0, NoOpponents);
+    Run("wait 4");
+    CEVehicle car = Player();
+    Run("tilt 1");
+    EngineHost.SetTouch(0, new Vector2(700.0f, 100.0f));
+    Run("wait 0.5");
+    Assert.Matches(@"\nheard: .*Skid", Run("show"));
+    for (int frame = 0; frame < 100 && Speed(car) > 0.1f; frame++)
+    {
+      Run("wait 0.02");
+    }
+    Assert.DoesNotMatch(@"\nheard: .*Skid", Run("show"));
+    EngineHost.ReleaseTouch(0);
+    AssertNoException();
+  }
+
+  [Fact]
   public void AtLowQualityWithoutEffectsNoSkidmarksFogNorFireworksShow()
   {
     StartRace(0, () =>
