@@ -63,6 +63,7 @@ public class CEVehicleAnimator : FlashReadyMonoBehaviour
             }
             if (playAnim)
             {
+                m_animation[m_animationsName[animID]].speed = 1;
                 m_animation.Play(m_animationsName[animID], playMode);
                 m_lastAnimationPlayed = animID;
             }
@@ -96,6 +97,7 @@ public class CEVehicleAnimator : FlashReadyMonoBehaviour
 					offSet = 1;
 				}
                 m_animation[m_animationsName[animID]].normalizedTime = 1 - offSet;
+                m_animation[m_animationsName[animID]].speed = 1;
                 m_animation.Play(m_animationsName[animID], playMode);
                 m_lastAnimationPlayed = animID;
             }

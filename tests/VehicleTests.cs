@@ -325,6 +325,17 @@ public class VehicleTests : GameTest
     Run("wait 0.7");
     Assert.True(rider["Sit"].enabled);
     Assert.Equal(-1.0f, rider["Sit"].speed);
+
+    // played again, the clip runs forwards whichever way it ran last
+    Run("wait 0.5");
+    animator.TryPlayAnimationWithLastAnimCompletion((int)CEMotoBehaviourRaycast.AnimToPlay.SIT, true);
+    Run("wait 0.2");
+    Assert.True(rider["Sit"].enabled);
+    animator.PlayAnimationReversed((int)CEMotoBehaviourRaycast.AnimToPlay.SIT);
+    Run("wait 0.7");
+    animator.TryPlayAnimation((int)CEMotoBehaviourRaycast.AnimToPlay.SIT, true);
+    Run("wait 0.2");
+    Assert.True(rider["Sit"].enabled);
     AssertNoException();
   }
 }
