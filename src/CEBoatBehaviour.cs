@@ -782,7 +782,7 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 		//get the speed modifier to determine the steer
 		float speedModifier					= EvaluateSpeedToTurn(Mathf.Abs(relativeVelocity.z));
 		
-		float elapsedTime					= Mathf.Clamp(Time.time - m_timeSinceNoSteering, -0.8f, -0.1f);
+		float elapsedTime					= Mathf.Clamp(Time.time - m_timeSinceNoSteering, 0.1f, 0.8f);
 		float maxSteerAngleRatio			= Mathf.Clamp01( speedModifier / m_gearsInfo.m_maxTurnDegrees);
 		
 		// Yaw is limited to 20% of the speed-scaled maximum while the steer is released.

@@ -948,9 +948,9 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
         // Get current turn rate according to speed
         float fLastAngle = EvaluateSpeedToTurn(Mathf.Abs(relativeVelocity.z));
 
-        // Elapsed time is non-negative, so this clamp always yields -0.1. The resulting factor is
-        // 1.1 - 10 * dt, which is 0.9 at the 0.02 step.
-        float fTimeSinceNoSteering = Mathf.Clamp(Time.time - m_timeSinceNoSteering, -0.8f, -0.1f);
+        // The time since going straight, from 0.1 to 0.8 s, makes the factor 1 - t - 10 * dt fall
+        // from 0.7 to 0 at the 0.02 step, so the yaw dies out as the release lasts.
+        float fTimeSinceNoSteering = Mathf.Clamp(Time.time - m_timeSinceNoSteering, 0.1f, 0.8f);
 
         // If turn ratio (0 : vehicle wants to go straight, 1: vehicle wants to go very turn)
         float fRateOfTurn = Mathf.Clamp01(fLastAngle / m_gearsInfo.m_maxTurnDegrees);

@@ -746,7 +746,7 @@ public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 		
 		float fSteerAngle = EvaluateSpeedToTurn(Mathf.Abs(relativeVelocity.z));
 		
-		float fDtTime = Mathf.Clamp(Time.time - m_timeSinceNoSteering, -0.8f, -0.1f);
+		float fDtTime = Mathf.Clamp(Time.time - m_timeSinceNoSteering, 0.1f, 0.8f);
 		float fSteerNormalized = Mathf.Clamp01(fSteerAngle / m_gearsInfo.m_maxTurnDegrees);
 		
 		// Without steering, yaw is capped at 20% of the steering limit for the current speed.
