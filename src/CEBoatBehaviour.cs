@@ -157,7 +157,7 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 
 		m_carCurrentVelocity		= m_rigidBody.velocity;
 		Vector3 relativeVelocity	= m_transform.InverseTransformDirection(m_carCurrentVelocity);
-		float deltaTime				= Time.deltaTime * Time.timeScale;
+		float deltaTime				= Time.deltaTime;
 		if(deltaTime == 0) {
 			return;
 		}

@@ -264,9 +264,8 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
         // We need only the relative velocity on the Z local axis
         Vector3 v3RelativeVelocity = m_transform.InverseTransformDirection(m_carCurrentVelocity);
 
-        // Time.deltaTime already includes the time scale, so it is multiplied by timeScale a
-        // second time here. At timeScale 0 the update is skipped.
-        float deltaTime = Time.deltaTime * Time.timeScale;
+        // Time.deltaTime already includes the time scale. At timeScale 0 the update is skipped.
+        float deltaTime = Time.deltaTime;
 
         if (deltaTime == 0) {
             return;

@@ -211,7 +211,7 @@ public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 		m_vehicleCurrentVelocity = m_rigidBody.velocity;
 		Vector3 v3RelativeVelocity = m_transform.InverseTransformDirection(m_vehicleCurrentVelocity);
 		
-		float deltaTime = Time.deltaTime * Time.timeScale;
+		float deltaTime = Time.deltaTime;
 		if (deltaTime == 0.0f) return;
 
 		if(m_isInTurboMode) {
@@ -871,8 +871,8 @@ public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 		
 		// Update wheel rotation
 		foreach (CENoColliderWheel currentWheel in m_aWheels) {
-			// deltaTime here has already been scaled by |steer| above.
-			currentWheel.tireGraphicTransform.Rotate(v3RelativeVelocity.z * 1.6f * deltaTime * Mathf.Rad2Deg, 0.0f, 0.0f);
+			// deltaTime has been scaled by |steer| above for the lean; the spin takes the frame's.
+			currentWheel.tireGraphicTransform.Rotate(v3RelativeVelocity.z * 1.6f * Time.deltaTime * Mathf.Rad2Deg, 0.0f, 0.0f);
 			
 			iWheelCount++;
 		}
