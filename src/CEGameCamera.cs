@@ -213,7 +213,7 @@ public class CEGameCamera : Singleton<CEGameCamera>
 			}
 		}
 
-		float deltaTime = Time.deltaTime * Time.timeScale;
+		float deltaTime = Time.deltaTime;
 		float projVelocity = m_v3CurrentVelocity.magnitude;
 
 		// Distance
