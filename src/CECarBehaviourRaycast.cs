@@ -158,9 +158,9 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
 
         m_isDisplayingEffects = CEQualityManager.IsUsingEffects();
 
-        Vector3 v3InertiaTensor = m_transform.localPosition;  // original height
+        Vector3 v3LocalPosition = m_transform.localPosition;  // original height
 
-        m_transform.localPosition = v3InertiaTensor;
+        m_transform.localPosition = v3LocalPosition;
 
         // Initialize wheel properties
         m_timeSinceSteering = 0.0f;
@@ -1020,10 +1020,10 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
             NoColliderWheel.lastGroundNormal = m_lastRaycastHit.normal;
 
             // Compute helper positions on desired CoM-XZ plane
-            Vector3 fLoc = wheelTransform.position - m_transform.up * m_wheelRadius;
+            Vector3 v3ContactPoint = wheelTransform.position - m_transform.up * m_wheelRadius;
 
             // Update latest velocity based on the current velocity of the rigidbody on the wheel position
-            NoColliderWheel.wheelVelocity = m_rigidBody.GetPointVelocity(fLoc);
+            NoColliderWheel.wheelVelocity = m_rigidBody.GetPointVelocity(v3ContactPoint);
 
             NoColliderWheel.groundSpeed = NoColliderWheel.wheelGraphicTransform.InverseTransformDirection(NoColliderWheel.wheelVelocity);
 
@@ -1099,7 +1099,7 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
                         NoColliderWheel.lastEmitDuration = 0.0f;
                         // The mark is placed ahead along velocity by the batched time, and it is
                         // chained to the previous segment index. A value of -1 begins a new strip.
-                        NoColliderWheel.lastSkidmark = m_skidmarks.AddSkidMark(fLoc + m_rigidBody.velocity * fDeltaTime,
+                        NoColliderWheel.lastSkidmark = m_skidmarks.AddSkidMark(v3ContactPoint + m_rigidBody.velocity * fDeltaTime,
                                 m_lastRaycastHit.normal, fLateralImpulse + fNewBrakeTorque,
                                 NoColliderWheel.lastSkidmark);
 
