@@ -888,7 +888,7 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
 
         // Get Angular Velocity
         Vector3 v3OMAngularVelocity = m_rigidBody.angularVelocity;
-        Vector3 v3AngularVelocityWorld = m_transform.InverseTransformDirection(v3OMAngularVelocity);
+        Vector3 v3LocalAngularVelocity = m_transform.InverseTransformDirection(v3OMAngularVelocity);
 
         // Apply increased turn torque
         float fRotationSign = Mathf.Sign(m_vehicleCommand.steer);
@@ -902,7 +902,7 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
         float fTimeSinceSteering = Mathf.Abs(m_timeSinceSteering * m_carTurnInverseInertia);
 
         // Compute turn
-        if (Mathf.Sign(v3AngularVelocityWorld.y) == fRotationSign || (v3AngularVelocityWorld.y == 0.0f)) {
+        if (Mathf.Sign(v3LocalAngularVelocity.y) == fRotationSign || (v3LocalAngularVelocity.y == 0.0f)) {
             fTimeSinceSteering = Mathf.Clamp(fTimeSinceSteering, 0.01f, 1.0f);
 
             if ((Time.time - m_timeSinceNoSteering) < 0.2f) {
@@ -916,10 +916,10 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
 
             float targetAngularYDiff = fTotalRotation * m_vehicleCommand.steer * fTimeSinceSteering * m_carTurn * fAbsoluteSteer * fRateOfTurn;
 
-            v3AngularVelocityWorld.y = Mathf.Clamp(targetAngularYDiff, -fMaxAngleVelocity, fMaxAngleVelocity);
+            v3LocalAngularVelocity.y = Mathf.Clamp(targetAngularYDiff, -fMaxAngleVelocity, fMaxAngleVelocity);
 
             // Blending 80% towards the new value smooths yaw from one step to the next.
-            v3AngularVelocityWorld = Vector3.Lerp(m_lastAngularVelocity, v3AngularVelocityWorld, 0.8f);
+            v3LocalAngularVelocity = Vector3.Lerp(m_lastAngularVelocity, v3LocalAngularVelocity, 0.8f);
         } else {
             // When counter-steering, the current spin is first clamped, and then a bounded push of
             // at most 0.7 × steer × rate × ramp is added.
@@ -929,20 +929,20 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
                 * m_carTurn * fAbsoluteSteer * fRateOfTurn;
 
             fMaxAngleVelocity *= fAbsoluteSteer * fTimeSinceSteering;
-            v3AngularVelocityWorld.y = Mathf.Clamp(v3AngularVelocityWorld.y, -fMaxAngleVelocity, fMaxAngleVelocity);
+            v3LocalAngularVelocity.y = Mathf.Clamp(v3LocalAngularVelocity.y, -fMaxAngleVelocity, fMaxAngleVelocity);
 
-            v3AngularVelocityWorld.y += Mathf.Clamp(fTargetAngularYDiff,
+            v3LocalAngularVelocity.y += Mathf.Clamp(fTargetAngularYDiff,
                     -0.7f * fAbsoluteSteer * fRateOfTurn * fTimeSinceSteering, 0.7f * fAbsoluteSteer * fRateOfTurn * fTimeSinceSteering);
         }
 
-        m_lastAngularVelocity = v3AngularVelocityWorld;
+        m_lastAngularVelocity = v3LocalAngularVelocity;
 
-        m_rigidBody.angularVelocity = m_transform.TransformDirection(v3AngularVelocityWorld);
+        m_rigidBody.angularVelocity = m_transform.TransformDirection(v3LocalAngularVelocity);
     }
 
     private void ReduceAngularVelocity(Vector3 relativeVelocity, float fixedDeltaTime) {
         Vector3 v3AngularVelocity = m_rigidBody.angularVelocity;
-        Vector3 v3AngularVelocityWorld = m_transform.InverseTransformDirection(v3AngularVelocity);
+        Vector3 v3LocalAngularVelocity = m_transform.InverseTransformDirection(v3AngularVelocity);
 
         // Get current turn rate according to speed
         float fLastAngle = EvaluateSpeedToTurn(Mathf.Abs(relativeVelocity.z));
@@ -955,11 +955,11 @@ public class CECarBehaviourRaycast : CEIVehicleBehaviour {
         float fRateOfTurn = Mathf.Clamp01(fLastAngle / m_gearsInfo.m_maxTurnDegrees);
 
         // Compute smoothing
-        v3AngularVelocityWorld.y = Mathf.Clamp(v3AngularVelocityWorld.y,
+        v3LocalAngularVelocity.y = Mathf.Clamp(v3LocalAngularVelocity.y,
                 -m_realMaxAngularVelocity * fRateOfTurn * 0.2f, m_realMaxAngularVelocity * fRateOfTurn * 0.2f)
                 * (1.0f - fTimeSinceNoSteering - 10.0f * fixedDeltaTime);
 
-        m_rigidBody.angularVelocity = m_transform.TransformDirection(v3AngularVelocityWorld);
+        m_rigidBody.angularVelocity = m_transform.TransformDirection(v3LocalAngularVelocity);
     }
 
     public override bool IsWheelGrounded(int wheelIdx) {
