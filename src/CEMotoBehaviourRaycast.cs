@@ -324,7 +324,7 @@ public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 				float fTiltingRatio = Vector3.Dot(m_transform.forward, v3TiltVector);
 				
 				if (m_drivingState != DrivingState.OFF) {
-					if (fHeightRatio > -this.m_influenceLengthPct) {
+					if (fHeightRatio > -m_influenceLengthPct) {
 						// While driving, only half the tilt ratio biases the side forces. When the
 						// state is OFF, the full ratio is used.
 						float fLeftForceFactor = (1.0f - fTiltingRatio*0.5f);
