@@ -605,9 +605,9 @@ public class CEMotoBehaviourRaycast : CEIVehicleBehaviour {
 		if (Mathf.Abs(v3RelativeVelocity.z) > 10.0f && m_vehicleCommand.steer != 0.0f) {
 			float xComponent = v3MovementDirection.x;
 			float zComponent = v3MovementDirection.z;
-			float directionFlag = m_lastSteerAngle * Mathf.Deg2Rad * Mathf.Sign(m_vehicleCommand.steer);
-			v3MovementDirection.x = xComponent * Mathf.Cos(directionFlag) - zComponent * Mathf.Sin(directionFlag);
-			v3MovementDirection.z = xComponent * Mathf.Sin(directionFlag) + zComponent * Mathf.Cos(directionFlag);
+			float fAngle = m_lastSteerAngle * Mathf.Deg2Rad * Mathf.Sign(m_vehicleCommand.steer);
+			v3MovementDirection.x = xComponent * Mathf.Cos(fAngle) - zComponent * Mathf.Sin(fAngle);
+			v3MovementDirection.z = xComponent * Mathf.Sin(fAngle) + zComponent * Mathf.Cos(fAngle);
 		}
 		
 		Vector3 v3Torque = v3MovementDirection * (m_currentTorque * throttle * m_power) * m_mass;
