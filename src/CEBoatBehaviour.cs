@@ -435,15 +435,15 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 					}
 
 					if(m_useSpeedToComputeBrakeForce) {
-						float bombCoef = Mathf.Abs(v3RelativeVelocity.z / m_gearsInfo.m_topSpeed);
+						float forceSpeedRatio = Mathf.Abs(v3RelativeVelocity.z / m_gearsInfo.m_topSpeed);
 
 						// The coefficient jumps above 90% of top speed: 0.89 stays 0.89, but 0.91
 						// becomes 3.64.
-						if(bombCoef > 0.9f) {
-							bombCoef *= 4.0f;
+						if(forceSpeedRatio > 0.9f) {
+							forceSpeedRatio *= 4.0f;
 						}
 
-						m_brakeTorque = Mathf.Max(m_brakeInfo.m_brakeForceMultiplier, m_brakeInfo.m_minBrakeForce * Mathf.Sign(v3RelativeVelocity.z)) * bombCoef * Mathf.Clamp01((Time.time - m_brakeInfo.m_brakeBeginTime) / m_brakeInfo.m_maxBrakeTime);
+						m_brakeTorque = Mathf.Max(m_brakeInfo.m_brakeForceMultiplier, m_brakeInfo.m_minBrakeForce * Mathf.Sign(v3RelativeVelocity.z)) * forceSpeedRatio * Mathf.Clamp01((Time.time - m_brakeInfo.m_brakeBeginTime) / m_brakeInfo.m_maxBrakeTime);
 					}
 					else {
 						m_brakeTorque = Mathf.Max(m_brakeInfo.m_brakeForceMultiplier, m_brakeInfo.m_minBrakeForce * Mathf.Sign(v3RelativeVelocity.z)) * Mathf.Clamp01((Time.time - m_brakeInfo.m_brakeBeginTime) / m_brakeInfo.m_maxBrakeTime);
@@ -480,8 +480,8 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 			// The off-track brake penalty applies only above gear 1.
 			if(m_iCurrentGear > 1) {
 				if(m_useSpeedToComputeBrakeForce) {
-					float bombCoef = Mathf.Abs(v3RelativeVelocity.z / m_gearsInfo.m_topSpeed);
-					m_brakeTorque += m_fieldType.brakeForce * m_offRoadPenaltyCoef * m_lateSpeedBonus * bombCoef;
+					float forceSpeedRatio = Mathf.Abs(v3RelativeVelocity.z / m_gearsInfo.m_topSpeed);
+					m_brakeTorque += m_fieldType.brakeForce * m_offRoadPenaltyCoef * m_lateSpeedBonus * forceSpeedRatio;
 				} else {
 					m_brakeTorque += m_fieldType.brakeForce * m_offRoadPenaltyCoef * m_lateSpeedBonus;
 				}
@@ -611,7 +611,7 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 		
 		float movementUsingVelocity 	= Vector3.Dot(velocityAxis, onlyXZVelocDir);
 		// Magnitude of the horizontal velocity, in rigidbody units.
-		float speedKmh 					= onlyXZVelocDir.magnitude;
+		float horizontalSpeed 			= onlyXZVelocDir.magnitude;
 		float throttle 					= m_vehicleCommand.throttle;
 		float maxSpeed 					= m_gearsInfo.m_topSpeed * m_lateSpeedBonus;
 
@@ -656,12 +656,12 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 		}
 		
 		//add grip to the vehicle to make it stable. the grip is stronger at high speeds to make it faster turning
-		float gripAmount				= Mathf.Lerp(m_minSpeedCarGrip, m_maxSpeedCarGrip, speedKmh / maxSpeed);
+		float gripAmount				= Mathf.Lerp(m_minSpeedCarGrip, m_maxSpeedCarGrip, horizontalSpeed / maxSpeed);
 		// Pushes against sideways velocity. This force is applied even above the speed cap.
 		Vector3 carGripVector			= velocityAxis * (-movementUsingVelocity * m_mass * gripAmount);
 		
 		//if we are under the top speed, we can apply more movement to the vehicle
-		if(speedKmh < maxSpeed) {
+		if(horizontalSpeed < maxSpeed) {
 			m_rigidBody.AddForce(currentMovement	* fixedDeltaTime);
 		}
 		
@@ -690,10 +690,10 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 		
 
 		//apply the steering through the field multiplier
-		float tempSteerer = 1f;
+		float fieldSteerMultiplier = 1f;
 		if(m_fieldType != null)
 		{
-			tempSteerer = m_fieldType.steerHandicap;
+			fieldSteerMultiplier = m_fieldType.steerHandicap;
 		}
 
 		//Final steer angle has 2 let's call them isolated components. The first is related to speed. The faster we go, the less steerAngle we can get. The second is related to the state of the game
@@ -710,7 +710,7 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 			drivingStateSteerAngleModifier *= Mathf.Lerp(1.0f, m_driftInfo.m_steerAngleMultiplier, (Time.time - m_timeSinceDrifting) * m_driftInfo.m_driftLerpCoef);
 		}
 
-		float steerAngle = speedFactorToCalculateCurrentSteerAngle	* drivingStateSteerAngleModifier * tempSteerer;
+		float steerAngle = speedFactorToCalculateCurrentSteerAngle	* drivingStateSteerAngleModifier * fieldSteerMultiplier;
 		
 		//turn to the other direction when moving backwards
 		if(m_vehicleCommand.isMovingBack) {
@@ -807,21 +807,21 @@ public class CEBoatBehaviour : CEIVehicleBehaviour {
 				
 		// Height is measured along the hull's own up rather than the hit normal. Position is
 		// corrected first, then the forward direction is projected onto the hit plane.
-		Vector3 hitNormal	= m_transform.up;
-		float currentHeight	= Vector3.Dot(m_transform.localPosition - m_lastRaycastHit.point, hitNormal);
+		Vector3 hullUp		= m_transform.up;
+		float currentHeight	= Vector3.Dot(m_transform.localPosition - m_lastRaycastHit.point, hullUp);
 
 		//if height = m_heightFromRoad we're ok
 		if(currentHeight != m_heightFromRoad) {
 			//this is the position of the car
-			Vector3 currentPosition		= m_transform.localPosition + (m_heightFromRoad - currentHeight) * hitNormal;
+			Vector3 currentPosition		= m_transform.localPosition + (m_heightFromRoad - currentHeight) * hullUp;
 			
 			//this is the current facing vector
 			m_transform.localPosition		= currentPosition;
 			
 			//this is the XZ plane on the current hit point
-			Vector3 projectedOnPlane	= PlaneUtils.ProjectVectorOnPlane(hitNormal, m_lastRaycastHit.point, m_transform.forward);
+			Vector3 projectedOnPlane	= PlaneUtils.ProjectVectorOnPlane(hullUp, m_lastRaycastHit.point, m_transform.forward);
 
-			m_transform.LookAt(currentPosition + projectedOnPlane.normalized, hitNormal);
+			m_transform.LookAt(currentPosition + projectedOnPlane.normalized, hullUp);
 		}
 	}
 
