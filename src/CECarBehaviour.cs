@@ -67,8 +67,7 @@ public class CECarBehaviour : CEIVehicleBehaviour {
 	private void Update() {
 
         Vector3 v3RelativeVelocity = m_transform.InverseTransformDirection(m_rigidBody.velocity);
-		float fDeltaTime = Time.deltaTime;
-        UpdateWheelGraphics(v3RelativeVelocity, fDeltaTime);
+        UpdateWheelGraphics(v3RelativeVelocity, Time.deltaTime);
 		UpdateGear(v3RelativeVelocity);
 		m_lastRelativeVelocity = v3RelativeVelocity;
     }
