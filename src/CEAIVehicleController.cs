@@ -218,26 +218,26 @@ public class CEAIVehicleController : CEIVehicleController
 		Vector3 currentPosition = m_transform.localPosition;
 		
 		Vector3 targetDifference = secondTarget - currentPosition;
-		// Despite the name, this is the plain distance rather than its square; it is used to
+		// The distance to the second target, used to
 		// normalise targetDifference below.
-		float sqrDistanceToSecondTarget = targetDifference.magnitude;
+		float distanceToSecondTarget = targetDifference.magnitude;
 		
 		m_vehicleCommand.throttle = 1.0f;
 	
 		Vector3 currentTargetDiff = m_currentTarget - currentPosition;
-		float sqrDistanceToClosestTarget = currentTargetDiff.magnitude;
+		float distanceToClosestTarget = currentTargetDiff.magnitude;
 
 		// Dot of the car's right axis with the unit direction to the target: positive means the
 		// target is to the right, and the value is in [-1, 1].
-		float sideCoef = Vector3.Dot(m_transform.right, currentTargetDiff / sqrDistanceToClosestTarget);
+		float sideCoef = Vector3.Dot(m_transform.right, currentTargetDiff / distanceToClosestTarget);
 		
-		float projDirSideCoef = Vector3.Dot(m_transform.right, targetDifference / sqrDistanceToSecondTarget);
+		float projDirSideCoef = Vector3.Dot(m_transform.right, targetDifference / distanceToSecondTarget);
 		
 		float previousSteer = m_vehicleCommand.steer;
 		
 		// Turns the half allowed distance into a side coefficient: 5 m of slack at 20 m away gives
 		// 0.25, so the dead zone narrows as the target gets further off.
-		allowedHalfDistance /= sqrDistanceToClosestTarget;
+		allowedHalfDistance /= distanceToClosestTarget;
 		
 		// When the next two targets lie on opposite sides and the second one is sharply off-axis,
 		// the car aims at the second target so it cuts the turn early.
@@ -416,21 +416,21 @@ public class CEAIVehicleController : CEIVehicleController
 		Vector3 currentPosition = m_transform.localPosition;
 		
 		Vector3 targetDifference = secondTarget - currentPosition;
-		float sqrDistanceToSecondTarget = targetDifference.magnitude;
+		float distanceToSecondTarget = targetDifference.magnitude;
 		
 		m_vehicleCommand.throttle = 1.0f;
 	
 		Vector3 currentTargetDiff = m_currentTarget - currentPosition;
-		float sqrDistanceToClosestTarget = currentTargetDiff.magnitude;
+		float distanceToClosestTarget = currentTargetDiff.magnitude;
 
 		Vector3 right = m_transform.right;
-		float sideCoef = Vector3.Dot(right, currentTargetDiff / sqrDistanceToClosestTarget);
+		float sideCoef = Vector3.Dot(right, currentTargetDiff / distanceToClosestTarget);
 		
-		float projDirSideCoef = Vector3.Dot(right, targetDifference / sqrDistanceToSecondTarget);
+		float projDirSideCoef = Vector3.Dot(right, targetDifference / distanceToSecondTarget);
 		
 		float previousSteer = m_vehicleCommand.steer;
 		
-		allowedHalfDistance /= sqrDistanceToClosestTarget;
+		allowedHalfDistance /= distanceToClosestTarget;
 		
 		if(Mathf.Sign(sideCoef) != Mathf.Sign(projDirSideCoef) && Mathf.Abs(projDirSideCoef) > m_minAngleCoefToBrake && Mathf.Abs(sideCoef) < Mathf.Abs(projDirSideCoef) * 4.0f )
 		{
@@ -790,17 +790,17 @@ public class CEAIVehicleController : CEIVehicleController
 
 	private void CheckDistanceToPlayer()
 	{
-		// Holds the plain distance, not its square. The bonus ramps linearly up to its full value
+		// The bonus ramps linearly up to its full value
 		// at m_minDistanceForBonus or m_minDistanceForMalus, and Lerp clamps it beyond that.
-		var sqrDist = (CEAIVehicleController.s_player.GetPosition() - m_car.GetPosition()).magnitude;
+		var distance = (CEAIVehicleController.s_player.GetPosition() - m_car.GetPosition()).magnitude;
 		
 		if (CEAIVehicleController.s_player.m_currentRacePosition < m_car.m_currentRacePosition)
 		{
-			m_vehicleBehaviour.m_lateSpeedBonus = Mathf.Lerp(1.0f, m_lateSpeedBonusPct, sqrDist / m_minDistanceForBonus);
+			m_vehicleBehaviour.m_lateSpeedBonus = Mathf.Lerp(1.0f, m_lateSpeedBonusPct, distance / m_minDistanceForBonus);
 		}
 		else
 		{
-			m_vehicleBehaviour.m_lateSpeedBonus = Mathf.Lerp(1.0f, m_earlySpeedBonusPct, sqrDist / m_minDistanceForMalus);
+			m_vehicleBehaviour.m_lateSpeedBonus = Mathf.Lerp(1.0f, m_earlySpeedBonusPct, distance / m_minDistanceForMalus);
 			
 		}
 		// No catch-up speed bonus is given on the last lap.
