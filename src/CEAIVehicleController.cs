@@ -720,7 +720,7 @@ public class CEAIVehicleController : CEIVehicleController
 		
 		float sqrDistance = 0.0f;
 		
-		Vector3 directionToOtherCar = m_transform.right;
+		Vector3 transformRight = m_transform.right;
 		
 		Vector3 vectorToOtherCar = Vector3.zero;
 		
@@ -749,7 +749,7 @@ public class CEAIVehicleController : CEIVehicleController
 				{
 					vectorToOtherCar.Normalize();
 					
-					var dirDot = Vector3.Dot(directionToOtherCar, vectorToOtherCar);
+					var dirDot = Vector3.Dot(transformRight, vectorToOtherCar);
 					
 					var frontDot = Vector3.Dot(transformForward, vectorToOtherCar);
 					
