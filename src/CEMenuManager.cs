@@ -260,7 +260,7 @@ public class CEMenuManager : Singleton<CEMenuManager>
         if (m_buyItemButton != null)
         {
             // Shown out of 10, the same cap OnBuyItemClick checks.
-            m_buyItemButton.Text = CEGameManager.GetTurboCnt().ToString() + "/" + 10;
+            m_buyItemButton.Text = CEGameManager.GetTurboCnt().ToString() + "/" + CEGameManager.C_MAX_TURBO_COUNT;
         }
     }
 
@@ -427,7 +427,7 @@ public class CEMenuManager : Singleton<CEMenuManager>
     void OnBuyItemClick(IUIObject uiObject)
     {
         // Same cap of 10 as the turbo counter text.
-        if (CEGameManager.GetTurboCnt() < 10)
+        if (CEGameManager.GetTurboCnt() < CEGameManager.C_MAX_TURBO_COUNT)
         {
             Singleton<CEClickSoundManager>.Instance.PlaySound(true);
             if (m_lastPanelDisplayed != Panels.GARAGE)
