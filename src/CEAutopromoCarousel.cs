@@ -138,7 +138,7 @@ public class CEAutopromoCarousel : Singleton<CEAutopromoCarousel>
 			// m_maxLength ends at -5.5.
 			float x = (m_promoInfos.Length - 1) * m_spaceBetweenIcons * n - m_carouselVisibleWidth * .5f;
 
-			bool hasNoMoney = false;
+			bool hasRemaining = false;
 
 			for (int j = 0; j < n; ++j)
 			{
@@ -161,7 +161,7 @@ public class CEAutopromoCarousel : Singleton<CEAutopromoCarousel>
 					if (!hasBeenInstalled)
 					{
 						// The money bar stays visible if any game is still uninstalled.
-						hasNoMoney = true;
+						hasRemaining = true;
 					}
 					c.Init(m_promoInfos[i], hasBeenInstalled);
 					// Slot i + j * length keeps every copy in the same game order as m_promoInfos.
@@ -172,7 +172,7 @@ public class CEAutopromoCarousel : Singleton<CEAutopromoCarousel>
 				m_maxLength = x;
 			}
 
-			if (!hasNoMoney)
+			if (!hasRemaining)
 			{
 				m_moneyMessageBar.gameObject.SetActive(false);
 			}
