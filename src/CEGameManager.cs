@@ -352,7 +352,7 @@ public class CEGameManager : Singleton<CEGameManager>
   /// </summary>
   public override void InitializeComponent()
   {
-    if (Singleton<CEGameManager>.Instance != null && Singleton<CEGameManager>.Instance != this)
+    if (Instance != null && Instance != this)
     {
       DestroyImmediate(gameObject);
     }
@@ -986,7 +986,7 @@ public class CEGameManager : Singleton<CEGameManager>
     public static bool IsInGamePlusMode()
     {
       // Plus mode means the last buyable vehicle is selected.
-      return CEOptionsManager.GetSelectedVehicle() == (Singleton<CEGameManager>.Instance.m_buyableVehicles.Length - 1);
+      return CEOptionsManager.GetSelectedVehicle() == (Instance.m_buyableVehicles.Length - 1);
     }
 
     /// <summary>
@@ -1004,7 +1004,7 @@ public class CEGameManager : Singleton<CEGameManager>
         sceneIdx                  = levelInfo.sceneIdx,
         trackPrefabName           = levelInfo.trackPrefabName,
         worldPrefabName           = levelInfo.worldPrefabName,
-        AICharacs                 = this.m_buyableVehicles[this.m_buyableVehicles.Length - 1].characteristics
+        AICharacs                 = m_buyableVehicles[m_buyableVehicles.Length - 1].characteristics
       };
     }
 
