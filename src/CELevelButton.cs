@@ -157,7 +157,7 @@ public class CELevelButton : FlashReadyMonoBehaviour
                     {
                         if (m_completionLevels[i] != null)
                         {
-                            m_completionLevels[i].SetToggleState(0);
+                            m_completionLevels[i].SetToggleState((int)CompletionState.NOT_COMPLETED);
                         }
                     }
                 }
@@ -238,7 +238,7 @@ public class CELevelButton : FlashReadyMonoBehaviour
                 {
                     if (m_completionLevels[i] != null)
                     {
-                        m_completionLevels[i].SetToggleState(0);
+                        m_completionLevels[i].SetToggleState((int)CompletionState.NOT_COMPLETED);
                     }
                 }
             }
