@@ -150,9 +150,9 @@ public class InputsManager : Singleton<InputsManager>
 		IButton[] aButtons = null;
 		List<IButton> buttons = new List<IButton>();
 		
-		foreach(object objectObject in aFindObjects)
+		foreach(object foundObject in aFindObjects)
 		{
-			GameObject currentObject = (GameObject)objectObject;
+			GameObject currentObject = (GameObject)foundObject;
 			
 			if (currentObject.transform.parent != null)
 			{
