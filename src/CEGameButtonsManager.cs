@@ -104,7 +104,7 @@ public class CEGameButtonsManager : Singleton<CEGameButtonsManager>
 	{
 		if(!m_wasInit)
 		{
-			Transform myTransform = this.transform;
+			Transform myTransform = transform;
 			Vector3 pos = myTransform.position;
 			pos.x = 0;
 			myTransform.position = pos;
