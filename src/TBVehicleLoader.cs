@@ -29,17 +29,17 @@ public class TBVehicleLoader : CEIVehicleLoader
         int difficulty = CEOptionsManager.GetDifficulty();
         // Rival acceleration grows 0.2% per track index, then scales by difficulty; e.g. base 1,
         // track 10 and difficulty coef 1 give 1.02.
-        float ai_acc_coef = trackManager.m_AIAccelerationCoef * (1f + (float)Singleton<CESceneManager>.Instance.GetTrackIdx() * 0.002f) * Singleton<CEOptionsManager>.Instance.GetDifficultyAccCoef(difficulty);
+        float aiAccelerationCoef = trackManager.m_AIAccelerationCoef * (1f + (float)Singleton<CESceneManager>.Instance.GetTrackIdx() * 0.002f) * Singleton<CEOptionsManager>.Instance.GetDifficultyAccCoef(difficulty);
         if (CEGameManager.IsInGamePlusMode())
         {
             // Game-plus mode adds a further 10% on top, so 1.02 becomes 1.122.
-            ai_acc_coef *= 1.1f;
+            aiAccelerationCoef *= 1.1f;
         }
-        string text = Singleton<CEGameManager>.Instance.m_vehicleMaterialsPath + CEQualityManager.GetQualitySettings() + "/";
+        string materialPath = Singleton<CEGameManager>.Instance.m_vehicleMaterialsPath + CEQualityManager.GetQualitySettings() + "/";
         float difficultyMaxSpeedCoef = Singleton<CEOptionsManager>.Instance.GetDifficultyMaxSpeedCoef(difficulty);
 
         // The integer Random.Range excludes its maximum, so the player slot is 0 to Length-1.
-        int num = Mathf.Min(Random.Range(0, vehicles.Length), vehicles.Length);
+        int playerIndex = Mathf.Min(Random.Range(0, vehicles.Length), vehicles.Length);
         // Counts rivals only, so level opponent entries map to rivals in grid order whatever slot
         // the player takes; the level needs at least Length-1 entries.
         int opponnentsIndex = 0;
@@ -47,7 +47,7 @@ public class TBVehicleLoader : CEIVehicleLoader
         for (int i = 0; i < vehicles.Length; i++)
         {
             //CUSTOM
-            if (i == num)
+            if (i == playerIndex)
             {
                 //PLAYER CAR
                 carInfo = gameManager.GetPlayerCarInfo(0);
@@ -60,14 +60,14 @@ public class TBVehicleLoader : CEIVehicleLoader
 
                 // The prefab comes from player car info 0, while speed, acceleration and paint
                 // come from the vehicle selected in the shop.
-                int @int = CEOptionsManager.GetSelectedVehicle();
-                CEGameManager.BuyableVehicle buyableVehicle = gameManager.GetBuyableVehicle(@int);
+                int vehicleId = CEOptionsManager.GetSelectedVehicle();
+                CEGameManager.BuyableVehicle buyableVehicle = gameManager.GetBuyableVehicle(vehicleId);
                 player.SetTopSpeed(buyableVehicle.characteristics[speedIdx], buyableVehicle.characteristics[accIdx]);
                 // The needle tops out 20% above the car's top speed; e.g. top speed 200 with
                 // multiplier 1 shows up to 240.
                 Singleton<CESpeedNeedle>.Instance.SetMaxDisplayedSpeed(buyableVehicle.characteristics[speedIdx] * 1.2f * trackManager.m_showedSpeedMultiplicator);
                 CECollectible.InitVehicle(player.GetMainCollider());
-                player.LoadMaterial(text + buyableVehicle.materialsName[0]);
+                player.LoadMaterial(materialPath + buyableVehicle.materialsName[0]);
             }
             else //AI
             {
@@ -83,22 +83,22 @@ public class TBVehicleLoader : CEIVehicleLoader
                 {
                     // Picks from 0 to count-1 and retries until the index is unused, so an unused
                     // index must remain or the loop never exits.
-                    int num2 = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount());
-                    while (opponents.Contains(num2))
+                    int aiRandIndex = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount());
+                    while (opponents.Contains(aiRandIndex))
                     {
-                        num2 = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount());
+                        aiRandIndex = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount());
                     }
-                    carInfo = gameManager.GetAICarInfo(num2);
+                    carInfo = gameManager.GetAICarInfo(aiRandIndex);
                     vehicles[i] = trackManager.SpawnVehicle(trackManager.m_vehicleResourcesPath + carInfo.prefabName, startingPositions[i].transform, false, i);
-                    opponents.Add(num2);
+                    opponents.Add(aiRandIndex);
                 }
                 
                 // Without useMaxSpeed, SetTopSpeed is not called for this rival.
                 if (levelInfo.opponents[opponnentsIndex].useMaxSpeed)
                 {
-                    vehicles[i].SetTopSpeed(levelInfo.AICharacs[speedIdx] * difficultyMaxSpeedCoef, levelInfo.AICharacs[accIdx] * ai_acc_coef);
+                    vehicles[i].SetTopSpeed(levelInfo.AICharacs[speedIdx] * difficultyMaxSpeedCoef, levelInfo.AICharacs[accIdx] * aiAccelerationCoef);
                 }
-                vehicles[i].LoadMaterial(text + carInfo.materialsName[0]);
+                vehicles[i].LoadMaterial(materialPath + carInfo.materialsName[0]);
 
                 //update index
                 opponnentsIndex++;
@@ -110,17 +110,17 @@ public class TBVehicleLoader : CEIVehicleLoader
 
     public override void LoadVehiclePreview(CEGameManager.BuyableVehicle vehicle, float height, ref Transform vehiclePreview, float beginningAngle, int vehicleId)
     {
-        GameObject original = Resources.Load(Singleton<CEGameManager>.Instance.m_pathToVehiclesPreviewPrefab + "/" + vehicle.previewPrefabName) as GameObject;
-        vehiclePreview = (Object.Instantiate(original) as GameObject).transform;
+        GameObject previewPrefab = Resources.Load(Singleton<CEGameManager>.Instance.m_pathToVehiclesPreviewPrefab + "/" + vehicle.previewPrefabName) as GameObject;
+        vehiclePreview = (Object.Instantiate(previewPrefab) as GameObject).transform;
         vehiclePreview.parent = base.transform;
         vehiclePreview.localPosition = Vector3.up * height;
         vehiclePreview.localRotation = Quaternion.Euler(0f, beginningAngle, 0f);
         // With no material name the preview keeps the prefab's own material.
         if (!string.IsNullOrEmpty(vehicle.materialsName[0]))
         {
-            string text = Singleton<CEGameManager>.Instance.m_vehicleMaterialsPath + CEQualityManager.GetQualitySettings() + "/";
-            CEMaterialLoader cEMaterialLoader = vehiclePreview.GetComponent<CEMaterialLoader>();
-            cEMaterialLoader.ApplyMaterialFromResources(text + vehicle.materialsName[0]);
+            string materialPath = Singleton<CEGameManager>.Instance.m_vehicleMaterialsPath + CEQualityManager.GetQualitySettings() + "/";
+            CEMaterialLoader materialLoader = vehiclePreview.GetComponent<CEMaterialLoader>();
+            materialLoader.ApplyMaterialFromResources(materialPath + vehicle.materialsName[0]);
         }
         // Every preview gets the same uniform scale, 1.7 by default.
         vehiclePreview.localScale = m_previewScale * Vector3.one;
