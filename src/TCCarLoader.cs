@@ -24,7 +24,7 @@ public class TCCarLoader : CEIVehicleLoader
         List<int> opponents = new List<int>();
         int speedIdx = Singleton<CEICharacsCalculator>.Instance.GetSpeedIdx();
         int accIdx = Singleton<CEICharacsCalculator>.Instance.GetAccIdx();
-        string text = Singleton<CEGameManager>.Instance.m_vehicleMaterialsPath + CEQualityManager.GetQualitySettings() + "/";
+        string materialPath = Singleton<CEGameManager>.Instance.m_vehicleMaterialsPath + CEQualityManager.GetQualitySettings() + "/";
         
         for (int i = 0; i < vehicles.Length; i++)
         {
@@ -41,15 +41,15 @@ public class TCCarLoader : CEIVehicleLoader
 
                 // The prefab comes from player car info 0; speed, acceleration and paint come from
                 // the shop selection.
-                int @int = CEOptionsManager.GetSelectedVehicle();
-                CEGameManager.BuyableVehicle buyableVehicle = gameManager.GetBuyableVehicle(@int);
+                int vehicleId = CEOptionsManager.GetSelectedVehicle();
+                CEGameManager.BuyableVehicle buyableVehicle = gameManager.GetBuyableVehicle(vehicleId);
                 player.SetTopSpeed(buyableVehicle.characteristics[speedIdx], buyableVehicle.characteristics[accIdx]);
                 // Needle max is 20% above top speed; e.g. 180 with multiplier 1 shows up to 216.
                 Singleton<CESpeedNeedle>.Instance.SetMaxDisplayedSpeed(buyableVehicle.characteristics[speedIdx] * 1.2f * trackManager.m_showedSpeedMultiplicator);
 
                 player.GetBehaviour().SetIsPlayer(true);
                 CECollectible.InitVehicle(player.GetMainCollider());
-                player.LoadMaterial(text + buyableVehicle.materialsName[0]);
+                player.LoadMaterial(materialPath + buyableVehicle.materialsName[0]);
             }
             else //AI
             {
@@ -65,14 +65,14 @@ public class TCCarLoader : CEIVehicleLoader
                 {
                     // Picks from 0 to count-1 and retries until unused, so an unused index must
                     // remain or the loop never exits.
-                    int num2 = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount());
-                    while (opponents.Contains(num2))
+                    int aiRandIndex = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount());
+                    while (opponents.Contains(aiRandIndex))
                     {
-                        num2 = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount());
+                        aiRandIndex = Random.Range(0, Singleton<CEGameManager>.Instance.GetAICarCount());
                     }
-                    carInfo = gameManager.GetAICarInfo(num2);
+                    carInfo = gameManager.GetAICarInfo(aiRandIndex);
                     vehicles[i] = trackManager.SpawnVehicle(trackManager.m_vehicleResourcesPath + carInfo.prefabName, startingPositions[i].transform, false, i);
-                    opponents.Add(num2);
+                    opponents.Add(aiRandIndex);
                 }
                 if (levelInfo.opponents[i].useMaxSpeed)
                 {
@@ -80,7 +80,7 @@ public class TCCarLoader : CEIVehicleLoader
                     // coefficient.
                     vehicles[i].SetTopSpeed(levelInfo.AICharacs[speedIdx], levelInfo.AICharacs[accIdx] * trackManager.m_AIAccelerationCoef);
                 }
-                vehicles[i].LoadMaterial(text + carInfo.materialsName[0]);
+                vehicles[i].LoadMaterial(materialPath + carInfo.materialsName[0]);
             }
             vehicles[i].SetDrivingState(CEIVehicleBehaviour.DrivingState.RACE_BEGIN, false);
         }
@@ -88,8 +88,8 @@ public class TCCarLoader : CEIVehicleLoader
 
     public override void LoadVehiclePreview(CEGameManager.BuyableVehicle vehicle, float height, ref Transform vehiclePreview, float beginningAngle, int vehicleId)
     {
-        GameObject original = Resources.Load(Singleton<CEGameManager>.Instance.m_pathToVehiclesPreviewPrefab + "/" + vehicle.previewPrefabName) as GameObject;
-        vehiclePreview = (Object.Instantiate(original) as GameObject).transform;
+        GameObject previewPrefab = Resources.Load(Singleton<CEGameManager>.Instance.m_pathToVehiclesPreviewPrefab + "/" + vehicle.previewPrefabName) as GameObject;
+        vehiclePreview = (Object.Instantiate(previewPrefab) as GameObject).transform;
         vehiclePreview.parent = base.transform;
         vehiclePreview.localPosition = Vector3.up * height;
         vehiclePreview.localRotation = Quaternion.Euler(0f, beginningAngle, 0f);
