@@ -29,7 +29,7 @@ public class TBVehicleLoader : CEIVehicleLoader
         int difficulty = CEOptionsManager.GetDifficulty();
         // Rival acceleration grows 0.2% per track index, then scales by difficulty; e.g. base 1,
         // track 10 and difficulty coef 1 give 1.02.
-        float aiAccelerationCoef = trackManager.m_AIAccelerationCoef * (1f + (float)Singleton<CESceneManager>.Instance.GetTrackIdx() * 0.002f) * Singleton<CEOptionsManager>.Instance.GetDifficultyAccCoef(difficulty);
+        float aiAccelerationCoef = trackManager.m_AIAccelerationCoef * (1f + Singleton<CESceneManager>.Instance.GetTrackIdx() * 0.002f) * Singleton<CEOptionsManager>.Instance.GetDifficultyAccCoef(difficulty);
         if (CEGameManager.IsInGamePlusMode())
         {
             // Game-plus mode adds a further 10% on top, so 1.02 becomes 1.122.

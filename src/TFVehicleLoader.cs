@@ -49,7 +49,7 @@ public class TFVehicleLoader : CEIVehicleLoader {
 		Transform pilotTransform = null;
 		// The integer Random.Range excludes its upper bound, so the player index is 0..Length-1
 		// and the grid slot is random; Mathf.Min never lowers it.
-		int playerIndex = Mathf.Min((int)Random.Range(0, vehicles.Length), vehicles.Length);
+		int playerIndex = Mathf.Min(Random.Range(0, vehicles.Length), vehicles.Length);
 		// Opponent entries are read with their own counter, so levelInfo.opponents needs at least
 		// vehicles.Length - 1 entries whatever grid slot the player gets.
 		int aiIndex = 0;
