@@ -57,7 +57,7 @@ public class FPSDebugScript : FlashReadyMonoBehaviour
 			// display two fractional digits (f2 format)
 			float fFPS = m_fAccum / m_iFrames;
 			string sFPS = string.Format( "{0:F2} FPS",fFPS);
-			this.guiText.text = sFPS;	
+			guiText.text = sFPS;	
 						
 			// Below 10 is red, 10 to under 30 is yellow, 30 and up is green.
 			if(fFPS < 10)

@@ -13,7 +13,7 @@ public class SpeedCounterDebug : Singleton<SpeedCounterDebug>
 
 	public override void InitializeComponent ()
 	{
-		m_guiText = this.guiText;	
+		m_guiText = guiText;	
 	}
 
 	void Update()

@@ -112,7 +112,7 @@ public class TBVehicleLoader : CEIVehicleLoader
     {
         GameObject previewPrefab = Resources.Load(Singleton<CEGameManager>.Instance.m_pathToVehiclesPreviewPrefab + "/" + vehicle.previewPrefabName) as GameObject;
         vehiclePreview = (Object.Instantiate(previewPrefab) as GameObject).transform;
-        vehiclePreview.parent = base.transform;
+        vehiclePreview.parent = transform;
         vehiclePreview.localPosition = Vector3.up * height;
         vehiclePreview.localRotation = Quaternion.Euler(0f, beginningAngle, 0f);
         // With no material name the preview keeps the prefab's own material.

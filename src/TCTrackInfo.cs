@@ -294,7 +294,7 @@ public class TCTrackInfo : CEIGameSpecificInfo
         yield return null;
         yield return new WaitForSeconds(delay);
         UIPanel panel = endGameScreen.GetComponent<UIPanel>();
-        this.transitionCompleted = false;
+        transitionCompleted = false;
         // The current panel is dismissed before the end screen is brought in.
         UIPanelManager.instance.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
         UIPanelManager.instance.BringIn(panel, UIPanelManager.MENU_DIRECTION.Forwards);

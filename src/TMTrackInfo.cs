@@ -20,7 +20,7 @@ public class TMTrackInfo : CEIGameSpecificInfo
 		transitionCompleted = false;
 		m_resultsInfo = resultsInfo;
 		m_resultPanel = CETrackManager.LoadResultPopup(Vector3.right * 20f);
-		base.StartCoroutine(DisplayResultPanel(delay));
+		StartCoroutine(DisplayResultPanel(delay));
 	}
 	
 	IEnumerator DisplayResultPanel(float delay)
@@ -208,7 +208,7 @@ public class TMTrackInfo : CEIGameSpecificInfo
 		if(Singleton<CEEndGameScreen>.Instance != null)
 			return;
 		CEEndGameScreen endGameScreen = CETrackManager.LoadEndGameScreen(Vector3.right * 20f);
-		base.StartCoroutine(DisplayEndGameScreen(endGameScreen, delay));
+		StartCoroutine(DisplayEndGameScreen(endGameScreen, delay));
 	}
 	
 	IEnumerator DisplayEndGameScreen(CEEndGameScreen endGameScreen, float delay) {
