@@ -164,12 +164,12 @@ public class CEPathfindingComponent : FlashReadyMonoBehaviour
             float roadLength = 0;
 
             // Squared speed; the thresholds 10 and 100 are squared speeds too.
-            float velocity = m_rigidbody.velocity.sqrMagnitude;
+            float sqrSpeed = m_rigidbody.velocity.sqrMagnitude;
 
             m_currentCumulatedAngle = 0;
             bool foundOffset = false;
 
-            if (velocity > 10)
+            if (sqrSpeed > 10)
             {
                 //Compute the lookahead
                 for (int i = m_currentRoadNodeIdx; i < m_road.Length - 1; i++)
@@ -187,7 +187,7 @@ public class CEPathfindingComponent : FlashReadyMonoBehaviour
                     }
 
                     float anticipationCoef = 1;
-                    if (velocity > 100)
+                    if (sqrSpeed > 100)
                     {
                         anticipationCoef += m_currentCumulatedAngle * m_anticipationCumulatedAngleCoef;
                     }
@@ -195,7 +195,7 @@ public class CEPathfindingComponent : FlashReadyMonoBehaviour
 
                     // Squared road length over squared speed is squared travel time, compared with
                     // the squared anticipation time scaled by the turn coefficient.
-                    if (roadLength * roadLength / velocity > m_anticipationTime * anticipationCoef)
+                    if (roadLength * roadLength / sqrSpeed > m_anticipationTime * anticipationCoef)
                     {
                         m_targetNodeOffset = Mathf.Max(i - m_currentRoadNodeIdx - 1, m_minAnticipationOffset);
                         foundOffset = true;
