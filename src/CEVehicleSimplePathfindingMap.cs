@@ -30,11 +30,11 @@ public class CEVehicleSimplePathfindingMap : CETPathfindinMap<CEVehicleSimpleWay
 	public void InitDistanceBetweenNodes()
 	{
 		m_distanceBetweenNodes = new float[m_pathfindingNodes.Length];
-		for (int i = m_pathfindingNodes.Length, indNode = 0; indNode < i; ++indNode)
+		for (int nodesCount = m_pathfindingNodes.Length, indNode = 0; indNode < nodesCount; ++indNode)
 		{
 			// The last entry wraps around to the first node, so it holds the closing segment of
 			// the loop.
-			m_distanceBetweenNodes[indNode] = (m_pathfindingNodes[(indNode + 1) % i].position - m_pathfindingNodes[indNode].position).magnitude;
+			m_distanceBetweenNodes[indNode] = (m_pathfindingNodes[(indNode + 1) % nodesCount].position - m_pathfindingNodes[indNode].position).magnitude;
 		}
 	}
 	
@@ -45,7 +45,7 @@ public class CEVehicleSimplePathfindingMap : CETPathfindinMap<CEVehicleSimpleWay
 		var sqrMag = 0.0f;
 		
 		
-		for (int i = m_pathfindingNodes.Length, indNode = 0; indNode < i; ++indNode)
+		for (int nodesCount = m_pathfindingNodes.Length, indNode = 0; indNode < nodesCount; ++indNode)
 		{
 			sqrMag = Vector3.SqrMagnitude(position - m_pathfindingNodes[indNode].position);
 			
