@@ -84,15 +84,24 @@ public class VehicleTests : GameTest
     return vehicle.GetComponent<Driver>();
   }
 
+  /// <summary>
+  /// The track, and the vehicle at the start of its straight, racing with the throttle held down.
+  /// </summary>
+  CEVehicle RacingAtFullThrottle(string name)
+  {
+    Track();
+    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    vehicle.BeginRace();
+    DriverOf(vehicle).throttle = 1.0f;
+    return vehicle;
+  }
+
   [Theory]
   [MemberData(nameof(s_vehicles))]
   public void ThrottleTakesItThroughItsGearsToTopSpeedItTurnsBrakesAndReverses(string name)
   {
-    Track();
-    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    CEVehicle vehicle = RacingAtFullThrottle(name);
     Driver driver = DriverOf(vehicle);
-    vehicle.BeginRace();
-    driver.throttle = 1.0f;
     Run("wait 2");
     Assert.InRange(vehicle.GetCurrentGear(), 1, 2);
     Run("wait 13");
@@ -129,11 +138,8 @@ public class VehicleTests : GameTest
   [InlineData(Vehicles.C_BOAT)]
   public void LetGoOfTheSteerAfterATurnItGoesOnWhereItHeads(string name)
   {
-    Track();
-    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    CEVehicle vehicle = RacingAtFullThrottle(name);
     Driver driver = DriverOf(vehicle);
-    vehicle.BeginRace();
-    driver.throttle = 1.0f;
     Run("wait 6");
     driver.steer = 0.5f;
     Run("wait 0.5");
@@ -148,11 +154,8 @@ public class VehicleTests : GameTest
   [InlineData(Vehicles.C_MOTORBIKE)]
   public void SteeredAgainJustAfterLettingGoItTurnsOnWithoutFaltering(string name)
   {
-    Track();
-    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    CEVehicle vehicle = RacingAtFullThrottle(name);
     Driver driver = DriverOf(vehicle);
-    vehicle.BeginRace();
-    driver.throttle = 1.0f;
     Run("wait 6");
     driver.steer = 1.0f;
     Run("wait 0.5");
@@ -178,11 +181,8 @@ public class VehicleTests : GameTest
   [InlineData(Vehicles.C_BOAT)]
   public void TheTurboLiftsItPastTopSpeedForItsTimeThenRecharges(string name)
   {
-    Track();
-    CEVehicle vehicle = Spawn(name, new Vector3(0.0f, 0.0f, -900.0f));
+    CEVehicle vehicle = RacingAtFullThrottle(name);
     CEIVehicleBehaviour behaviour = vehicle.GetBehaviour();
-    vehicle.BeginRace();
-    DriverOf(vehicle).throttle = 1.0f;
     Run("wait 14");
     Assert.True(behaviour.TryActivateTurbo());
     Run("wait 2.9");
