@@ -62,7 +62,6 @@ namespace UnityEngine
 		private static Touch[] s_touches = new Touch[0];
 		private static readonly HashSet<KeyCode> s_hostHeld = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> s_pressEvents = new HashSet<KeyCode>();
-		private static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
 		private static Vector3 s_acceleration = new Vector3(0f, 0f, -1f);
 
@@ -72,7 +71,6 @@ namespace UnityEngine
 			s_touches = new Touch[0];
 			s_hostHeld.Clear();
 			s_pressEvents.Clear();
-			s_held.Clear();
 			s_down.Clear();
 			s_acceleration = new Vector3(0f, 0f, -1f);
 		}
@@ -142,19 +140,15 @@ namespace UnityEngine
 			foreach (Finger f in gone) s_fingers.Remove(f);
 			s_touches = touches.ToArray();
 
-			// a key pressed and released between two frames is down (and held) for this frame
+			// a key pressed and released between two frames is down for this frame
 			s_down.Clear();
 			foreach (KeyCode k in s_pressEvents) s_down.Add(k);
-			s_held.Clear();
-			foreach (KeyCode k in s_hostHeld) s_held.Add(k);
-			foreach (KeyCode k in s_down) s_held.Add(k);
 			s_pressEvents.Clear();
 		}
 
 		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
 		public static Vector3 acceleration { get { return s_acceleration; } }
 
-		public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
 	}
 
